@@ -1,0 +1,12 @@
+namespace IXVEVO.Server.MIK.Common
+{
+    class Globals
+    {
+    }
+
+    public enum ReturnType
+    {
+        SUCCESS,
+        FAILED
+    }
+}

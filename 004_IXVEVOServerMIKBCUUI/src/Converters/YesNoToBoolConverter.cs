@@ -1,0 +1,57 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+
+namespace IXVEVO.Server.MIK.BCU.UI.Converters
+{
+    public class YesNoToBoolConverter : IValueConverter
+    {
+        // using const constructs seems the best of both worlds was to capture common properties of an enum-like construct 
+        // See https://stackoverflow.com/questions/424366/c-sharp-string-equality-and-instance-equality for more detail
+        private const string YES_VALUE_ALLCAPS = "YESVALUE";
+        private const string NO_VALUE_ALLCAPS = "NOVALUE";
+        private const string YES_VALUE_CAMELCASE = "YesValue";
+        private const string NO_VALUE_CAMELCASE = "NoValue";
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            string data = (value as string);
+            bool result = false;
+
+            if (string.IsNullOrWhiteSpace(data) == false)
+            {
+                switch (data.ToUpper())
+                {
+                    case YES_VALUE_ALLCAPS:
+                        {
+                            result = true;
+                            break;
+                        }
+                    case NO_VALUE_ALLCAPS:
+                        {
+                            result = false;
+                            break;
+                        }
+                }
+
+            }
+
+            return result;
+        }
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            bool data = (bool)value;
+            String result = String.Empty;
+
+            if (data)
+            {
+                result = YES_VALUE_CAMELCASE;
+            }
+            else
+            {
+                result = NO_VALUE_CAMELCASE;
+            }
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace IXVEVO.Server.MIK.UI.Templates.WizardTemplate
+{
+    public class SavePolicyResult
+
+    {
+        public bool Success;
+        public List<string> FailedPolicies;
+    }
+}

@@ -1,0 +1,123 @@
+using System;
+using System.Reflection;
+using IXVEVO.Server.MIK.UI.Templates.Interfaces;
+using IXVEVO.Server.MIK.SDKCore;
+using IXVEVO.Server.MIK.Logger;
+using IXVEVO.Server.MIK.UIWizardTemplate.BiosPasswordPlugin;
+using System.IO;
+
+namespace IXVEVO.Server.MIK.UI.Templates.PluginFactory
+{
+    public class PluginUIFactory
+    {
+        public static string HEPManifestPath = AppDomain.CurrentDomain.BaseDirectory + "HEPManifest.xml";
+
+        public static IPluginWizardUI CreatePluginUI2(FeatureType featureType, MIKCore mikCore, bool isEditPolicy)
+
+        {
+            LogService.GetInstance().Info(string.Format("{0}:FeatureType = {1} Edit Policy = {2}", MethodBase.GetCurrentMethod().Name, featureType, isEditPolicy));
+            string assemblyNameStr = "";
+            string classNameStr = "";
+            Type[] types = Type.EmptyTypes;
+            object[] parameter = new object[] { };
+
+            switch (featureType)
+            {
+                case FeatureType.BIOS_CONFIG:
+                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.BCU.dll";
+                    classNameStr = "HP.Server.MIK.UIWizardTemplate.BCU.BIOSConfigurationUI";
+                    break;
+                case FeatureType.CLIENT_SECURITY:
+                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.ClientSecurity.dll";
+                    classNameStr = "HP.Server.MIK.UIWizardTemplate.ClientSecurity.ClientSecurityUI3";
+
+                    if (isEditPolicy && !File.Exists(HEPManifestPath))
+                    {
+                        throw new Exception("Unable to initialze plugin. HP Sure Run Missing Manifest File.");
+                    }
+
+                    types = new Type[] { typeof(MIKCore) };
+                    parameter = new object[] { mikCore };
+                    break;
+                case FeatureType.Sureview:
+                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.SureView.dll";
+                    classNameStr = "HP.Server.MIK.UIWizardTemplate.SureView.SureView2";
+                    break;
+                case FeatureType.SURECLICK:
+                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.SureClick.dll";
+                    classNameStr = "HP.Server.MIK.UIWizardTemplate.SureClick.SureClick";
+                    break;
+                case FeatureType.Velocity:
+                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.Velocity.dll";
+                    classNameStr = "HP.Server.MIK.UIWizardTemplate.Velocity.VelocityUI2";
+                    break;
+                case FeatureType.SURESTART:
+                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.SureStart.dll";
+                    classNameStr = "HP.Server.MIK.UIWizardTemplate.SureStart.SureStartUI3";
+                    break;
+                case FeatureType.TPMFirmwareUpgrade:
+                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.TPMFirmwareUpgrade.dll";
+                    classNameStr = "HP.Server.MIK.UIWizardTemplate.TPMFirmwareUpgrade.TPMUI2";
+                    break;
+                case FeatureType.DeviceGuard:
+                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.DeviceGuard.dll";
+                    classNameStr = "HP.Server.MIK.UIWizardTemplate.DeviceGuard.DeviceGuard2";
+                    break;
+                case FeatureType.ConferencingKeyboardTemplate:
+                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.ConferencingKeyboard.dll";
+                    classNameStr = "HP.Server.MIK.UIWizardTemplate.ConferencingKeyboard.ConferencingKeyboard";
+                    break;
+                case FeatureType.BiosPasswordConfig:
+                    return new BiosPasswordPluginUIClass(mikCore, isEditPolicy);
+                case FeatureType.POWER_MANAGEMENT:
+                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.PowerManagement.dll";
+                    classNameStr = "HP.Server.MIK.UIWizardTemplate.PowerManagement.PowerManagementUI2";
+                    break;
+                case FeatureType.Audio:
+                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.Audio.dll";
+                    classNameStr = "HP.Server.MIK.UIWizardTemplate.Audio.AudioUI2";
+                    break;
+                case FeatureType.HPImageAssistant:
+                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.HPIA.dll";
+                    classNameStr = "HP.Server.MIK.UIWizardTemplate.HPIA.HPImageAssistant";
+                    break;
+
+                case FeatureType.ZZSureShield:
+                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.SureShield.dll";
+                    classNameStr = "HP.Server.MIK.UIWizardTemplate.SureShield.SureShieldUI";
+                    break;
+                case FeatureType.ProgrammableKey:
+                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.ProgrammableKey.dll";
+                    classNameStr = "HP.Server.MIK.UIWizardTemplate.ProgrammableKey.ProgrammableKey";
+                    break;
+                case FeatureType.TimeOfFlight:
+                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.TimeOfFlight.dll";
+                    classNameStr = "HP.Server.MIK.UIWizardTemplate.TimeOfFlight.TimeOfFlight";
+                    break;
+                case FeatureType.ZLightStudio:
+                    assemblyNameStr = "Plugin.ZLightStudio.dll";
+                    classNameStr = "Plugin.ZLightStudio.ZLightStudio";
+                    break;
+                default:
+                    return null;
+            }
+
+            object feature = null;
+            LogService.GetInstance().Info(string.Format("{0}: Assembly Name = {1} Type Name = {2}", MethodBase.GetCurrentMethod().Name, assemblyNameStr, classNameStr));
+            try
+            {
+                feature = Assembly.LoadFile(AppDomain.CurrentDomain.BaseDirectory + assemblyNameStr).GetType(classNameStr).GetConstructor(types).Invoke(parameter);
+            }
+            catch (Exception ex)
+            {
+                LogService.GetInstance().Info(string.Format("FeatureType = {0} Exception encountered.", featureType.ToString()));
+                if (feature == null)
+                {
+                    LogService.GetInstance().Error(ex.Message);
+                }
+                return null;
+            }
+            return feature as IPluginWizardUI;
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using Microsoft.ConfigurationManagement.ManagementProvider;
+using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
+using System;
+
+namespace IXVEVO.SCCM.SDK.TaskSequence.Conditions
+{
+    public class FilePropertiesExpression
+    {
+        readonly IResultObject action;
+
+        public DateTime DateTime { get => action["DateTime"].DateTimeValue; set => action["DateTime"].DateTimeValue = value; }
+        public string DateTimeOperator { get => action["DateTimeOperator"].StringValue; set => action["DateTimeOperator"].StringValue = value; }
+
+        public string Path { get => action["Path"].StringValue; set => action["Path"].StringValue = value; }
+        public string Version { get => action["Version"].StringValue; set => action["Version"].StringValue = value; }
+        public string VersionOperator { get => action["VersionOperator"].StringValue; set => action["VersionOperator"].StringValue = value; }
+
+        public FilePropertiesExpression(WqlConnectionManager connection)
+        {
+            if (connection != null)
+            {
+                action = connection.CreateEmbeddedObjectInstance("SMS_TaskSequence_FileConditionExpression");
+            }
+        }
+        public IResultObject GetExpression()
+        {
+            return action;
+        }
+    }
+}

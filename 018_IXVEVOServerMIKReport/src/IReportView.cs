@@ -1,0 +1,5 @@
+namespace IXVEVO.Server.MIK.Report {
+    internal interface IReportView {
+        IMIKReport Report { set; }
+    }
+}

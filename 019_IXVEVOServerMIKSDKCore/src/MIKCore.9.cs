@@ -1,0 +1,6 @@
+namespace IXVEVO.Server.MIK.SDKCore
+{
+    public partial class MIKCore
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace IXVEVO.Server.MIK.SDKCore.Plugins
+{
+    internal class CustomImage
+    {
+        public string CustomLocationURL { get; set; } = string.Empty;
+
+        public string Username { get; set; } = string.Empty;
+
+        public string Password { get; set; } = string.Empty;
+    }
+}

@@ -1,0 +1,7 @@
+namespace IXVEVO.Server.MIK.SDKCore
+{
+    public interface IRsaKey
+    {
+        byte[] modulus();
+    }
+}

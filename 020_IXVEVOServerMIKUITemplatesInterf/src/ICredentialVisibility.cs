@@ -1,0 +1,7 @@
+namespace IXVEVO.Server.MIK.UI.Templates.Interfaces
+{
+    public interface ICredentialVisibility
+    {
+        string TabName { get; set; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace IXVEVO.Server.MIK.UI.Templates.Interfaces
+{
+    public delegate void NavigationTreeChangedHandler();
+}

@@ -1,0 +1,10 @@
+namespace IXVEVO.Server.MIK.UIWizardTemplate.ProgrammableKey.Entities
+{
+    using System.Collections.Generic;
+
+    public class KeyList
+    {
+        public string Key { get; set; }
+        public List<ProgrammableKeyAction> ActionList { get; set; }
+    }
+}
