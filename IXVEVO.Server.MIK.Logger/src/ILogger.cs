@@ -1,0 +1,29 @@
+using System;
+
+namespace IXVEVO.Server.MIK.Logger
+{
+    /// <summary>The program's log, as its callers across the parts write to it.</summary>
+    public interface ILogger
+    {
+        void Info(string message);
+        void Info(string message, string methodName);
+        void Info(string message, Exception exception);
+        void Info(string message, Exception exception, string methodName);
+
+        void Warn(string message);
+        void Warn(string message, string methodName);
+        void Warn(string message, Exception exception);
+        void Warn(string message, Exception exception, string methodName);
+
+        void Debug(string message);
+        void Debug(string message, string methodName);
+        void Debug(string message, Exception exception);
+        void Debug(string message, Exception exception, string methodName);
+
+        void Error(string message);
+        void Error(Exception exception);
+        void Error(string message, string methodName);
+        void Error(string message, Exception exception);
+        void Error(string message, Exception exception, string methodName);
+    }
+}
