@@ -14,7 +14,7 @@ namespace IXVEVO.Server.MIK.Common
         /// <param name="sSubKeyPath"></param>
         /// <param name="sKeyName"></param>
         /// <returns>object</returns>
-        public static object Read(RegistryHive registryHive, string sSubKeyPath, string sKeyName)
+        public static dynamic Read(RegistryHive registryHive, string sSubKeyPath, string sKeyName)
         {
             RegistryKey localKey = RegistryKey.OpenBaseKey(registryHive, RegistryView.Registry64);
             RegistryKey key = localKey.OpenSubKey(sSubKeyPath);

@@ -71,6 +71,7 @@ namespace IXVEVO.Common.Utilities
 				catch (WebException e) when (e.Status == WebExceptionStatus.RequestCanceled)
 				{
 					// suppress
+					return false;
 				}
 				catch (Exception e)
 				{
