@@ -211,10 +211,8 @@ namespace WPFUserControls
             try
             {
                 string settingId = null;
-                // Uses the ListView's selected index to find the row; with no selection the index
-                // is -1, the lookup throws, and the empty catch swallows the exception so no event
-                // is raised.
-                settingId = _TheSummaryDataList[summaryListView.SelectedIndex].SettingID;
+                // The clicked link's DataContext is the row it sits in.
+                settingId = ((PluginSummaryData)((FrameworkContentElement)sender).DataContext).SettingID;
                 NotifyPlugin(settingId);
                
             }

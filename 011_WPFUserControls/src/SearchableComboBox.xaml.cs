@@ -38,7 +38,7 @@ namespace WPFUserControls
         /// XAML; with no public setter, that binding is the writer.
         /// </summary>
         public static readonly DependencyProperty SelectedIndexProperty =
-            DependencyProperty.Register("SelectedIndex", typeof(int), typeof(SearchableComboBox), new UIPropertyMetadata(null));
+            DependencyProperty.Register("SelectedIndex", typeof(int), typeof(SearchableComboBox), new UIPropertyMetadata(-1));
 
         /// <summary>
         /// The handlers filter the default view of this collection, so anything else showing the

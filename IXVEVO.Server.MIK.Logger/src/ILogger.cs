@@ -6,6 +6,7 @@ namespace IXVEVO.Server.MIK.Logger
     public interface ILogger
     {
         void Info(string message);
+        void Info(Exception exception);
         void Info(string message, string methodName);
         void Info(string message, Exception exception);
         void Info(string message, Exception exception, string methodName);

@@ -43,6 +43,7 @@ namespace IXVEVO.Server.MIK.Logger
         }
 
         public void Info(string message) => Write(LogEventLevel.Information, message, null, null);
+        public void Info(Exception exception) => Write(LogEventLevel.Information, exception?.Message, exception, null);
         public void Info(string message, string methodName) => Write(LogEventLevel.Information, message, null, methodName);
         public void Info(string message, Exception exception) => Write(LogEventLevel.Information, message, exception, null);
         public void Info(string message, Exception exception, string methodName) => Write(LogEventLevel.Information, message, exception, methodName);
