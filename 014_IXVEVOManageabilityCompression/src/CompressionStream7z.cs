@@ -74,7 +74,14 @@ namespace IXVEVO.Manageability.Compression
 
         public static bool Is7zArchive(Stream stream)
         {
-            return stream != null && SevenZipArchive.IsSevenZipFile(stream);
+            if (stream == null)
+            {
+                return false;
+            }
+            var position = stream.Position;
+            var isSevenZip = SevenZipArchive.IsSevenZipFile(stream);
+            stream.Position = position;
+            return isSevenZip;
         }
 
         public Stream Get7ZStream(string filepath, out BinaryReader binReader)

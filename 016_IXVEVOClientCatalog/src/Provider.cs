@@ -9,7 +9,7 @@ namespace IXVEVO.Client.Catalog
         IProvider provider;
         public Provider(CatalogType ct, OSDWorkflow selectionType)
         {
-            if (ct == CatalogType.SDM)
+            if (ct == CatalogType.SDMProvider)
             {
                 provider = IXVEVO.Client.Catalog.SDM.SDMProvider.GetCatalog(selectionType);
             }

@@ -212,7 +212,7 @@ namespace IXVEVO.Client.Catalog.SDM
 
                         foreach (DataRow row in rows)
                         {
-                            row["IsLatest"] = (sp[1].Trim() == "0") ? 0 : 1;
+                            row["IsLatest"] = (sp[1].Trim() == "0") ? 1 : 0;
                             row["IsSuperseded"] = (sp[1].Trim() == "0") ? 0 : 1;
                             row.EndEdit();
                             Log.Debug($"{sp[0]},{sp[1]}");

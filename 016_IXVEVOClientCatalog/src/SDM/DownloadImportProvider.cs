@@ -230,6 +230,10 @@ namespace IXVEVO.Client.Catalog.SDM
             Dictionary<string, List<SoftpaqObject>> driverPackDictionary = new Dictionary<string, List<SoftpaqObject>>();
             try
             {
+                if (dsOSPlatformDriverPackList == null)
+                {
+                    GetOSPlatformDriverPackDataSet();
+                }
                 string productOSfilter = GetOSProductFilterString(selectedOS, selectedProductList);
                 DataView models = new DataView(dsOSPlatformDriverPackList.Tables[0], productOSfilter, $"{driverPackIdColumnName} ASC", DataViewRowState.CurrentRows);
                 DriverPackCatalog driverPackCatalog = new DriverPackCatalog(catalogFileSpec);
@@ -335,7 +339,7 @@ namespace IXVEVO.Client.Catalog.SDM
                     return string.Empty;
                 }
                 Log.Information($"filter='{productSDisplayNames}'");
-                return $"{osColumnName} = '{selectedOS?.Replace("'", "''")}' AND {productModelColumnName} in({productSDisplayNames.Substring(0, productSDisplayNames.Length - 1)})";
+                return $"OSId = '{selectedOS?.Replace("'", "''")}' AND {productModelColumnName} in({productSDisplayNames.Substring(0, productSDisplayNames.Length - 1)})";
             }
             catch (Exception e)
             {

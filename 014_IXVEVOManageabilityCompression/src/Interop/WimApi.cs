@@ -1,0 +1,49 @@
+using System.Runtime.InteropServices;
+
+namespace IXVEVO.Manageability.Compression.Interop
+{
+    public enum WimFileAccess : uint
+    {
+        WimGenericRead = 0x80000000,
+        WimGenericWrite = 0x40000000,
+        WimGenericMount = 0x20000000
+    }
+
+    public enum WimCreationDisposition : uint
+    {
+        CreateNew = 1,
+        CreateAlways = 2,
+        OpenExisting = 3,
+        OpenAlways = 4
+    }
+
+    //===============================================================================
+    /// <summary>
+    /// The Windows imaging API (wimgapi.dll) calls CompressionStreamWim makes
+    /// </summary>
+    //===============================================================================
+    internal static class WimApi
+    {
+        private const string WimgApi = "wimgapi.dll";
+
+        [DllImport(WimgApi, CharSet = CharSet.Unicode, SetLastError = true)]
+        public static extern nint WimCreateFile(string wimPath, uint desiredAccess, uint creationDisposition,
+            uint flagsAndAttributes, uint compressionType, out uint creationResult);
+
+        [DllImport(WimgApi, CharSet = CharSet.Unicode, SetLastError = true)]
+        public static extern nint WimCaptureImage(nint wimHandle, string path, uint captureFlags);
+
+        [DllImport(WimgApi, SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool WimCloseHandle(nint handle);
+
+        [DllImport(WimgApi, CharSet = CharSet.Unicode, SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool WimMountImage(string mountPath, string wimFileName, uint imageIndex, string tempPath);
+
+        [DllImport(WimgApi, CharSet = CharSet.Unicode, SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool WimUnmountImage(string mountPath, string wimFileName, uint imageIndex,
+            [MarshalAs(UnmanagedType.Bool)] bool commitChanges);
+    }
+}
