@@ -23,7 +23,7 @@ namespace IXVEVO.Server.MIK.BCU.UI
         #region Private members
         private GridViewColumnHeader _listViewSortCol = null;
         private SortAdorner _listViewSortAdorner = null;
-        private CollectionOf<BcuSetting> _aliasSettings = null;
+        private Entities.CollectionOf<BcuSetting> _aliasSettings = null;
         private BcuSetting _tempAliasSetting = null;        
         private ILogger _logger;
         public bool ExpandSurePlatFormGroup { get; set; }
@@ -33,13 +33,14 @@ namespace IXVEVO.Server.MIK.BCU.UI
         #endregion Private members
 
         #region Public methods       
-        public BCUAdvancedView(CollectionOf<BcuSetting> bcuSettings)
+        public BCUAdvancedView(Entities.CollectionOf<BcuSetting> bcuSettings)
         {
             try
             {
                 _aliasSettings = bcuSettings;
-                _currentLanguage = _currentCulture.Substring(0, _currentCulture.IndexOf('-'));
                 _logger = LogService.GetInstance();
+                int dashIndex = _currentCulture.IndexOf('-');
+                _currentLanguage = dashIndex >= 0 ? _currentCulture.Substring(0, dashIndex) : _currentCulture;
                 InitializeComponent();
                 this.Loaded += BCUAdvancedView_Loaded;
 
@@ -470,7 +471,7 @@ namespace IXVEVO.Server.MIK.BCU.UI
 
                 SettingDefinition settingDefinition = (source.DataContext as AliasSetting).Settings[0];
 
-                SettingValue settingValue = settingDefinition.Values[0];
+                SettingValue settingValue = settingDefinition.Values.FirstOrDefault();
                 if (settingValue == null)
                 {
                     return;
@@ -971,7 +972,7 @@ namespace IXVEVO.Server.MIK.BCU.UI
 
         private List<string> CreateOrderedList(BcuSetting aliasSetting)
         {
-            List<string> orderedItems = null;
+            List<string> orderedItems = new List<string>();
             try
             {
                 if (!string.IsNullOrWhiteSpace((aliasSetting.Settings[0].SelectedValue).ToString()))
@@ -992,7 +993,7 @@ namespace IXVEVO.Server.MIK.BCU.UI
 
         private string CreateCsvOrderedList(List<string> items)
         {
-            return items.Aggregate((current, next) => current + ", " + next);
+            return string.Join(", ", items);
         }
 
         private void ValidateUserTextInput(TextBox textBox, string text)

@@ -11,11 +11,7 @@ namespace IXVEVO.Server.MIK.BCU.UI
     /// <param name="aliasSettings"></param>
     public delegate void SavePolicyDelegate(CollectionOf<BcuSetting> aliasSettings);
 
-    /// <summary>
-    /// Event handler delegate for "Order list saved" event
-    /// </summary>
-    /// <param name="orderedList"></param>
-    public delegate void OrderListSaved(List<String> orderedList);
+    // The "Order list saved" delegate OrderListSaved is declared beside its event in PopupOrderedList.xaml.cs.
 
     /// <summary>
     /// Event handler delegate for "Resource policy deployed" event

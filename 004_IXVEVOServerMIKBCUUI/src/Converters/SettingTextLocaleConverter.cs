@@ -18,7 +18,8 @@ namespace IXVEVO.Server.MIK.BCU.UI.Converters
                 Dictionary<string, string> texts = (Dictionary<string, string>)value;
 
                 String language = Thread.CurrentThread.CurrentCulture.Name;
-                language = language.Substring(0, language.IndexOf('-'));
+                int dashIndex = language.IndexOf('-');
+                language = dashIndex >= 0 ? language.Substring(0, dashIndex) : language;
 
                 if (texts.ContainsKey(language))
                 {
