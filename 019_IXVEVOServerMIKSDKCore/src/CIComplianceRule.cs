@@ -18,5 +18,11 @@ namespace IXVEVO.Server.MIK.SDKCore
             this.expressionOperator = expressionOperator;
             this.propertyValue = propertyValue;
         }
+
+        // Form some callers use with a leading Type argument, which carries nothing.
+        public CIComplianceRule(System.Type ownerType, string complianceName, ExpressionOperator expressionOperator, object propertyValue)
+            : this(complianceName, expressionOperator, propertyValue)
+        {
+        }
     }
 }

@@ -18,7 +18,7 @@ namespace IXVEVO.Server.MIK.SDKCore
     /// </summary>
     public enum MIKResult
     {
-        SUCCESS,
+        MIK_SUCCESS, // SUCCESS and MIK_SUCCESS swap places (see below) so that ToString() gives SUCCESS
         FAILED,
         INVALID_FEATURE_TYPE,
         INVALID_BASELINE_NAME,
@@ -36,7 +36,7 @@ namespace IXVEVO.Server.MIK.SDKCore
         FAILED_TO_DEPLOY_COMPLIANCE_CLIENT_SETTINGS,
         INVALID_COLLECTION_POOL,
         SAME_BASELINE_ALREADY_EXISTS,
-        SAME_FEATURE_TYPE_POLICY_ALREADY_EXISTS,
+        ParentNotProcessed, // swapped with SAME_FEATURE_TYPE_POLICY_ALREADY_EXISTS, as above
         INVALID_INVENTORY_FEATURE_TYPE,
         INVALID_SITE_CODE,
         FAILED_TO_GET_MOF_FILE,
@@ -62,20 +62,47 @@ namespace IXVEVO.Server.MIK.SDKCore
         FAILED_TO_DEPLOY_TASK_SEQUENCE,
         FAILED_CREATE_TASK_SEQUENCE_STEP,
         FAILED_TO_DISTRIBUTE_TASK_SEQUENCE,
-        UPDATE_NOT_REQUIRED
+        UPDATE_NOT_REQUIRED,
+
+        // Names other parts use for the members above.
+        Success = SUCCESS,
+        OK = SUCCESS,
+        MIK_OK = SUCCESS,
+        SUCCESS = MIK_SUCCESS,
+        RESULT_SUCCESS = SUCCESS,
+        MIK_ERR_UNKNOWN_EXCEPTION = FAILED,
+        MIK_ERR_INVALID_FEATURE = INVALID_FEATURE_TYPE,
+        PluginNotFound = FAILED_TO_RETRIEVE_POLICY,
+        NotProcessed = FAILED_TO_RETRIEVE_POLICY,
+        SAME_FEATURE_TYPE_POLICY_ALREADY_EXISTS = ParentNotProcessed
     }
 
     public enum P21Commands
     {
+        // Names other parts use stand beside the member they mean. Their order keeps ToString() giving the
+        // original name (the stored rule values and the plugins' string compares use it).
+        NONE = 0,
+        CreatePackage = INITIAL_PROVISION,
         INITIAL_PROVISION = 1,
-        UPDATE_PROVISION,
-        DE_PROVISION
+        Create_Config = INITIAL_PROVISION,
+        P21ProvArtifactsCommand = INITIAL_PROVISION,
+        UPDATE_PROVISION = 2,
+        P21ProvArtifactsOnlyCommand = UPDATE_PROVISION,
+        PLATFORM_RESET = DE_PROVISION,
+        DE_PROVISION = 3,
+        Locked = 4,
+        Enhanced = 5
     }
 
     public enum P21Certificate
     {
+        // Aliases ordered so that ToString() gives the original name.
+        SIGNING_KEY_CERT = SIGN,
+        SigningKey = SIGN,
         SIGN = 1,
-        KEY_ENFORCEMENT
+        KEK_CERT = KEY_ENFORCEMENT,
+        KEY_ENFORCEMENT = 2,
+        KeyEndorsement = KEY_ENFORCEMENT
     }
 
     public enum InventoryImportType
@@ -96,20 +123,39 @@ namespace IXVEVO.Server.MIK.SDKCore
 
     public enum PRAgentRecoveryImageLocation
     {
+        // Aliases ordered so that ToString() gives the original name.
+        HP_WEBSITE = IXVEVO,
         IXVEVO = 0,
+        Internet = IXVEVO,
+        DSAHPAddresss = IXVEVO,
         CUSTOM = 1,
+        CUSTOM_SITE = CUSTOM,
+        Custom = CUSTOM,
+        CustomUrl = CUSTOM,
+        Local = 2,
     }
 
     public enum PRRecoveryEnvironmentLocation
     {
+        // Aliases ordered so that ToString() gives the original name.
+        HP = IXVEVO,
+        HP_WEBSITE = IXVEVO,
         IXVEVO = 0,
         CUSTOM = 1,
+        Local = 2,
     }
 
     public enum PRRecoveryImageLocation
     {
+        // Aliases ordered so that ToString() gives the original name.
+        HP = IXVEVO,
         IXVEVO = 0,
+        Internet = IXVEVO,
         CUSTOM = 1,
+        CUSTOM_SITE = CUSTOM,
+        Custom = CUSTOM,
+        Local = 2,
+        CREATESOFTPAQ = 3,
     }
 
     [Flags]
@@ -136,6 +182,7 @@ namespace IXVEVO.Server.MIK.SDKCore
 
     public enum PRDayOfTheWeek
     {
+        None = INVALID_DAY, // ordered so that ToString() gives INVALID_DAY
         INVALID_DAY = 0,
         SUNDAY = 0x00000001,
         MONDAY = 0x00000002,
@@ -149,9 +196,14 @@ namespace IXVEVO.Server.MIK.SDKCore
     
      public enum PropertyAccessMode
      {
+         // Aliases ordered so that ToString() gives the original name (the plugins store and compare it).
+         ReadOnly = RD_ONLY,
          RD_ONLY = 1,
+         WriteOnly = WR_ONLY,
          WR_ONLY = 2,
+         ReadWrite = RD_WR,
          RD_WR = 3,
+         RWV = RD_WR,
          STORE_ONLY = 4
      }
 }

@@ -112,7 +112,7 @@ namespace IXVEVO.Server.MIK.SDKCore
                 if (settingPair.Value.ciSetting.GetType().Name.Equals("WQLCISetting"))
                 {
                     CIProperty<WQLCISetting> ciProperty = settingPair.Value;
-                    WQLCISetting ciSetting = ciProperty.ciSetting;
+                    WQLCISetting ciSetting = ciProperty.ciSetting.GetCISetting;
                     CIComplianceRule ciComplianceRule = ciProperty.ciComplianceRule;
 
                     WqlQuerySetting wqlQuerySetting = new WqlQuerySetting(configurationItem);
@@ -137,7 +137,7 @@ namespace IXVEVO.Server.MIK.SDKCore
                 else if (settingPair.Value.ciSetting.GetType().Name.Equals("ScriptCISetting"))
                 {
                     CIProperty<ScriptCISetting> ciProperty = settingPair.Value;
-                    ScriptCISetting ciSetting = ciProperty.ciSetting;
+                    ScriptCISetting ciSetting = ciProperty.ciSetting.GetCISetting;
                     CIComplianceRule ciComplianceRule = ciProperty.ciComplianceRule;
 
                     ScriptSetting scriptSetting = new ScriptSetting(configurationItem);
@@ -181,7 +181,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             if (ciProperty.ciSetting.GetType().Name.Equals("WQLCISetting"))
             {
                 CIProperty<WQLCISetting> ciProperty1 = ciProperty;
-                WQLCISetting ciSetting = ciProperty1.ciSetting;
+                WQLCISetting ciSetting = ciProperty1.ciSetting.GetCISetting;
                 annotation = new Annotation(ciSetting.settingName, String.Format("ID-{0}", Guid.NewGuid()));
                 complianceRule = ciProperty1.ciComplianceRule;
                 lhs = new SettingReference(configurationItem.AuthoringScopeId, configurationItem.LogicalName, configurationItem.Version,
@@ -190,7 +190,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             else if (ciProperty.ciSetting.GetType().Name.Equals("ScriptCISetting"))
             {
                 CIProperty<ScriptCISetting> ciProperty1 = ciProperty;
-                ScriptCISetting ciSetting = ciProperty1.ciSetting;
+                ScriptCISetting ciSetting = ciProperty1.ciSetting.GetCISetting;
                 annotation = new Annotation(ciSetting.settingName, String.Format("ID-{0}", Guid.NewGuid()));
                 complianceRule = ciProperty1.ciComplianceRule;
                 lhs = new SettingReference(configurationItem.AuthoringScopeId, configurationItem.LogicalName, configurationItem.Version,

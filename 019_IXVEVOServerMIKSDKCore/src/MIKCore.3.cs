@@ -10,7 +10,6 @@ using IXVEVO.Server.MIK.Logger;
 using IXVEVO.Server.MIK.Common;
 using System.Xml.Serialization;
 using System.Security.Cryptography.X509Certificates;
-using AdminUI.AppManFoundation;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -20,7 +19,7 @@ namespace IXVEVO.Server.MIK.SDKCore
     {
         #region "private functions"
 
-        private MIKResult CreatePolicyInternalCall(MIKSDK.FeatureType featureType, dynamic configurationBaseline, Dictionary<string, object> receivedPluginPropertiesDictionary)
+        private MIKResult CreatePolicyInternalCall(FeatureType featureType, dynamic configurationBaseline, Dictionary<string, object> receivedPluginPropertiesDictionary)
         {
             log.Info(string.Format("Processing the create plugin request for feature {0}", featureType.ToString()));
 

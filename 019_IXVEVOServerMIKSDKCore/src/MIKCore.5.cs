@@ -1,26 +1,18 @@
 using System;
 using System.Collections.Generic;
-using IXVEVO.Server.MIK.BCU.UI.Common;
-using IXVEVO.Server.MIK.BCU.UI;
-using IXVEVO.Server.MIK.BCU.UI.BL;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
-using IXVEVO.Server.MIK.Common.Model;
 using Microsoft.ConfigurationManagement.ManagementProvider;
 using Mapster;
 using System.Linq;
 using System.Runtime.ExceptionServices;
 using IXVEVO.Server.MIK.Common;
 using Microsoft.ConfigurationManagement.ApplicationManagement;
-using IXVEVO.Server.MIK.Common.Model.Internal;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using static IXVEVO.Server.MIK.BCU.UI.BL.UpdateModel.MIKTaskFile;
 using IXVEVO.Server.MIK.Logger;
 using System.Xml.Linq;
 
 using Microsoft.ConfigurationManagement.AdminConsole.DesiredConfigurationManagement;
-using IXVEVO.Server.MIK.SDKCore.Common.Model; 
-using IXVEVO.Server.MIK.SDKCore.ConfigMgrModel;
 using System.Xml.Serialization;
 
 

@@ -109,11 +109,11 @@ namespace IXVEVO.Server.MIK.SDKCore
                         }
                         else if (cookedPropertyValue.Equals("Enable"))
                         {
-                            return DeployHardwareInventory(HardwareInventoryFeatureType.SS_AUDIT_LOG, sCollectionID, true);
+                            DeployHardwareInventory(HardwareInventoryFeatureType.SS_AUDIT_LOG, sCollectionID, true);
                         }
                         else
                         {
-                            return DeployHardwareInventory(HardwareInventoryFeatureType.SS_AUDIT_LOG, sCollectionID, false);
+                            DeployHardwareInventory(HardwareInventoryFeatureType.SS_AUDIT_LOG, sCollectionID, false);
                         }
                         break;
                 }
@@ -125,7 +125,7 @@ namespace IXVEVO.Server.MIK.SDKCore
                  */
                 if (redeployPolicyLogHardwareInventory)
                 {
-                    DeployPolicyLogHardwareInventory(featureType, sCollectionID, false);
+                    DeployPolicyLogHardwareInventory(featureType, sCollectionID, true);
                 }
             }
             return MIKResult.SUCCESS;
@@ -139,6 +139,11 @@ namespace IXVEVO.Server.MIK.SDKCore
         /// <returns></returns>
         private MIKResult RetriggerHardwareInventoryDeployment(dynamic configurationBaseline)
         {
+            if (configurationBaseline is string)
+            {
+                // CreatePolicy by baseline name: look up the baseline that was stored under that name
+                configurationBaseline = GetConfigurationItem((string)configurationBaseline);
+            }
             ConfigurationBaselineInfo configurationBaselineInfo = GetAllConfigurationItemsFromBaseline(configurationBaseline);
             if (configurationBaselineInfo == null)
             {
@@ -147,7 +152,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             }
             foreach (BaselineAssignment configurationBaselineAssignment in configurationBaselineInfo.configurationBaseline.Assignments)
             {
-                MIKResult mikResult = IdentifyAndDeployHardwareInventory(configurationBaselineInfo, configurationBaselineAssignment.CollectionName, false);
+                MIKResult mikResult = IdentifyAndDeployHardwareInventory(configurationBaselineInfo, GetCollectionID(configurationBaselineAssignment.CollectionName), false);
                 if (mikResult != MIKResult.SUCCESS)
                 {
                     return mikResult;

@@ -1,7 +1,6 @@
 using IXVEVO.Server.MIK.Common;
 using IXVEVO.Server.MIK.Logger;
 using Microsoft.ConfigurationManagement.ApplicationManagement;
-using Microsoft.ConfigurationManagement.ApplicationManagement.MsiInstaller;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
 using Microsoft.ConfigurationManagement.ManagementProvider;
 using System;
@@ -86,7 +85,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             {
                 P21Utils approvedRegistryEntriesHandler = new P21Utils(mikSCCM);
 
-                MIKResult result = approvedRegistryEntriesHandler.StoreP21Certificate(certificateName, filePath, new System.Security.SecureString());
+                MIKResult result = approvedRegistryEntriesHandler.StoreP21Certificate(certificateName, filePath, password ?? new System.Security.SecureString());
                 if (MIKResult.SUCCESS != result)
                 {
                     return result;
@@ -111,7 +110,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             {
                 MIKSiteControlFile mikSiteControlFile = new MIKSiteControlFile(mikSCCM);
                 byte[] fileContents;
-                return mikSiteControlFile.RetrievePfxCertificateFromSCCM(P21Data.sP21CertificateKEKey, out fileContents);
+                return mikSiteControlFile.RetrievePfxCertificateFromSCCM(P21Data.sP21CertificateSKKey, out fileContents);
             }
             catch (Exception ex)
             {

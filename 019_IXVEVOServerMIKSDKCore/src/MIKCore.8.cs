@@ -10,7 +10,6 @@ using System.Security;
 using System.Runtime.CompilerServices;
 using IXVEVO.Manageability.BiosAlias;
 using IXVEVO.Server.MIK.Common;
-using IXVEVO.Server.MIK.BCU.UI;
 
 namespace IXVEVO.Server.MIK.SDKCore
 {

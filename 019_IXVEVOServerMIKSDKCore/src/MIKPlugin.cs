@@ -1,6 +1,5 @@
 using IXVEVO.Server.MIK.Common;
 using IXVEVO.Server.MIK.Logger;
-using IXVEVO.Server.MIK.SDKCore.Workspace;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement.Expressions;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement.ExpressionOperators;
 using System;
@@ -13,8 +12,6 @@ using System.Security.Principal;
 using System.Text;
 using System.Windows.Controls;
 using System.Xml;
-using static IXVEVO.Server.MIK.Common.CommonConstants;
-using static IXVEVO.SCMConfigMgr.Common.MIK;
 
 
 namespace IXVEVO.Server.MIK.SDKCore

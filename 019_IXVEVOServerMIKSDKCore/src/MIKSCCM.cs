@@ -366,7 +366,7 @@ namespace IXVEVO.Server.MIK.SDKCore
                     foreach (IResultObject resource in resources)
                     {
                         // Check if we are deleting the property
-                        if (propertyName.Equals("")) 
+                        if (propertyValue.Equals("")) 
                         {
                             // If we are deleting the property, Working principal is to disable the property and then remove it
                             if (!WriteScfEmbeddedProperty(resource, propertyName, 0, propertyValue, ""))

@@ -25,7 +25,9 @@ namespace IXVEVO.Server.MIK.SDKCore
                     System.Security.Cryptography.X509Certificates.X509KeyStorageFlags.Exportable |
                     System.Security.Cryptography.X509Certificates.X509KeyStorageFlags.PersistKeySet);
 
-                byte[] certificateByteData = certificate.Export(System.Security.Cryptography.X509Certificates.X509ContentType.SerializedCert);
+                // PKCS#12 (empty password) keeps the private key like the Windows-only SerializedCert form and loads back on every
+                // platform through new X509Certificate2(bytes) (P21Utils, CertificateServiceProvider).
+                byte[] certificateByteData = certificate.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Pkcs12, "");
                 string certificateString = Convert.ToBase64String(certificateByteData);
 
                 if (m_MIKSCCM.StorePropertyInSiteControlFile(propertyKey, certificateString) != MIKResult.SUCCESS)

@@ -39,9 +39,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             try
             {
                 MIKSiteControlFile mikSiteControlFile = new MIKSiteControlFile(m_MIKSCCM);
-                mikSiteControlFile.RetrievePfxCertificateFromSCCM(propertyKey, out storedCertificateBytes);
-
-                return MIKResult.SUCCESS;
+                return mikSiteControlFile.RetrievePfxCertificateFromSCCM(propertyKey, out storedCertificateBytes);
             }
             catch (Exception ex)
             {

@@ -597,11 +597,11 @@ namespace IXVEVO.Server.MIK.SDKCore
                 List<string> listFiles = (List<string>)sPropertyValue;
 
                 if (listFiles == null)
-                    return "Write - Output \"0\"\r\n[System.Environment]::Exit(0)";
+                    return "Write-Output \"0\"\r\n[System.Environment]::Exit(0)";
 
                 if (listFiles.Count == 0)
                 {
-                    return "Write - Output \"0\"\r\n[System.Environment]::Exit(0)";
+                    return "Write-Output \"0\"\r\n[System.Environment]::Exit(0)";
                 }
 
                 var sbPaths = new StringBuilder();

@@ -28,7 +28,8 @@ namespace IXVEVO.Server.MIK.SDKCore
         private static void CreateEmptyBaseline(MIKCore mikCore, string configurationBaseline)
         {
             BaselineConfigurationItem sccmConfigurationItem;
-            bool bIsConfigItemCreated = mikCore.CreateEmptyBaseline(configurationBaseline, out sccmConfigurationItem);
+            MIKResult bIsConfigItemCreated = mikCore.CreateEmptyBaseline(configurationBaseline, out sccmConfigurationItem);
+            Console.WriteLine("CreateEmptyBaseline \"{0}\": {1}", configurationBaseline, bIsConfigItemCreated);
         }
         /**
          * Test Case 2. --> SureStart Feature Policy ((create, modify, deploy)1. Create 2. Modify --> Only modify one property submit 3. Deploy)
@@ -863,6 +864,11 @@ namespace IXVEVO.Server.MIK.SDKCore
         private static void IsCertificateValid(MIKCore mikCore)
         {
             IRsaKey keypair = RsaKeyHelper.keyFactory(@"C:\Users\Administrator\Downloads\Certificates\P21\KEK.pfx");
+            if (keypair == null)
+            {
+                System.Console.WriteLine(MIKResult.INVALID_CERTIFICATE);
+                return;
+            }
             byte[] modulus = keypair.modulus();
             System.Console.WriteLine();
         }

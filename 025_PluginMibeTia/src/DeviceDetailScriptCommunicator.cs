@@ -15,13 +15,13 @@ namespace Plugin.MibeTia
     public class DeviceDetailScriptCommunicator
     {
         private string _deviceName;
-        private HardwareInventory _hardwareInventory;
+        private IXVEVO.Manageability.ConfigurationManager.Interfaces.IHardwareInventory _hardwareInventory;
         private string _deviceId;
 
         public DeviceDetailScriptCommunicator(string deviceName, string deviceId, IXVEVO.Manageability.ConfigurationManager.Interfaces.IHardwareInventory hardwareInventory)
         {
             _deviceName = deviceName;
-            _hardwareInventory = hardwareInventory as HardwareInventory;
+            _hardwareInventory = hardwareInventory;
             _deviceId = deviceId;
             Log.Information("Successfully set the device name to " + deviceName + " and device ID to " + deviceId);
         }

@@ -376,7 +376,7 @@ namespace Plugin.MibeTia
             if (collections.Count > 0)
             {
                 Log.Information("Running the query to retrieve device summaries based on selected collections from filter dashboard.");
-                listOfDevicesSummaryForSelectedCollections.AddRange(_hardwareInventory.GetJoinedResults("SELECT DISTINCT SMS_G_System_HP_IMAGEASSISTANTSUMMARY.BIOSSetupSecurity, SMS_FullCollectionMembership.ResourceID, \r\n            SMS_G_System_HP_IMAGEASSISTANTSUMMARY.DeviceHealthCode, SMS_G_System_HP_IMAGEASSISTANTSUMMARY.LastAnalyzedDate, \r\n            SMS_G_System_HP_IMAGEASSISTANTSUMMARY.LastOperationStatus, SMS_G_System_HP_IMAGEASSISTANTSUMMARY.PostRemediationDeviceHealthStatus, \r\n            SMS_G_System_HP_IMAGEASSISTANTSUMMARY.CriticalActionRequiredCount, SMS_G_System_HP_IMAGEASSISTANTSUMMARY.RecommendedActionRequiredCount, \r\n            SMS_G_System_HP_IMAGEASSISTANTSUMMARY.CriticalInstallationsFailureCount, SMS_G_System_HP_IMAGEASSISTANTSUMMARY.RecommendedInstallationsFailureCount, \r\n            SMS_G_System_HP_IMAGEASSISTANTSUMMARY.CriticalInstallationsSuccessCount, SMS_G_System_HP_IMAGEASSISTANTSUMMARY.RecommendedInstallationsSuccessCount \r\n            FROM SMS_G_System_HP_IMAGEASSISTANTSUMMARY \r\n            RIGHT JOIN SMS_FullCollectionMembership ON SMS_FullCollectionMembership.ResourceID = SMS_G_System_HP_IMAGEASSISTANTSUMMARY.ResourceID \r\n            WHERE SMS_FullCollectionMembership.IsClient='1' AND SMS_FullCollectionMembership.CollectionID IN ({string.Join(",", collections)})"));
+                listOfDevicesSummaryForSelectedCollections.AddRange(_hardwareInventory.GetJoinedResults($"SELECT DISTINCT SMS_G_System_HP_IMAGEASSISTANTSUMMARY.BIOSSetupSecurity, SMS_FullCollectionMembership.ResourceID, \r\n            SMS_G_System_HP_IMAGEASSISTANTSUMMARY.DeviceHealthCode, SMS_G_System_HP_IMAGEASSISTANTSUMMARY.LastAnalyzedDate, \r\n            SMS_G_System_HP_IMAGEASSISTANTSUMMARY.LastOperationStatus, SMS_G_System_HP_IMAGEASSISTANTSUMMARY.PostRemediationDeviceHealthStatus, \r\n            SMS_G_System_HP_IMAGEASSISTANTSUMMARY.CriticalActionRequiredCount, SMS_G_System_HP_IMAGEASSISTANTSUMMARY.RecommendedActionRequiredCount, \r\n            SMS_G_System_HP_IMAGEASSISTANTSUMMARY.CriticalInstallationsFailureCount, SMS_G_System_HP_IMAGEASSISTANTSUMMARY.RecommendedInstallationsFailureCount, \r\n            SMS_G_System_HP_IMAGEASSISTANTSUMMARY.CriticalInstallationsSuccessCount, SMS_G_System_HP_IMAGEASSISTANTSUMMARY.RecommendedInstallationsSuccessCount \r\n            FROM SMS_G_System_HP_IMAGEASSISTANTSUMMARY \r\n            RIGHT JOIN SMS_FullCollectionMembership ON SMS_FullCollectionMembership.ResourceID = SMS_G_System_HP_IMAGEASSISTANTSUMMARY.ResourceID \r\n            WHERE SMS_FullCollectionMembership.IsClient='1' AND SMS_FullCollectionMembership.CollectionID IN ({string.Join(",", collections)})"));
                 Log.Information("Successfully ran the query to retrieve device summaries based on selected collections from filter dashboard.");
             }
             else // user selected the filter dashboard but did not select any collection
@@ -400,6 +400,8 @@ namespace Plugin.MibeTia
             {
                 categorySelected = categorySelected?.Trim('"');
                 propertySelected = propertySelected?.Trim('"');
+                this._currentDeviceList.Clear();
+                this._deviceList.Clear();
 
                 Log.Information($"Creating list of devices based on property :  {propertySelected} and category: {categorySelected}.");
 
@@ -585,11 +587,11 @@ namespace Plugin.MibeTia
                     var queryResult = _hardwareInventory.GetDeviceSummary(this.GetSearchByAllColumnsQuery(filterString));
                     if (queryResult != null && queryResult.Count > 0)
                     {
-                        string filteredDeviceIds = queryResult.Where(deviceSummary => deviceSummary.ContainsKey("ResourceID") && !string.IsNullOrEmpty(deviceSummary["ResourceID"])).Aggregate((string)null, (current, deviceSummary) => current + deviceSummary["ResourceID"] + ",");
+                        string filteredDeviceIds = queryResult.Where(deviceSummary => deviceSummary.ContainsKey("ResourceID") && !string.IsNullOrEmpty(deviceSummary["ResourceID"])).Aggregate(",", (current, deviceSummary) => current + deviceSummary["ResourceID"] + ",");
 
                         if (!string.IsNullOrEmpty(filteredDeviceIds) && this._deviceList.Count > 0)
                         {
-                            foreach (var deviceSummary in this._deviceList.Where(deviceSummary => filteredDeviceIds.IndexOf(deviceSummary.DeviceId + ",", StringComparison.Ordinal) > -1))
+                            foreach (var deviceSummary in this._deviceList.Where(deviceSummary => filteredDeviceIds.IndexOf("," + deviceSummary.DeviceId + ",", StringComparison.Ordinal) > -1))
                             {
                                 this._currentDeviceList.Add(deviceSummary);
                             }
@@ -756,7 +758,8 @@ namespace Plugin.MibeTia
                         this._currentDeviceList[i].SystemType = (!string.IsNullOrEmpty(deviceDetail?.SystemType)) ? deviceDetail.SystemType : Resources.NoData;
                         this._currentDeviceList[i].Manufacturer = (!string.IsNullOrEmpty(deviceDetail?.Manufacturer)) ? deviceDetail.Manufacturer : Resources.NoData;
                         this._currentDeviceList[i].SystemId = (!string.IsNullOrEmpty(deviceDetail?.SystemId)) ? deviceDetail.SystemId : Resources.NoData;
-                        this._currentDeviceList[i].LastOperationStatus = GetLocalizedLastOperationStatus(this._currentDeviceList[i].LastOperationStatus);
+                        if (this._currentDeviceList[i].DeviceHealthLabel == null) // rows come back on later pages, searches and drill-downs: localize once
+                            this._currentDeviceList[i].LastOperationStatus = GetLocalizedLastOperationStatus(this._currentDeviceList[i].LastOperationStatus);
                         this._currentDeviceList[i].DeviceHealthLabel = GetLocalizedDeviceHealthLabel(this._currentDeviceList[i].PostRemediationDeviceHealthCode);
                     }
                 }

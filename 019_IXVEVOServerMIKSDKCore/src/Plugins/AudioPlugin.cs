@@ -1,3 +1,4 @@
+using IXVEVO.Server.MIK.Common;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement.ExpressionOperators;
 using Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expressions;
 using System;
@@ -108,13 +109,13 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
 
                 if (attributeName.Equals("FeatureType") || attributeName.Equals("Unmanage") || IsUnmanagedPolicy)
                 {
-                    remediationString = string.Format("Write-Host \"{0}\"", attributeValue);
-                    newDiscoveryString = $"Write-Output \"0\"\r\n[System.Environment]::Exit(0)";
+                    newDiscoveryString = string.Format("Write-Host \"{0}\"", attributeValue);
+                    remediationString = $"Write-Output \"0\"\r\n[System.Environment]::Exit(0)";
                 }
                 else if (attributeName.Equals("RestoreDefaults"))
                 {
-                    remediationString = string.Format("Write-Host \"{0}\"", attributeValue);
-                    newDiscoveryString = $"Write-Output \"0\"\r\n[System.Environment]::Exit(0)";
+                    newDiscoveryString = string.Format("Write-Host \"{0}\"", attributeValue);
+                    remediationString = $"Write-Output \"0\"\r\n[System.Environment]::Exit(0)";
                 }
                 else
                 {

@@ -4,7 +4,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using IXVEVO.Server.MIK.Common;
-using IXVEVO.Server.MIK.BCU.UI.ViewModel;
 using System.Text;
 using System.Diagnostics;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
@@ -47,7 +46,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
             try
             {
                 // Without password for newer provider
-                providerInfoDictionary.Add("HP_BIOSConfig", new ProviderInfo("root\\HP\\InstrumentedServices\\v1", "HP_BIOSConfig", "put"));
+                providerInfoDictionary.Add("HP_BIOSConfig", new ProviderInfo("root\\IXVEVO\\InstrumentedServices\\v1", "HP_BIOSConfig", "put"));
             }
             catch (Exception ex)
             {
@@ -305,9 +304,9 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
                     string siamXmlPayloadPut = FormatXMLString(mikSiamXMLGet.GetXMLString(), true);
                     string remediationSiamXmlPayloadPut = string.Empty;
 
-                    string eventLoggingScript = Resource.GetEmbeddedResourceStreamData("HP.Server.MIK.SDKCore.Scripts.Templates.EventLogging.ps1");
+                    string eventLoggingScript = Resource.GetEmbeddedResourceStreamData("IXVEVO.Server.MIK.SDKCore.Scripts.Templates.EventLogging.ps1");
 
-                    Debug.Assert(!string.IsNullOrEmpty(eventLoggingScript), "Unable to retrieve embedded resource discovery script HP.Server.MIK.SDKCore.Scripts.Templates.EventLogging.ps1");
+                    Debug.Assert(!string.IsNullOrEmpty(eventLoggingScript), "Unable to retrieve embedded resource discovery script IXVEVO.Server.MIK.SDKCore.Scripts.Templates.EventLogging.ps1");
 
                     string discoveryScript = "";
                     string remediationScript = "";
@@ -563,7 +562,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
                     foreach (AliasSetting theAlias in allAliasSettings)
                     {
                         if (!string.IsNullOrEmpty(theAlias.Template)
-                         && theAlias.Template.Equals(PrebootWifiProfileViewModel.AliasDisplayTemplate,
+                         && theAlias.Template.Equals("Preboot Wi-Fi Profile", // PrebootWifiProfileViewModel.AliasDisplayTemplate (004, a UI part SDKCore does not reference)
                                                      StringComparison.CurrentCultureIgnoreCase))
                         {
                             aliasSettingNames.Add(theAlias.Name);

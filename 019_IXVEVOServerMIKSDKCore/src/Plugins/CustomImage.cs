@@ -1,6 +1,6 @@
-namespace IXVEVO.Server.MIK.SDKCore.Plugins
+namespace IXVEVO.Server.MIK.SDKCore
 {
-    internal class CustomImage
+    public class CustomImage
     {
         public string CustomLocationURL { get; set; } = string.Empty;
 

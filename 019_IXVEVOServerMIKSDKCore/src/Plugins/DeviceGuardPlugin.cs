@@ -1,3 +1,4 @@
+using IXVEVO.Server.MIK.Common;
 using Microsoft.ConfigurationManagement.ManagementProvider;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement.ExpressionOperators;
 using Newtonsoft.Json.Linq;
@@ -7,8 +8,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 
 using Microsoft.SystemsManagementServer.DesiredConfigurationManagement;
-using ScriptCISetting = Microsoft.SystemsManagementServer.DesiredConfigurationManagement.ScriptCISetting;
-using IXVEVO.Server.MIK.BcuSiam;
 
 namespace IXVEVO.Server.MIK.SDKCore.Plugins
 {
@@ -193,7 +192,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
                     return ReturnType.ERROR;
                 }
 
-                Microsoft.SystemsManagementServer.DesiredConfigurationManagement.ScriptCISetting ciSettingToAdd = new ScriptCISetting(sRemediationCorrectiveAction, Microsoft.SystemsManagementServer.DesiredConfigurationManagement.CISettingType.SCRIPT, Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expressions.DataType.String, sChecker, sSetter);
+                ScriptCISetting ciSettingToAdd = new ScriptCISetting(sRemediationCorrectiveAction, CISettingType.SCRIPT, Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expressions.DataType.String, sChecker, sSetter);
                 CIComplianceRule complianceRule = new CIComplianceRule(typeof(CIComplianceRule), sRemediationCorrectiveAction, ExpressionOperator.IsEquals, requestedSettingValue);
                 CIProperty<ScriptCISetting> ciProperty = new CIProperty<ScriptCISetting>(ciSettingToAdd, complianceRule);
                 ciPropertiesDictionary.Add(sRemediationCorrectiveAction, ciProperty);

@@ -12,11 +12,9 @@
  */
 using IXVEVO.Server.MIK.Logger;
 using IXVEVO.Server.MIK.Common;
-using IXVEVO.SCCM.AdminUI;
 using System;
 using System.Collections.Generic;
 using System.Text;
-using IXVEVO.Server.MIK.SDKCore.Model;
 using Microsoft.ConfigurationManagement.ManagementProvider;
 using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
@@ -538,7 +536,11 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
             string p21DataBlobString = Convert.ToBase64String(p21DataBlob);
 
             byte[] signedDataBlob;
-            p21Utils.SignP21Data(P21Data.sP21CertificateKEKey, p21DataBlob, out signedDataBlob);
+            mikRes = p21Utils.SignP21Data(P21Data.sP21CertificateKEKey, p21DataBlob, out signedDataBlob);
+            if (mikRes != MIKResult.SUCCESS)
+            {
+                return mikRes;
+            }
             String p21SignedDataBlob = Convert.ToBase64String(signedDataBlob);
 
             // The exec element is created before its parameters are appended, in kek, data, sign,
@@ -581,7 +583,11 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
             string p21DataBlobString = Convert.ToBase64String(p21DataBlob);
 
             byte[] signedDataBlob;
-            p21Utils.SignP21Data(P21Data.sP21CertificateKEKey, p21DataBlob, out signedDataBlob);
+            mikRes = p21Utils.SignP21Data(P21Data.sP21CertificateKEKey, p21DataBlob, out signedDataBlob);
+            if (mikRes != MIKResult.SUCCESS)
+            {
+                return mikRes;
+            }
             String p21SignedDataBlob = Convert.ToBase64String(signedDataBlob);
 
             String execCommand = "set-blackjack-update-provision";

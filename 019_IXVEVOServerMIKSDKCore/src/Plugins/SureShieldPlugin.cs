@@ -281,7 +281,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
 
                 CIComplianceRule ruleSureSense = new CIComplianceRule(
                                     sPluginPropName,
-                                    ExpressionOperators.ExpressionOperator.IsEquals,
+                                    Microsoft.ConfigurationManagement.DesiredConfigurationManagement.ExpressionOperators.ExpressionOperator.IsEquals,
                                     sPluginPropValue);
 
                 CIProperty<ScriptCISetting> ciProperty = new CIProperty<ScriptCISetting>(sureSenseCISetting, ruleSureSense);

@@ -118,7 +118,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
             }
             else
             {
-                password = BaselineHelper.GetBaselinePassword(BaselineHelper.SelectedBaselineConfigurationItem, FeatureType.SURE_CLICK_POLICY);
+                password = BaselineHelper.GetBaselinePassword(BaselineHelper.SelectedBaselineConfigurationItem, FeatureType.SURE_START_POLICY);
             }
 
             // Iterate through the Property Dictionary, Generate the CI Settings and Corresponding

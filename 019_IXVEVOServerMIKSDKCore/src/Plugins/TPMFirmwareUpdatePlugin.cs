@@ -180,8 +180,8 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
                     string remediationSiamContent = FormatXMLString(execXml.GetXMLString(), false);
 
                     //Generate PS scripts for discovery and remediation
-                    string discoveryscript = psGenerator.GeneratePSDiscoveryContent(psGenerator, featureType, sPluginName, providerInfo, key, value, getContent);
-                    string remediationScript = psGenerator.GeneratePSRemediationContent(psGenerator, featureType, sPluginName, providerInfo, getContent, remediationSiamContent, key, value);
+                    string discoveryscript = psGenerator.GeneratePSDiscoveryContent(featureType, sPluginName, providerInfo, key, value, getContent);
+                    string remediationScript = psGenerator.GeneratePSRemediationContent(featureType, sPluginName, providerInfo, getContent, remediationSiamContent, key, value);
 
                     //Reset the key to the original value for generating rule
                     key = originalKey = "targetVersion";
@@ -225,8 +225,8 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
                     string remediationSiamContent = FormatXMLString(putXml.GetXMLString(), false);
 
                     //Generate PS scripts for discovery and remediation
-                    string discoveryscript = psGenerator.GeneratePSDiscoveryContent(psGenerator, featureType, sPluginName, providerInfo, key, value, getContent);
-                    string remediationScript = psGenerator.GeneratePSRemediationContent(psGenerator, featureType, sPluginName, providerInfo, getContent, remediationSiamContent, key, value);
+                    string discoveryscript = psGenerator.GeneratePSDiscoveryContent(featureType, sPluginName, providerInfo, key, value, getContent);
+                    string remediationScript = psGenerator.GeneratePSRemediationContent(featureType, sPluginName, providerInfo, getContent, remediationSiamContent, key, value);
 
                     if ((null == discoveryscript) || null == remediationScript)
                     {

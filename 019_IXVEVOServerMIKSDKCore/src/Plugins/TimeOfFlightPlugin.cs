@@ -33,8 +33,8 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
             sProgressMessageSubString = "Time Of Flight Policy";
 
             // Set Discovery and Remediation Script template resource name
-            sTemplateResourceNameDiscoveryScript = typeof(IXVEVO.Server.MIK.SDKCore.Plugins.MIKPlugin).Namespace + ".Scripts.Templates.TimeOfFlight-Discovery.ps1";
-            sTemplateResourceNameRemediationScript = typeof(IXVEVO.Server.MIK.SDKCore.Plugins.MIKPlugin).Namespace + ".Scripts.Templates.TimeOfFlight-Remediation.ps1";
+            sTemplateResourceNameDiscoveryScript = typeof(MIKPlugin).Namespace + ".Scripts.Templates.TimeOfFlight-Discovery.ps1";
+            sTemplateResourceNameRemediationScript = typeof(MIKPlugin).Namespace + ".Scripts.Templates.TimeOfFlight-Remediation.ps1";
 
             // Prepare the provider information and the password attribute name
             FillProviderInfo();

@@ -10,7 +10,6 @@ using Microsoft.ConfigurationManagement.DesiredConfigurationManagement.Settings;
 using Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expressions;
 
 using IXVEVO.Server.MIK.Common;
-using IXVEVO.Server.MIK.Common.CLIUtils;
 using IXVEVO.Server.MIK.SDKCore.Plugins;
 
 namespace IXVEVO.Server.MIK.SDKCore.Plugins

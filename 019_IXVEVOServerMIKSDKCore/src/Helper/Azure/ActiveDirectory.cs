@@ -1,6 +1,5 @@
 using IXVEVO.Server.MIK.Common;
 using IXVEVO.Server.MIK.SDKCore.Helper.Azure;
-using IXVEVO.Server.MIK.SDKCore.Helper.Secret;
 using Microsoft.Graph;
 using Microsoft.Identity.Client;
 using Newtonsoft.Json;

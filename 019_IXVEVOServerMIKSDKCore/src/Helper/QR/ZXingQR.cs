@@ -48,7 +48,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper.QR
         {
             try
             {
-                _qr.Save(path);
+                _qr.Save(path, System.Drawing.Imaging.ImageFormat.Jpeg);
                 return true;
             }
             catch (Exception innerException)

@@ -1,0 +1,55 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Windows.Forms.Integration;
+using IXVEVO.Manageability.ConfigurationManager;
+using Microsoft.ConfigurationManagement.AdminConsole.Views.Common;
+using Newtonsoft.Json;
+using Plugin.MibeTia.CollectionDashboard;
+using Plugin.MibeTia.Entities;
+
+namespace Plugin.MibeTia.PluginDashboard
+{
+    /// <summary>
+    /// Shows the dashboard page of the selected collection in a browser whose script object is a ScriptAndServerCommunicator.
+    /// </summary>
+    public class DashboardController : OverviewControllerBase
+    {
+        private const string NodePrefix = "MELDANOR: ";
+
+        public override void EndInit()
+        {
+            base.EndInit();
+            if (!SerilogInitialize.IsLogExist()) { SerilogInitialize.SerilogInit("PatchAssistantLog.log"); }
+
+            var collectionName = ScopeNode.DisplayName.StartsWith(NodePrefix) ? ScopeNode.DisplayName.Substring(NodePrefix.Length) : ScopeNode.DisplayName;
+            var configurationManager = new ConfigurationManagerConnection(ConnectionManager);
+            ConfiguredCollections.SiteCollections = new HardwareInventory(configurationManager)
+                .GetDeviceSummary("SELECT CollectionID, Name FROM SMS_Collection")
+                .Select(row => new DeviceCollection { CollectionId = row["CollectionID"], CollectionName = row["Name"] })
+                .ToList();
+            var collectionId = ConfiguredCollections.SiteCollections.FirstOrDefault(c => c.CollectionName == collectionName)?.CollectionId;
+
+            var configured = collectionId != null && ConfiguredCollections.IsConfigured(collectionId);
+            var browser = new WebBrowser
+            {
+                Dock = DockStyle.Fill,
+                ObjectForScripting = configured
+                    ? new ScriptAndServerCommunicator(collectionName, configurationManager)
+                    : new ScriptAndServerCommunicator(collectionName),
+                DocumentText = ReadPage("Dashboard.html")
+                    .Replace("\"##COLLECTION##\"", JsonConvert.SerializeObject(new { id = configured ? collectionId : null, name = collectionName }))
+            };
+            Content = new WindowsFormsHost { Child = browser };
+        }
+
+        /// <summary>Reads a page embedded under Pages/.</summary>
+        public static string ReadPage(string name)
+        {
+            using (var reader = new StreamReader(typeof(DashboardController).Assembly.GetManifestResourceStream("Plugin.MibeTia.Pages." + name)))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+    }
+}
