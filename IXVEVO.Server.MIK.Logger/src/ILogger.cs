@@ -7,6 +7,7 @@ namespace IXVEVO.Server.MIK.Logger
     {
         void Info(string message);
         void Info(Exception exception);
+        void Info(Exception exception, string methodName);
         void Info(string message, string methodName);
         void Info(string message, Exception exception);
         void Info(string message, Exception exception, string methodName);
@@ -23,6 +24,7 @@ namespace IXVEVO.Server.MIK.Logger
 
         void Error(string message);
         void Error(Exception exception);
+        void Error(Exception exception, string methodName);
         void Error(string message, string methodName);
         void Error(string message, Exception exception);
         void Error(string message, Exception exception, string methodName);

@@ -44,6 +44,7 @@ namespace IXVEVO.Server.MIK.Logger
 
         public void Info(string message) => Write(LogEventLevel.Information, message, null, null);
         public void Info(Exception exception) => Write(LogEventLevel.Information, exception?.Message, exception, null);
+        public void Info(Exception exception, string methodName) => Write(LogEventLevel.Information, exception?.Message, exception, methodName);
         public void Info(string message, string methodName) => Write(LogEventLevel.Information, message, null, methodName);
         public void Info(string message, Exception exception) => Write(LogEventLevel.Information, message, exception, null);
         public void Info(string message, Exception exception, string methodName) => Write(LogEventLevel.Information, message, exception, methodName);
@@ -60,6 +61,7 @@ namespace IXVEVO.Server.MIK.Logger
 
         public void Error(string message) => Write(LogEventLevel.Error, message, null, null);
         public void Error(Exception exception) => Write(LogEventLevel.Error, exception?.Message, exception, null);
+        public void Error(Exception exception, string methodName) => Write(LogEventLevel.Error, exception?.Message, exception, methodName);
         public void Error(string message, string methodName) => Write(LogEventLevel.Error, message, null, methodName);
         public void Error(string message, Exception exception) => Write(LogEventLevel.Error, message, exception, null);
         public void Error(string message, Exception exception, string methodName) => Write(LogEventLevel.Error, message, exception, methodName);
