@@ -213,7 +213,7 @@ namespace IXVEVO.Server.MIK.UI.ConsoleView
                     PageToLoad = "Work Wise,"+"Create";
                     break;
                 case "BIOS Authentication":
-                    PageToLoad = "BIOS Password, "+"Create";
+                    PageToLoad = "BIOS Password,"+"Create";
                     break;
                 case"Velocity":
                     PageToLoad = "Velocity,"+"Create";

@@ -28,7 +28,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.SureStart
 
         public void PopulateUIFromPluginDictionary(IPluginInformationManager pluginInformationManager)
         {
-            this.GatherLogEvents = pluginInformationManager[SDKCore.FeatureType.BIOS]["AuditLog"] == "Enable";
+            this.GatherLogEvents = (string)pluginInformationManager[SDKCore.FeatureType.BIOS]["AuditLog"] == "Enable";
         }
 
         public void PopulatePluginDictionaryFromUI(IPluginInformationManager pluginInformationManager)

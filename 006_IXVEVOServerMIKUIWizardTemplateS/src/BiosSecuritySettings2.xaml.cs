@@ -92,11 +92,11 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.SureStart
 
 		public void PopulateUIFromPluginDictionary(IPluginInformationManager pluginInformationManager)
 		{
-            this.BootImageIntegrityVerification = pluginInformationManager[SDKCore.FeatureType.BIOS]["BootImagePreBootVerification"] == "Enable";
-            this.BootImagIntegrityVerifcationAtRuntime = pluginInformationManager[SDKCore.FeatureType.BIOS]["BootImageRuntimeVerification"] == "Enable";
-            this.LockBiosVersionUpdating = pluginInformationManager[SDKCore.FeatureType.BIOS]["LockBIOSVersion"] == "Enable";
-            this.BiosSettingProtection = pluginInformationManager[SDKCore.FeatureType.BIOS]["SureStartBIOSSettingsProtection"] == "Enable";
-            this.FirmwareRuntimeIntrusionPreventionDectection = pluginInformationManager[SDKCore.FeatureType.BIOS]["RuntimeFWIntrusionPreventionAndOrDetection"] == "Enable";
+            this.BootImageIntegrityVerification = (string)pluginInformationManager[SDKCore.FeatureType.BIOS]["BootImagePreBootVerification"] == "Enable";
+            this.BootImagIntegrityVerifcationAtRuntime = (string)pluginInformationManager[SDKCore.FeatureType.BIOS]["BootImageRuntimeVerification"] == "Enable";
+            this.LockBiosVersionUpdating = (string)pluginInformationManager[SDKCore.FeatureType.BIOS]["LockBIOSVersion"] == "Enable";
+            this.BiosSettingProtection = (string)pluginInformationManager[SDKCore.FeatureType.BIOS]["SureStartBIOSSettingsProtection"] == "Enable";
+            this.FirmwareRuntimeIntrusionPreventionDectection = (string)pluginInformationManager[SDKCore.FeatureType.BIOS]["RuntimeFWIntrusionPreventionAndOrDetection"] == "Enable";
 		}
 
 		private void tbBootBlockData_Checked(object sender, RoutedEventArgs e)

@@ -163,29 +163,29 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.SureStart
         }
         public void PopulateUIFromPluginDictionary(IPluginInformationManager pluginInformationManager)
         {
-            SecurityEventPolicy = SetSecurityEventPolicy(pluginInformationManager[SDKCore.FeatureType.SureStart]["SureStartSecurityEventPolicy"]);
+            SecurityEventPolicy = SetSecurityEventPolicy((string)pluginInformationManager[SDKCore.FeatureType.BIOS]["SureStartSecurityEventPolicy"]);
 
             // Any value other than exactly Automatic, including a missing entry, selects Manual.
             BiosDataRecoveryPolicy =
-                (pluginInformationManager[SDKCore.FeatureType.SureStart]["SureStartRecoveryPolicy"] == "Automatic")
+                ((string)pluginInformationManager[SDKCore.FeatureType.BIOS]["SureStartRecoveryPolicy"] == "Automatic")
                 ? true : false;
 
             PromptOnNetworkChange =
-                (pluginInformationManager[SDKCore.FeatureType.SureStart]["PromptOnNetworkControllerConfigChange"] == "Enable")
+                ((string)pluginInformationManager[SDKCore.FeatureType.BIOS]["PromptOnNetworkControllerConfigChange"] == "Enable")
                 ? true : false;
 
             // Both Enable and Enabled are accepted here, while saving below writes Enabled or
             // Disabled for this key but Enable or Disable for the network key.
             SavePartitionTalbleonHardDisk =
-                (pluginInformationManager[SDKCore.FeatureType.SureStart]["SaveRestoreSystemHardDrivePartitionTable"] == "Enable" || pluginInformationManager[SDKCore.FeatureType.SureStart]["SaveRestoreSystemHardDrivePartitionTable"] == "Enabled")
+                ((string)pluginInformationManager[SDKCore.FeatureType.BIOS]["SaveRestoreSystemHardDrivePartitionTable"] == "Enable" || (string)pluginInformationManager[SDKCore.FeatureType.BIOS]["SaveRestoreSystemHardDrivePartitionTable"] == "Enabled")
                 ? true : false;
         }
         public void PopulatePluginDictionaryFromUI(IPluginInformationManager pluginInformationManager)
         {
-            pluginInformationManager[SDKCore.FeatureType.SureStart]["SureStartSecurityEventPolicy"] = GetSecurityEventPolicy(this.SecurityEventPolicy);
-            pluginInformationManager[SDKCore.FeatureType.SureStart]["SureStartRecoveryPolicy"] = BiosDataRecoveryPolicy ? "Automatic" : "Manual";
-            pluginInformationManager[SDKCore.FeatureType.SureStart]["PromptOnNetworkControllerConfigChange"] = PromptOnNetworkChange ? "Enable" : "Disable";
-            pluginInformationManager[SDKCore.FeatureType.SureStart]["SaveRestoreSystemHardDrivePartitionTable"] = SavePartitionTalbleonHardDisk ? "Enabled" : "Disabled";
+            pluginInformationManager[SDKCore.FeatureType.BIOS]["SureStartSecurityEventPolicy"] = GetSecurityEventPolicy(this.SecurityEventPolicy);
+            pluginInformationManager[SDKCore.FeatureType.BIOS]["SureStartRecoveryPolicy"] = BiosDataRecoveryPolicy ? "Automatic" : "Manual";
+            pluginInformationManager[SDKCore.FeatureType.BIOS]["PromptOnNetworkControllerConfigChange"] = PromptOnNetworkChange ? "Enable" : "Disable";
+            pluginInformationManager[SDKCore.FeatureType.BIOS]["SaveRestoreSystemHardDrivePartitionTable"] = SavePartitionTalbleonHardDisk ? "Enabled" : "Disabled";
         }
 
     }

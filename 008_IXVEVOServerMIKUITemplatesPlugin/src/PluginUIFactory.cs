@@ -24,12 +24,12 @@ namespace IXVEVO.Server.MIK.UI.Templates.PluginFactory
             switch (featureType)
             {
                 case FeatureType.BIOS_CONFIG:
-                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.BCU.dll";
-                    classNameStr = "HP.Server.MIK.UIWizardTemplate.BCU.BIOSConfigurationUI";
+                    assemblyNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.BCU.dll";
+                    classNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.BCU.BIOSConfigurationUI";
                     break;
                 case FeatureType.CLIENT_SECURITY:
-                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.ClientSecurity.dll";
-                    classNameStr = "HP.Server.MIK.UIWizardTemplate.ClientSecurity.ClientSecurityUI3";
+                    assemblyNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity.dll";
+                    classNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity.ClientSecurityUI3";
 
                     if (isEditPolicy && !File.Exists(HEPManifestPath))
                     {
@@ -40,59 +40,59 @@ namespace IXVEVO.Server.MIK.UI.Templates.PluginFactory
                     parameter = new object[] { mikCore };
                     break;
                 case FeatureType.Sureview:
-                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.SureView.dll";
-                    classNameStr = "HP.Server.MIK.UIWizardTemplate.SureView.SureView2";
+                    assemblyNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.SureView.dll";
+                    classNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.SureView.SureView2";
                     break;
                 case FeatureType.SURECLICK:
-                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.SureClick.dll";
-                    classNameStr = "HP.Server.MIK.UIWizardTemplate.SureClick.SureClick";
+                    assemblyNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.SureClick.dll";
+                    classNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.SureClick.SureClick";
                     break;
                 case FeatureType.Velocity:
-                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.Velocity.dll";
-                    classNameStr = "HP.Server.MIK.UIWizardTemplate.Velocity.VelocityUI2";
+                    assemblyNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.Velocity.dll";
+                    classNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.Velocity.VelocityUI2";
                     break;
                 case FeatureType.SURESTART:
-                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.SureStart.dll";
-                    classNameStr = "HP.Server.MIK.UIWizardTemplate.SureStart.SureStartUI3";
+                    assemblyNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.SureStart.dll";
+                    classNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.SureStart.SureStartUI3";
                     break;
                 case FeatureType.TPMFirmwareUpgrade:
-                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.TPMFirmwareUpgrade.dll";
-                    classNameStr = "HP.Server.MIK.UIWizardTemplate.TPMFirmwareUpgrade.TPMUI2";
+                    assemblyNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.TPMFirmwareUpgrade.dll";
+                    classNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.TPMFirmwareUpgrade.TPMUI2";
                     break;
                 case FeatureType.DeviceGuard:
-                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.DeviceGuard.dll";
-                    classNameStr = "HP.Server.MIK.UIWizardTemplate.DeviceGuard.DeviceGuard2";
+                    assemblyNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.DeviceGuard.dll";
+                    classNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.DeviceGuard.DeviceGuard2";
                     break;
                 case FeatureType.ConferencingKeyboardTemplate:
-                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.ConferencingKeyboard.dll";
-                    classNameStr = "HP.Server.MIK.UIWizardTemplate.ConferencingKeyboard.ConferencingKeyboard";
+                    assemblyNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.ConferencingKeyboard.dll";
+                    classNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.ConferencingKeyboard.ConferencingKeyboard";
                     break;
                 case FeatureType.BiosPasswordConfig:
                     return new BiosPasswordPluginUIClass(mikCore, isEditPolicy);
                 case FeatureType.POWER_MANAGEMENT:
-                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.PowerManagement.dll";
-                    classNameStr = "HP.Server.MIK.UIWizardTemplate.PowerManagement.PowerManagementUI2";
+                    assemblyNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.PowerManagement.dll";
+                    classNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.PowerManagement.PowerManagementUI2";
                     break;
                 case FeatureType.Audio:
-                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.Audio.dll";
-                    classNameStr = "HP.Server.MIK.UIWizardTemplate.Audio.AudioUI2";
+                    assemblyNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.Audio.dll";
+                    classNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.Audio.AudioUI2";
                     break;
                 case FeatureType.HPImageAssistant:
-                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.HPIA.dll";
-                    classNameStr = "HP.Server.MIK.UIWizardTemplate.HPIA.HPImageAssistant";
+                    assemblyNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.HPIA.dll";
+                    classNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.HPIA.HPImageAssistant";
                     break;
 
                 case FeatureType.ZZSureShield:
-                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.SureShield.dll";
-                    classNameStr = "HP.Server.MIK.UIWizardTemplate.SureShield.SureShieldUI";
+                    assemblyNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.SureShield.dll";
+                    classNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.SureShield.SureShieldUI";
                     break;
                 case FeatureType.ProgrammableKey:
-                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.ProgrammableKey.dll";
-                    classNameStr = "HP.Server.MIK.UIWizardTemplate.ProgrammableKey.ProgrammableKey";
+                    assemblyNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.ProgrammableKey.dll";
+                    classNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.ProgrammableKey.ProgrammableKey";
                     break;
                 case FeatureType.TimeOfFlight:
-                    assemblyNameStr = "HP.Server.MIK.UIWizardTemplate.TimeOfFlight.dll";
-                    classNameStr = "HP.Server.MIK.UIWizardTemplate.TimeOfFlight.TimeOfFlight";
+                    assemblyNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.TimeOfFlight.dll";
+                    classNameStr = "IXVEVO.Server.MIK.UIWizardTemplate.TimeOfFlight.TimeOfFlight";
                     break;
                 case FeatureType.ZLightStudio:
                     assemblyNameStr = "Plugin.ZLightStudio.dll";

@@ -296,7 +296,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
 
         void ITabbedPluginPage.PopulateUIFromPluginDictionary(IPluginInformationManager pluginInfoManager)
         {
-            Dictionary<string, dynamic> pluginDictionary = pluginInfoManager[FeatureType.Security];
+            Dictionary<string, dynamic> pluginDictionary = pluginInfoManager[FeatureType.ClientSecurity];
 
             ForceFingerPrintEnrolled                                            = pluginDictionary["ForceFingerPrintEnrolled"] == "1";                                       
             FingerprintsMinFingers                                              = int.Parse(pluginDictionary["FingerprintsMinFingers"]);
@@ -311,7 +311,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
 
         void ITabbedPluginPage.PopulatePluginDictionaryFromUI(IPluginInformationManager pluginInfoManager)
         {
-            Dictionary<string, object> pluginDictionary = pluginInfoManager[FeatureType.Security];
+            Dictionary<string, object> pluginDictionary = pluginInfoManager[FeatureType.ClientSecurity];
             
             pluginDictionary["ForceFingerPrintEnrolled"]                        = ForceFingerPrintEnrolled ? "1" : "0";
 
@@ -324,8 +324,8 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
             else
             {
                 // If FingerPrint is disabled then keep the default value
-                pluginDictionary["FingerprintsMinFingers"]                      = string.Empty;
-                pluginDictionary["FingerprintsMaxFingers"]                      = string.Empty;
+                pluginDictionary["FingerprintsMinFingers"]                      = FingerprintsMinFingers.ToString();
+                pluginDictionary["FingerprintsMaxFingers"]                      = FingerprintsMaxFingers.ToString();
             }                                                                   
 
             pluginDictionary["FingerprintsFalseAcceptRate"]                     = FingerprintsFalseAcceptRate.ToString();

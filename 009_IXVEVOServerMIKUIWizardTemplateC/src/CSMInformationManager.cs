@@ -42,83 +42,21 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
             bl = (BaselineConfigurationItem)configurationBaseline;
 
             this.mikCore = mikCore;
-           
-            LogService.GetInstance().Info("Saving {0} Feature  =", MIKPlugin.GetPluginName(FeatureType.UEFISettings));
 
-            if (editFlag)
+            // The dictionaries this plug-in edits: client security, Sure Run, Sure Recover and P21 provisioning.
+            // A feature the baseline already holds is modified, one it doesn't hold yet (also when editing) is created.
+            foreach (var feature in dictionaryMap)
             {
-                if (mikCore.ModifyPolicy(FeatureType.UEFISettings, configurationBaseline, dictionaryMap[FeatureType.UEFISettings]) != MIKResult.Success)
-                {
-                    failedPolicies.Add(MIKPlugin.GetPluginName(FeatureType.UEFISettings));
-                }
-            }
-            else if (mikCore.CreatePolicy(FeatureType.UEFISettings, configurationBaseline, dictionaryMap[FeatureType.UEFISettings]) != MIKResult.Success)
-            {
-                failedPolicies.Add(MIKPlugin.GetPluginName(FeatureType.UEFISettings));
-            }
+                LogService.GetInstance().Info("Saving {0} Feature  =", MIKPlugin.GetPluginName(feature.Key));
 
-            //For Manage Secure Boot 
-            if (BaselineHelper.IsPolicyPresent(typeof(BaselineHelper), FeatureType.UEFISettingsSB, (object)configurationBaseline, mikCore))
-            {
-                if (mikCore.ModifyPolicy(FeatureType.UEFISettingsSB, configurationBaseline, dictionaryMap[FeatureType.UEFISettingsSB]) != MIKResult.Success)
+                MIKResult result = BaselineHelper.IsPolicyPresent(feature.Key, bl, mikCore)
+                    ? mikCore.ModifyPolicy(feature.Key, bl, feature.Value)
+                    : mikCore.CreatePolicy(feature.Key, bl, feature.Value);
+                if (result != MIKResult.Success)
                 {
-                    failedPolicies.Add(MIKPlugin.GetPluginName(FeatureType.UEFISettingsSB));
+                    failedPolicies.Add(MIKPlugin.GetPluginName(feature.Key));
                 }
             }
-            else if (mikCore.CreatePolicy(FeatureType.UEFISettingsSB, configurationBaseline, dictionaryMap[FeatureType.UEFISettingsSB]) != MIKResult.Success)
-            {
-                failedPolicies.Add(MIKPlugin.GetPluginName(FeatureType.UEFISettingsSB));
-            }
-
-            ConfigurationItemInfo lineRef;
-
-            if (BaselineHelper.IsPolicyPresent(typeof(BaselineHelper), FeatureType.CommonPlatformInterface, (object)configurationBaseline, mikCore, out lineRef))
-            {
-                mikCore.RemoveConfigurationItem(configurationBaseline, lineRef);
-            }
-            MIKResult bitlockerResult;
-            if (editFlag)
-            {
-                bitlockerResult = mikCore.ModifyPolicy(FeatureType.BitlockerTools, configurationBaseline, dictionaryMap[FeatureType.BitlockerTools]);
-                if (bitlockerResult == MIKResult.NotProcessed) // For TPM UnOwned get NotProcessed error.
-                {
-                    bitlockerResult = mikCore.CreatePolicy(FeatureType.BitlockerTools, configurationBaseline, dictionaryMap[FeatureType.BitlockerTools]);
-                }
-            }
-            else
-            {
-                bitlockerResult = mikCore.CreatePolicy(FeatureType.BitlockerTools, configurationBaseline, dictionaryMap[FeatureType.BitlockerTools]);
-                if (bitlockerResult == MIKResult.ParentNotProcessed)// For TPM UnOwned get NotProcessed error.
-                {
-                    bitlockerResult = mikCore.ModifyPolicy(FeatureType.BitlockerTools, configurationBaseline, dictionaryMap[FeatureType.BitlockerTools]);
-                }
-            }
-            if (bitlockerResult != MIKResult.Success)
-            {
-                failedPolicies.Add(MIKPlugin.GetPluginName(FeatureType.BitlockerTools));
-            }
-            MIKResult deviceGuardResult;
-            if (editFlag)
-            {
-                deviceGuardResult = mikCore.ModifyPolicy(FeatureType.DeviceGuard, configurationBaseline, dictionaryMap[FeatureType.DeviceGuard]);
-                if (deviceGuardResult == MIKResult.NotProcessed) // For TPM UnOwned get NotProcessed error.
-                {
-                    deviceGuardResult = mikCore.CreatePolicy(FeatureType.DeviceGuard, configurationBaseline, dictionaryMap[FeatureType.DeviceGuard]);
-                }
-            }
-            else
-            {
-                deviceGuardResult = mikCore.CreatePolicy(FeatureType.DeviceGuard, configurationBaseline, dictionaryMap[FeatureType.DeviceGuard]);
-                if (deviceGuardResult == MIKResult.ParentNotProcessed) // For TPM UnOwned get NotProcessed error.
-                {
-                    deviceGuardResult = mikCore.ModifyPolicy(FeatureType.DeviceGuard, configurationBaseline, dictionaryMap[FeatureType.DeviceGuard]);
-                }
-            }
-            if (deviceGuardResult != MIKResult.Success)
-            {
-                failedPolicies.Add(MIKPlugin.GetPluginName(FeatureType.DeviceGuard));
-            }
-            CommonInformationManager.UpdateBEAMDependentPolicies(FeatureType.UEFISettingsSB, mikCore);
             mikCore.SaveCounters();
             
             if(failedPolicies.Count == 0)
@@ -136,60 +74,19 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
             this.mikCore = mikCore;
             failedPolicies = new List<string>();
 
-
-            MIKResult errorUefi = mikCore.RetrievePluginProperties(FeatureType.UEFISettings, baselineConfigurationItem, out Dictionary<string, object> dataUefi);
-
-            MIKResult errorbManager = mikCore.RetrievePluginProperties(FeatureType.BitlockerTools, baselineConfigurationItem, out Dictionary<string, object> dataBitlocker);
-
-            if(errorbManager == MIKResult.Success)
+            foreach (FeatureType feature in SupportedFeatureList)
             {
-                if (dataBitlocker.ContainsKey("Manifest"))
+                MIKResult error = mikCore.RetrievePluginProperties(feature, bl, out Dictionary<string, object> data);
+                if (error != MIKResult.Success)
                 {
-                    try
-                    {
-
-                        byte[] base64EncodedBytes = System.Convert.FromBase64String((string)dataBitlocker["Manifest"]);
-
-                        string data = System.Text.Encoding.UTF8.GetString(base64EncodedBytes);
-
-                        dataBitlocker["Manifest"] = data;
-                       
-                    }
-                    catch
-                    {
-                        
-                    }
-
+                    failedPolicies.Add(MIKPlugin.GetPluginName(feature));
+                    // Without the client security policy there is nothing to edit; the others keep their defaults.
+                    if (feature == FeatureType.ClientSecurity)
+                        return false;
+                    continue;
                 }
-                
-            }
-            MIKResult errorD = mikCore.RetrievePluginProperties(FeatureType.DeviceGuard, baselineConfigurationItem, out Dictionary<string, object> dataDeviceGuard);
-
-            MIKResult errorSecureBoot = mikCore.RetrievePluginProperties(FeatureType.UEFISettingsSB, baselineConfigurationItem, out Dictionary<string, object> dataSecureBoot);
-
-
-            if (errorUefi != MIKResult.Success)
-            {
-                failedPolicies.Add(MIKPlugin.GetPluginName(FeatureType.UEFISettings));
-                return false;
-            }
-            dataUefi.Remove("FeatureType");
-            base[FeatureType.UEFISettings] = dataUefi;
-
-            if (errorbManager == MIKResult.Success)
-            {
-                dataBitlocker.Remove("FeatureType");
-                base[FeatureType.BitlockerTools] = dataBitlocker;
-            }
-            if (errorSecureBoot == MIKResult.Success)
-            {
-                dataSecureBoot.Remove("FeatureType");
-                base[FeatureType.UEFISettingsSB] = dataSecureBoot;
-            }
-            if (errorD == MIKResult.Success)
-            {
-                dataDeviceGuard.Remove("FeatureType");
-                base[FeatureType.DeviceGuard] = dataDeviceGuard;
+                data.Remove("FeatureType");
+                base[feature] = data;
             }
 
             return true;

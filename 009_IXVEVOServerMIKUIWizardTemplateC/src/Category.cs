@@ -1,4 +1,3 @@
-using DeploymentSystemCenter.Common.Utils;
 using IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity.Entities;
 using System.Collections;
 using System.Collections.Generic;

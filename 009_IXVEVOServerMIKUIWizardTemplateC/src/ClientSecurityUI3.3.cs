@@ -31,7 +31,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                 info.Title = Properties.Resources.ClientSecuritySuite;
                 info.Info = Properties.Resources.CSM_Info;
                 info.HeaderImage = IXVEVO.Server.MIK.UI.Properties.Resources.csm_icon3;
-                info.HeaderImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/HP.Server.MIK.UIWizardTemplate.ClientSecurity;component/Images/CSMPolicyIcon.png", UriKind.RelativeOrAbsolute));
+                info.HeaderImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity;component/Images/CSMPolicyIcon.png", UriKind.RelativeOrAbsolute));
                 return info;
             }
         }
@@ -80,8 +80,8 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
 
                 case "Deprovision":
                     p21Deprovisioned = (bool)paramValue;
-                    this.navController.GetNodeFromTitle("HP Sure Run").Exclude = p21Deprovisioned;
-                    this.navController.GetNodeFromTitle("HP Sure Recover").Exclude = p21Deprovisioned;
+                    this.navController.GetNodeFromTitle(Resources.HEP_Title).Exclude = p21Deprovisioned;
+                    this.navController.GetNodeFromTitle(Resources.HPPlatformRecovery_Title).Exclude = p21Deprovisioned;
                     hepPage.HEPEnable.IsChecked = !p21Deprovisioned;
                     recoveryPage.plateformRecCB.IsChecked = !p21Deprovisioned;
                     notifyNavigationTreeChanged?.Invoke();
@@ -124,17 +124,17 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
             mikCoreObj = mikCore;
 
             //Initializing Control data
-            _WindowsLogonData = new FeatureGroupData(Resources.WindowsLogonData_Label1, Resources.WindowsLogonData_Label2);
-            _PowerOnAuth = new FeatureGroupData(Resources.PowerOnAuth_Label1, Resources.PowerOnAuth_Label2);
-            _OneStepLogon = new FeatureGroupData(Resources.OneStepLogon_Label1, Resources.OneStepLogon_Label2);
-            _PasswordManager = new FeatureGroupData(Resources.PasswordManager_Label1, Resources.PasswordManager_Label2);
-            _SpareKey = new FeatureGroupData(Resources.SpareKey_Label1, Resources.SpareKey_Label2);
-            _pinOptionFG = new FeatureGroupData(Resources.pinOptionFG_Label1, Resources.pinOptionFG_Label2);
-            _fingerPrintFG1 = new FeatureGroupData(Resources.fingerPrintFG1_Label1, Resources.fingerPrintFG1_Label2);
-            _fingerPrintFG2 = new FeatureGroupData(Resources.fingerPrintFG2_Label1, Resources.fingerPrintFG2_Label2);
-            _smartCardFG = new FeatureGroupData(Resources.smartCardFG_Label1, Resources.smartCardFG_Label2);
-            _bypassAttempts = new FeatureGroupData(Resources.BypassAttempts_Label, Resources.BypassAttempts_Desc);
-            _bypassGroups = new FeatureGroupData(Resources.BypassGroups_Label, Resources.BypassGroups_Desc);
+            WindowsLogonData = new FeatureGroupData(Resources.WindowsLogonData_Label1, Resources.WindowsLogonData_Label2);
+            PowerOnAuth = new FeatureGroupData(Resources.PowerOnAuth_Label1, Resources.PowerOnAuth_Label2);
+            OneStepLogon = new FeatureGroupData(Resources.OneStepLogon_Label1, Resources.OneStepLogon_Label2);
+            PasswordManager = new FeatureGroupData(Resources.PasswordManager_Label1, Resources.PasswordManager_Label2);
+            SpareKey = new FeatureGroupData(Resources.SpareKey_Label1, Resources.SpareKey_Label2);
+            pinOptionFG = new FeatureGroupData(Resources.pinOptionFG_Label1, Resources.pinOptionFG_Label2);
+            fingerPrintFG1 = new FeatureGroupData(Resources.fingerPrintFG1_Label1, Resources.fingerPrintFG1_Label2);
+            fingerPrintFG2 = new FeatureGroupData(Resources.fingerPrintFG2_Label1, Resources.fingerPrintFG2_Label2);
+            smartCardFG = new FeatureGroupData(Resources.smartCardFG_Label1, Resources.smartCardFG_Label2);
+            ByPassAttempts = new FeatureGroupData(Resources.BypassAttempts_Label, Resources.BypassAttempts_Desc);
+            ByPassGroups = new FeatureGroupData(Resources.BypassGroups_Label, Resources.BypassGroups_Desc);
         }
 
         private void InitializeNavigationController()
@@ -251,8 +251,8 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
             csDefaultDict.Add("MFAPreBootLogonEnabled", "False");
             csDefaultDict.Add("PasswordManagerDisabled", "False");
             csDefaultDict.Add("SpareKeyOnWindowsLogonEnabled", "True");
-            csDefaultDict.Add("PasswordBypassGroups", advPage.BypassGroupSID);
-            csDefaultDict.Add("PasswordBypassMaxAttempts", "5");
+            csDefaultDict.Add("PasswordBypassGroups", ActiveDirectoryBypassUser.ActiveDirectory_DefaultSID);
+            csDefaultDict.Add("PasswordBypassMaxAttempts", (uint)5);
             csDefaultDict.Add("LogonPolicyAdmin", "1,4,16,32,2,640,4096");
             csDefaultDict.Add("LogonPolicyUser", "1,4,16,32,2,640,4096");
             csDefaultDict.Add("UseLogonPolicy", "False");
@@ -283,11 +283,12 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
             prDefaultDict["RecoveryEnvironmentLocation"] = PRRecoveryEnvironmentLocation.HP_WEBSITE;
             prDefaultDict["RecoveryImageLocation"] = PRRecoveryImageLocation.CREATESOFTPAQ;
             prDefaultDict["CustomPlatformImageSourceList"] = Newtonsoft.Json.JsonConvert.SerializeObject(
-                new List<IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity.Entities.CustomImage>(),
+                new List<IXVEVO.Server.MIK.SDKCore.CustomImage>(),
                 Newtonsoft.Json.Formatting.Indented);
             prDefaultDict["CustomKeyForRecoveryPath"] = "";
             prDefaultDict["PlatformDriver"] = "Enable";
             prDefaultDict["HPImageType"] = 1;
+            prDefaultDict["WolfSecurity"] = "Disable";
             prDefaultDict["RecoveryAgentImageLocation"] = PRAgentRecoveryImageLocation.HP_WEBSITE;
             prDefaultDict["CustomAgentRecoveryLocation"] = "http://www.vendor.example";
             prDefaultDict["CustomAgentKeyForRecoveryPath"] = "";
@@ -297,7 +298,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
             prDefaultDict["ImageDownloadDays"] = "None";
             prDefaultDict["ImageDownloadTime"] = "09:00";
             prDefaultDict["NumberOfRetryAttempts"] = "3";
-            prDefaultDict["DelayBetweenRetries"] = "1";
+            prDefaultDict["DelayBetweenRetries"] = "5";
 
             p21DefaultDict.Add("SigningKeyPath", "");
             p21DefaultDict.Add("KEKeyCertificatePath", "");

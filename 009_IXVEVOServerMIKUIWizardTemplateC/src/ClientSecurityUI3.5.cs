@@ -6,9 +6,7 @@ using WPFUserControls;
 using IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity.Properties;
 using System.Windows;
 using System.Windows.Controls;
-using IXVEVO.Server.MIK.SDK;
 using IXVEVO.Server.MIK.Logger;
-using IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity.PasswordManager;
 
 namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
 {
@@ -21,7 +19,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
 			summaryData.Add(new PluginSummaryData() { SettingID = "1", SettingGroupName = Resources.Authentication_Title, SettingName = Resources.WindowsLogon_Summary, SettingValue = (clientSecurity["MFAWindowsLogonEnabled"] == "True" ? Resources.chkBox_Enabled : Resources.chkBox_Disabled) });
 			summaryData.Add(new PluginSummaryData() { SettingID = "2", SettingGroupName = Resources.Authentication_Title, SettingName = Resources.PowerOnAuthentication_Summary, SettingValue = (clientSecurity["MFAPreBootLogonEnabled"] == "True" ? Resources.chkBox_Enabled : Resources.chkBox_Disabled) });
 			summaryData.Add(new PluginSummaryData() { SettingID = "3", SettingGroupName = Resources.Authentication_Title, SettingName = Resources.OneStepLogon_Summary, SettingValue = (clientSecurity["MFAOneStepLogonEnabled"] == "True" ? Resources.chkBox_Enabled : Resources.chkBox_Disabled) });
-			summaryData.Add(new PluginSummaryData() { SettingID = "4", SettingGroupName = Resources.Authentication_Title, SettingName = Resources.PasswordManager_Label1, SettingValue = (clientSecurity["PasswordManagerDisabled"] == "True" ? Resources.chkBox_Enabled : Resources.chkBox_Disabled) });
+			summaryData.Add(new PluginSummaryData() { SettingID = "4", SettingGroupName = Resources.Authentication_Title, SettingName = Resources.PasswordManager_Label1, SettingValue = (clientSecurity["PasswordManagerDisabled"] == "False" ? Resources.chkBox_Enabled : Resources.chkBox_Disabled) });
 			summaryData.Add(new PluginSummaryData() { SettingID = "5", SettingGroupName = Resources.Authentication_Title, SettingName = Resources.SpareKey_Summary, SettingValue = (clientSecurity["SpareKeyOnWindowsLogonEnabled"] == "True" ? Resources.chkBox_Enabled : Resources.chkBox_Disabled) });
 			summaryData.Add(new PluginSummaryData() { SettingID = "7", SettingGroupName = Resources.WindowsLogon_Summary, SettingName = Resources.LogonPolicyCredentials_Summary, SettingValue = wlPage.LogonSettingSumaryString });
 			summaryData.Add(new PluginSummaryData() { SettingID = "8", SettingGroupName = Resources.WindowsSessionPolicy_Title, SettingName = Resources.SessionPolicyCredentials_Summary, SettingValue = wsPage.LogonSettingSumaryString });

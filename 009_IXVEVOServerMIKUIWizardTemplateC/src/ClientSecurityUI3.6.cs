@@ -83,7 +83,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                             SettingID = "HEPApplication",
                             SettingGroupName = "IXVEVO Sure Run",
                             SettingName = node3.Attributes.GetNamedItem("description").Value,
-                            SettingValue = (node3.Attributes.GetNamedItem("watchStatus").Value == "1") ? Properties.Resources.chkBox_Enabled : Properties.Resources.chkBox_Disabled
+                            SettingValue = (node3.Attributes.GetNamedItem("watchStatus").Value == "1" || node3.Attributes.GetNamedItem("watchStatus").Value == "3") ? Properties.Resources.chkBox_Enabled : Properties.Resources.chkBox_Disabled
                         });
                     }
 

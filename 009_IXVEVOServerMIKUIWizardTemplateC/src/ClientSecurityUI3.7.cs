@@ -160,7 +160,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
             retryOptionString += Environment.NewLine;
             retryOptionString += Resources.PlatFormRecovery_WaitBetweenRetries;
             retryOptionString += ": ";
-            retryOptionString += Convert.ToInt32(prDict["DelayBetweenRetries"]) * 5 + " " + Resources.Minutes;
+            retryOptionString += Convert.ToInt32(prDict["DelayBetweenRetries"]) + " " + Resources.Minutes;
 
             summaryData.Add(new PluginSummaryData
             {
@@ -181,7 +181,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
 
             if (prDict["RecoveryImageLocation"] == PRRecoveryImageLocation.Internet)
             {
-                var selectedType = (HPImageType)prDict["HPImageType"];
+                var selectedType = (HPImageType)Convert.ToInt32(prDict["HPImageType"]);
                 var strDesc = selectedType.GetDescription();
 
                 //IXVEVO Stub image selection

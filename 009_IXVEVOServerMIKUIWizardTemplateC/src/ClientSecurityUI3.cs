@@ -18,7 +18,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
     /// The user interface for the client security plugin. This derives from TabbedPluginUIBase2
     /// because all plugins have at least one tab.
     /// </summary>
-    public class ClientSecurityUI3 : TabbedPluginUIBase2, ITabPageNavigationNotifier, ISummaryViewEditHandler
+    public partial class ClientSecurityUI3 : TabbedPluginUIBase2, ITabPageNavigationNotifier, ISummaryViewEditHandler
     {
         //form pages
         private AdvancedOptionsPage2 advPage;

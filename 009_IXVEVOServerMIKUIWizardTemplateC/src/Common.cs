@@ -33,7 +33,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
             root_t root = null;
             try
             {
-                StringReader reader = new StringReader(File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "HEPManifest.xml"));
+                StringReader reader = new StringReader(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HEPManifest.xml")));
                 XmlSerializer serializer = new XmlSerializer(typeof(root_t));
                 root = (root_t)serializer.Deserialize(reader);
             }
@@ -69,7 +69,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
             foreach (var item in watchedItemsGroup.watchedItem)
             {
                 if (item.ItemsElementName.Length == 0)
-                    break;
+                    continue;
 
                 foreach (var subitem in item.Items)
                 {

@@ -82,7 +82,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                 }
                 else
                 {
-                    return first + third;
+                    return first + "+" + third;
                 }
             }
             else

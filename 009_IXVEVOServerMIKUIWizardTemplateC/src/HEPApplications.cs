@@ -2,8 +2,6 @@ using IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity.Entities;
 using System.Collections.Generic;
 
 
-using IXVEVO.Server.MIK.UIWizard.Common;
-using IXVEVO.Server.MIK.UICompliance.Models;
 
 namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
 {

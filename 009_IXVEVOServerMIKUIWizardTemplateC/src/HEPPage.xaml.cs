@@ -123,7 +123,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
         {
 
             var pluginManifest = pluginInformationManager[FeatureType.HEP];
-            EnableHEP = (pluginManifest["HEPEnabled"] == "Enabled");
+            EnableHEP = ((string)pluginManifest["HEPEnabled"] == "Enabled");
             var manifestString = (string)pluginManifest["Manifest"];
             var manifestObject = XMLHelper.LoadObjectFromXML(manifestString);
             this.HepApplications = ManifestViewModelResolver.ToViewModel(manifestObject);
@@ -318,6 +318,8 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
 
                 ManifestObject manifestObject = XMLHelper.LoadObjectFromFile(LoadApplicationFromManifest());
                 this.HepApplications = ManifestViewModelResolver.ToViewModel(manifestObject);
+                // the custom applications shown stay, and are the ones saved
+                this.HepApplications.CustomCategories = CustomApplications;
 
                 foreach (Category category in this.HepApplications.Children)
                 {

@@ -1,4 +1,3 @@
-using IXVEVO.Server.MIK.UICompliance.Models;
 using IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity.Entities;
 using System;
 using System.Collections.Generic;

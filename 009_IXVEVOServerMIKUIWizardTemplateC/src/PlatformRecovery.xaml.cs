@@ -1482,7 +1482,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
             AgentPassword = dictionary.ContainsKey("AgentPassword") ? dictionary["AgentPassword"] : "";
             NumberOfRetries = dictionary["NumberOfRetryAttempts"];
             DelayBetweenRetries = dictionary["DelayBetweenRetries"];
-            HPPlatformImage = int.Parse(dictionary["HPImageType"]);
+            HPPlatformImage = Convert.ToInt32(dictionary["HPImageType"]);
             PlatformDriver = dictionary["PlatformDriver"];
             WolfSecurity = dictionary["WolfSecurity"];
         }

@@ -153,7 +153,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
             SigningKeyPath = (dictionary["SigningKeyPath"] == "NULL") ? string.Empty : dictionary["SigningKeyPath"];
             KEKeyCertificatePath = (dictionary["KEKeyCertificatePath"] == "NULL") ? string.Empty : dictionary["KEKeyCertificatePath"];
             P21Commands p21CmdType = P21Commands.INITIAL_PROVISION;
-            Enum.TryParse(dictionary["P21CommandType"], out p21CmdType);
+            Enum.TryParse(((object)dictionary["P21CommandType"]).ToString(), out p21CmdType);
             P21CommandType = p21CmdType;
         }
 

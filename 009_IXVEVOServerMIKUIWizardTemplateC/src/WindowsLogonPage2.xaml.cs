@@ -300,7 +300,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                 foreach (CredentialTuple dpr in details)
                 {
                     // Remove Tertiary practically
-                    if (dpr.Primary.Equals(obj.Tertiary) && dpr.Tertiary.Equals("No credential at all"))
+                    if (dpr.Primary.Equals(obj.Tertiary) && dpr.Secondary.Equals("No credential at all"))
                     {
                         allowedCredentials.CredentialList.Remove(dpr);
                         break;

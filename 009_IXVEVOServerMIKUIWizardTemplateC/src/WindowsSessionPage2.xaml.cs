@@ -315,7 +315,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                 {
                     if (temp.Primary.Equals(obj.Tertiary))
                     {
-                        if (temp.Tertiary.Equals("No credential at all"))
+                        if (temp.Secondary.Equals("No credential at all"))
                         {
                             allowedCredentials.CredentialList.Remove(temp);
                             break;

@@ -49,6 +49,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.SureShield
                 {
                     chkNotification.IsChecked = false;
                 }
+                _notification = value; // the Checked/Unchecked handlers run only when the state changes
             }
         }
         /// <summary>
@@ -70,6 +71,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.SureShield
                 {
                     chkAllowHP.IsChecked = false;
                 }
+                _customerExperienceImprovement = value; // the Checked/Unchecked handlers run only when the state changes
             }
         }
 
@@ -104,7 +106,9 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.SureShield
                 else if (value.Equals("disable"))
                 {
                     chkThreatProtection.IsChecked = false;
+                    chkThreatProtection_Unchecked(this, null); // an unchecked box raises no Unchecked event
                 }
+                _protection = value; // the Checked/Unchecked handlers run only when the state changes
             }
         }
         /// <summary>
@@ -127,6 +131,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.SureShield
                 {
                     chkEnhancedThreatProtection.IsChecked = false;
                 }
+                _enhancedThreatProtection = value; // the Checked/Unchecked handlers run only when the state changes
             }
         }
 
@@ -150,6 +155,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.SureShield
                 {
                     chkFileReputationCloud.IsChecked = false;
                 }
+                _fileReputatioCloud = value; // the Checked/Unchecked handlers run only when the state changes
             }
         }
 
@@ -169,6 +175,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.SureShield
                 {
                     chkDebugLogs.IsChecked = false;
                 }
+                _debugLogs = value; // the Checked/Unchecked handlers run only when the state changes
             }
         }
 
@@ -192,6 +199,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.SureShield
                 {
                     chkAutomaticUpdates.IsChecked = false;
                 }
+                _automaticUpdates = value; // the Checked/Unchecked handlers run only when the state changes
             }
         }
 

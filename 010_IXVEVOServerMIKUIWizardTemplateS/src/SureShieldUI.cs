@@ -197,6 +197,16 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.SureShield
     public override System.Drawing.Image PluginImage { get { return Properties.Resources.SureShield; } }
     public override string PluginTitle { get { return NodeName.HPSureSense; } }
 
+    /// <summary>The current settings, refreshed from the page (the host reads SummaryPageData).</summary>
+    public override Dictionary<string, object> SummaryDataDictionary
+    {
+      get
+      {
+        PopulatePluginDictionaryFromUI();
+        return pluginDictionary;
+      }
+    }
+
     public override List<PluginSummaryData> SummaryPageData
     {
       get

@@ -390,7 +390,7 @@ namespace IXVEVO.Server.MIK.UI
             XmlElement factorInstanceNode = CreateFactorInstance(factorInstances, declarationName, condition);
 
             // create parameter instances
-            XmlElement parameterInstancesNode = CreateParameterInstances(factorInstanceNode);
+            XmlElement parameterInstancesNode = factorInstanceNode["ParameterInstances"];
             if(parameters != null)
             {
                 foreach(var item in parameters)
@@ -414,7 +414,7 @@ namespace IXVEVO.Server.MIK.UI
             XmlElement factorSetNode = CreateFactorSet(factorSets);
             XmlElement factorInstancesNode = CreateFactorInstances(factorSetNode);
             XmlElement factorInstanceNode = CreateFactorInstance(factorInstancesNode, declarationName, condition);
-            XmlElement parameterInstancesNode = CreateParameterInstances(factorInstanceNode);
+            XmlElement parameterInstancesNode = factorInstanceNode["ParameterInstances"];
             if (parameters != null)
             {
                 foreach (var item in parameters)

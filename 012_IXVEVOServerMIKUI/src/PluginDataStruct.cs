@@ -16,7 +16,6 @@ using Microsoft.ConfigurationManagement.AdminConsole;
 using Microsoft.ConfigurationManagement.AdminConsole.AdminUI.WinFormsPlugins;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement.ExpressionProcessor;
-using ConfigMgr;
 using IXVEVO.Server.MIK.SDKCore;
 
 
@@ -164,6 +163,7 @@ namespace IXVEVO.Server.MIK.UI
             // Both policies start as empty CredentialBox objects, so Equals can dereference them.
             logonPolicy = new CredentialBox();
             sessionPolicy = new CredentialBox();
+            InitializeIAData();
         }
 
         //Initialize IA provision Data

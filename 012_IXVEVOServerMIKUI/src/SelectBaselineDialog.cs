@@ -13,7 +13,6 @@ using System.Windows.Forms;
 using Microsoft.ConfigurationManagement.AdminConsole.Actions;
 using Microsoft.ConfigurationManagement.ManagementProvider;
 using Microsoft.Win32;
-using IXVEVO.Server.MIK.UI.Resources;
 using IXVEVO.Server.MIK.Common;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
 using IXVEVO.Server.MIK.SDKCore;
@@ -129,7 +128,7 @@ namespace IXVEVO.Server.MIK.UI
 			}
 
 			populateBaselinesWorker.RunWorkerAsync();
-			bool highContrast = System.Windows.SystemParameters.HighContrast;
+			bool highContrast = SystemInformation.HighContrast;
 			contrastChange(highContrast);
 		}
 
@@ -361,7 +360,7 @@ namespace IXVEVO.Server.MIK.UI
 		{
 			// Re-read whenever system colours change, so the text colours follow the contrast
 			// setting while the dialog is open.
-			bool highContrast = System.Windows.SystemParameters.HighContrast;
+			bool highContrast = SystemInformation.HighContrast;
 			contrastChange(highContrast);
 		}
     }

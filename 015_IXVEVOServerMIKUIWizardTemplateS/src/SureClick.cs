@@ -184,11 +184,10 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.SureClick
                 Children = null
             });
 
-            PopulatePluginDictionaryFromUI();
-
             pluginInfoManager = new CommonInformationManager(FeatureType.SureClick, pluginDefaultDictionaryData);
             pluginInfoManager.SetDictionary(pluginDictionary, FeatureType.SureClick);
             pluginInfoManager.FeatureDictionaryChanged += FeatureDictionaryChanged;
+            PopulateUIFromPluginDictionary(pluginInfoManager);
         }        
 
         /// <summary>

@@ -61,7 +61,7 @@ namespace IXVEVO.SCCM.SDK.TaskSequence
                     if (m_ConnectionManager != null)
                     {
                         m_SCCMConnection = (WqlConnectionManager)m_ConnectionManager;
-                        m_sSiteServerName = GetConnectionInfoFromConnectionObject("ServerCode");
+                        m_sSiteServerName = GetConnectionInfoFromConnectionObject("ServerName");
                         m_sSiteServerCode = GetConnectionInfoFromConnectionObject("ConnectedSiteCode");
 
                         applicationIsConnected = true;
@@ -136,7 +136,8 @@ namespace IXVEVO.SCCM.SDK.TaskSequence
                     connectionManager.Connect(m_sSiteServerName, m_UserName, m_Password);
                 }
                 m_SCCMConnection = connectionManager;
-                m_sSiteServerCode = GetConnectionInfoFromConnectionObject("SiteCode");
+                m_sSiteServerCode = GetConnectionInfoFromConnectionObject("ConnectedSiteCode");
+                applicationIsConnected = true;
 
                 return true;
             }

@@ -203,7 +203,7 @@ namespace IXVEVO.Server.MIK.SDKCore
          WR_ONLY = 2,
          ReadWrite = RD_WR,
          RD_WR = 3,
-         RWV = RD_WR,
-         STORE_ONLY = 4
+         STORE_ONLY = 4,
+         RWV = STORE_ONLY // the BIOS password page's plain-text password copies: stored for GetBaselinePassword, never written
      }
 }

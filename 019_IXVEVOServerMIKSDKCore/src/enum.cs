@@ -126,7 +126,6 @@ namespace IXVEVO.Server.MIK.SDKCore
         BiosPassword = BIOS_PASSWORD_POLICY,
         BiosAuth = BIOS_PASSWORD_POLICY,
         BiosPasswordConfig = BIOS_PASSWORD_POLICY,
-        BIOSPasswordManagementPlugin = BIOS_PASSWORD_POLICY,
         Sureview = SURE_VIEW_POLICY,
         Velocity = VELOCITY_POLICY,
         ConferencingKeyboardTemplate = CONFERENCING_KEYBOARD_POLICY,
@@ -134,6 +133,7 @@ namespace IXVEVO.Server.MIK.SDKCore
         P21 = P21_PROVISION_POLICY,
         P21Config = P21_PROVISION_POLICY,
         P21Configuration = P21_PROVISION_POLICY,
+        BIOSPasswordManagementPlugin = P21_PROVISION_POLICY, // 022 ProvisioningPage keeps the P21 keys under it
         HP_CS_P21 = P21_PROVISION_POLICY,
         Security = P21_PROVISION_POLICY,
         SignInAndEnforcementKeys = P21_PROVISION_POLICY,

@@ -133,6 +133,11 @@ namespace IXVEVO.Server.MIK.UI.Templates.Interfaces
 			this.Init(tempDefaultMap);
 		}
 
+		//Plugins whose default dictionary starts empty pass only their feature type
+		public CommonInformationManager(SDKCore.FeatureType featureType) : this(featureType, new Dictionary<string, object>())
+		{
+		}
+
 		//Upon instantiation plugins default dictionary will be passed
 		public CommonInformationManager(Dictionary<SDKCore.FeatureType, Dictionary<string, object>> defaultDictionaryMap)
 		{
@@ -145,12 +150,13 @@ namespace IXVEVO.Server.MIK.UI.Templates.Interfaces
 			//Store default dictionary
 			this.defaultDictionaryMap = defaultDictionaryMap;
 
-			//Since it is upon instantiation sets it plugin dictionary to default Dictionaries
-			this.pluginDictionaryMap = defaultDictionaryMap;
+			//Since it is upon instantiation sets it plugin dictionary to copies of the default Dictionaries
+			this.pluginDictionaryMap = new Dictionary<SDKCore.FeatureType, Dictionary<string, object>>();
 
 			//store supported features
 			foreach (var pair in defaultDictionaryMap)
 			{
+				pluginDictionaryMap[pair.Key] = pair.Value == null ? null : new Dictionary<string, object>(pair.Value);
 				supportedFeatures.Add(pair.Key);
 			}
 		}
@@ -321,7 +327,7 @@ namespace IXVEVO.Server.MIK.UI.Templates.Interfaces
 
 			catch (Exception e)
 			{
-				Logger.LogService.GetInstance().Error(e, "UpdateBEAMDependentPolicies");
+				Logger.LogService.GetInstance().Error(e.Message, e, "UpdateBEAMDependentPolicies");
 				return SDKCore.MIKResult.MIK_ERR_UNKNOWN_EXCEPTION;
 			}
 
@@ -388,6 +394,26 @@ namespace IXVEVO.Server.MIK.UI.Templates.Interfaces
 
 			mikCore.SaveCounters();
 			return configSuccess;
+		}
+
+		public virtual string LoadPlugin(bool policyPresent)
+		{
+			try
+			{
+				foreach (var feature in this.supportedFeatures)
+				{
+					if (policyPresent && pluginDictionaryMap.ContainsKey(feature) && pluginDictionaryMap[feature] != null)
+						PluginHelper.updateDictionaryData(defaultDictionaryMap[feature], pluginDictionaryMap[feature]);
+					else
+						pluginDictionaryMap[feature] = new Dictionary<string, object>(defaultDictionaryMap[feature]);
+				}
+			}
+			catch (Exception e)
+			{
+				return e.Message;
+			}
+
+			return null;
 		}
 
 		public virtual bool DeployPlugin()

@@ -14,7 +14,7 @@ namespace IXVEVO.Server.MIK.UI.Templates.Interfaces
         public List<Control> PageControls { get; }
         
         public static readonly DependencyProperty SelectedNodeProperty =
-            DependencyProperty.Register("SelectedNode", typeof(NavigationNode2), typeof(NavigationController));
+            DependencyProperty.Register("SelectedNode", typeof(NavigationNode2), typeof(NavigationController2));
 
         public NavigationNode2 SelectedNode
         {

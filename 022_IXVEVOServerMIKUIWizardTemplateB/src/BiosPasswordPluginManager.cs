@@ -32,11 +32,11 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.BiosPasswordPlugin
 			MIKResult result;
 			if (editFlag)
 			{
-				result = mikCore.ModifyPolicy(FeatureType.BiosPassword, configurationBaseline, dictionaryMap[FeatureType.BiosPassword]);
+				result = mikCore.ModifyPolicy(FeatureType.BiosPassword, bl, dictionaryMap[FeatureType.BiosPassword]);
 			}
 			else
 			{
-				result = mikCore.CreatePolicy(FeatureType.BiosPassword, configurationBaseline,
+				result = mikCore.CreatePolicy(FeatureType.BiosPassword, bl,
 					dictionaryMap[FeatureType.BiosPassword]);
 			}
 
@@ -48,24 +48,24 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.BiosPasswordPlugin
 			if (mikCore.CheckForP21Keys() == MIKResult.Success)
 			{
 				LogService.GetInstance().Info("Saving {0} Feature  =", MIKPlugin.GetPluginName(FeatureType.P21));
-				string password = BaselineHelper.GetBaselinePassword(configurationBaseline, FeatureType.P21, mikCore);
+				string password = BaselineHelper.GetBaselinePassword(bl, FeatureType.P21, mikCore);
 				dictionaryMap[FeatureType.P21]["withPassword"] = password;
 				dictionaryMap[FeatureType.P21]["withPasswordPlainText"] = password;
 				if (editFlag)
 				{
-					result = mikCore.ModifyPolicy(FeatureType.P21, configurationBaseline, dictionaryMap[FeatureType.P21]);
+					result = mikCore.ModifyPolicy(FeatureType.P21, bl, dictionaryMap[FeatureType.P21]);
 					if (result == MIKResult.PluginNotFound)
 					{
-						result = mikCore.CreatePolicy(FeatureType.P21, configurationBaseline,
+						result = mikCore.CreatePolicy(FeatureType.P21, bl,
 							dictionaryMap[FeatureType.P21]);
 					}
 				}
 				else
 				{
-					result = mikCore.CreatePolicy(FeatureType.P21, configurationBaseline, dictionaryMap[FeatureType.P21]);
-					if (result == MIKResult.PluginNotFound)
+					result = mikCore.CreatePolicy(FeatureType.P21, bl, dictionaryMap[FeatureType.P21]);
+					if (result == MIKResult.SAME_FEATURE_TYPE_POLICY_ALREADY_EXISTS)
 					{
-						result = mikCore.ModifyPolicy(FeatureType.P21, configurationBaseline,
+						result = mikCore.ModifyPolicy(FeatureType.P21, bl,
 							dictionaryMap[FeatureType.P21]);
 					}
 				}
@@ -80,14 +80,14 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.BiosPasswordPlugin
 					var p21Command = (P21Commands)dictionaryMap[FeatureType.P21]["P21CommandType"];
 					switch (p21Command)
 					{
-						case P21Commands.Locked:
-						case P21Commands.Enhanced:
-							UpdateBEAMDependentPolicies(FeatureType.P21, mikCore);
-							mikCore.SaveCounters();
-							break;
-						default:
+						// De-provisioning removes the keys Sure Run and Sure Recover rest on; every other command keeps them
+						case P21Commands.DE_PROVISION:
 							DisableSureRunPolicy(mikCore);
 							DisableSureRecoverPolicy(mikCore);
+							break;
+						default:
+							UpdateBEAMDependentPolicies(FeatureType.P21, mikCore);
+							mikCore.SaveCounters();
 							break;
 					}
 				}

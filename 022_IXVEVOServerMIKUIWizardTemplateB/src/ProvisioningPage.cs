@@ -123,13 +123,13 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.BiosPasswordPlugin
         }
         public void PopulateUIFromPluginDictionary(IPluginInformationManager pluginInformationManager)
         {
-            var pluginDictionary = pluginInformationManager[FeatureType.BIOSPasswordManagementPlugin];
+            System.Collections.Generic.Dictionary<string, dynamic> pluginDictionary = pluginInformationManager[FeatureType.BIOSPasswordManagementPlugin];
             SigningKeyPath = (pluginDictionary["SigningKeyPath"] == "NULL") ? string.Empty : pluginDictionary["SigningKeyPath"];
 
             KEKeyCertificatePath = (pluginDictionary["KEKeyCertificatePath"] == "NULL") ? string.Empty : pluginDictionary["KEKeyCertificatePath"];
             P21Commands enumResult = P21Commands.INITIAL_PROVISION;
 
-            Enum.TryParse(pluginDictionary["P21CommandType"], out enumResult);
+            Enum.TryParse(pluginDictionary["P21CommandType"].ToString(), out enumResult);
             P21CommandType = enumResult;
         }
         #endregion

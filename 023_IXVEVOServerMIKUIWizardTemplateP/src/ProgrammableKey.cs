@@ -214,7 +214,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ProgrammableKey
                 bool valid = PluginHelper.ValidateDictionaryData(_pluginDefaultDictionaryData, _pluginDictionary);
                 if (!valid)
                 {
-                    LogService.GetInstance().Error("MIK SDK Sure Click plugin properties dictionary validation failed due to missing key-value pair.");
+                    LogService.GetInstance().Error("MIK SDK Programmable key plugin properties dictionary validation failed due to missing key-value pair.");
                     PluginHelper.updateDictionaryData(_pluginDefaultDictionaryData, _pluginDictionary);
                 }
                 try
@@ -231,7 +231,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ProgrammableKey
                 }
                 catch (Exception ex)
                 {
-                    LogService.GetInstance().Error("Failed to fetch the MIK SDK Sure Click plugin properties dictionary data. " + ex.Message);
+                    LogService.GetInstance().Error("Failed to fetch the MIK SDK Programmable key plugin properties dictionary data. " + ex.Message);
                 }
             }
         }

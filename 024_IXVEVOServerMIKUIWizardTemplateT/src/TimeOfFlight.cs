@@ -169,7 +169,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.TimeOfFlight
                 }
                 catch (Exception ex)
                 {
-                    LogService.GetInstance().Error("Failed to fetch the MIK SDK Sure Click plugin properties dictionary data. " + ex.Message);
+                    LogService.GetInstance().Error("Failed to fetch the MIK SDK Time of Flight plugin properties dictionary data. " + ex.Message);
                 }
             }
         }
@@ -200,7 +200,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.TimeOfFlight
             }
             catch (Exception ex)
             {
-                LogService.GetInstance().Error("Failed to populate the MIK SDK Programmable key plugin properties dictionary data.", ex);
+                LogService.GetInstance().Error("Failed to populate the MIK SDK Time of Flight plugin properties dictionary data.", ex);
             }
         }
     }

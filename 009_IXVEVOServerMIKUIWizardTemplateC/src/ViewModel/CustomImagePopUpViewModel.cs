@@ -6,7 +6,7 @@
  * opener reads those flags to decide whether to take CustomImage, and must set CloseAction before
  * either command runs.
  */
-using IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity.Entities;
+using IXVEVO.Server.MIK.SDKCore;
 using System;
 using System.ComponentModel;
 using System.Windows;

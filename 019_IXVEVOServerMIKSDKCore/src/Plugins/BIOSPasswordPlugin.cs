@@ -299,7 +299,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
                 string remediationScript = null;
                 string detectionScript = null;
                 // if this is an unmanaged policy, we just format our assignment string value
-                if (pluginPropertiesDictionary.ContainsKey(pName) && addOnPluginPropertiesStoreList.ContainsKey(pName) || pName.Equals("Unmanage") || (Unmanage == true))
+                if (pluginPropertiesDictionary.ContainsKey(pName) && addOnPluginPropertiesStoreList.ContainsKey(pName) || nonBCUDict.ContainsKey(pName) || pName.Equals("Unmanage") || (Unmanage == true))
                 {
                     remediationScript = string.Format("Write-Host \"{0}\"", objAutoAppReady);
                     detectionScript = "Write-Output \"0\"\r\n[System.Environment]::Exit(0)";

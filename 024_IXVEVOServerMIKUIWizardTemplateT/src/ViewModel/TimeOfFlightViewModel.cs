@@ -1,3 +1,5 @@
+using IXVEVO.Server.MIK.UIWizardTemplate.ProgrammableKey.ViewModel;
+
 namespace IXVEVO.Server.MIK.UIWizardTemplate.TimeOfFlight.ViewModel
 {
     public class TimeOfFlightViewModel : ObservableViewModelBase

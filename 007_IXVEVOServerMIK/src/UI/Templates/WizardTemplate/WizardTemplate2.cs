@@ -239,6 +239,7 @@ namespace IXVEVO.Server.MIK.UI.Templates.WizardTemplate
             }
 
             this.Text = configurationBaseline.Name;
+            BaselineHelper.SelectedBaselineConfigurationItem = configurationBaseline;
             return true;
         }
 
@@ -303,7 +304,7 @@ namespace IXVEVO.Server.MIK.UI.Templates.WizardTemplate
                 if (BaselineHelper.IsPolicyPresent(FeatureType.CertificateManagement, configurationBaseline, objMIKCore))
                 {
                     Dictionary<string, object> certManagementPropertyDict;
-                    objMIKCore.RetrievePluginProperties(FeatureType.CertificateManagement, BaselineHelper.SelectedBaselineConfigurationItem, out certManagementPropertyDict, forceReset: true);
+                    objMIKCore.RetrievePluginProperties(FeatureType.CertificateManagement, BaselineHelper.SelectedBaselineConfigurationItem, out certManagementPropertyDict, true);
                     if (certManagementPropertyDict != null)
                     {
                         pluginUI.PluginDataManager[FeatureType.CertificateManagement] = certManagementPropertyDict;
@@ -410,26 +411,34 @@ namespace IXVEVO.Server.MIK.UI.Templates.WizardTemplate
                 //  Because the custom form data is not passed in the form constructor.
                 //
                 #endregion
-                this.InitialiseCMConnection();
+                if (connectionManagerParam == null && this.ConnectionManager == null)
+                {
+                    // Started on its own (Program.Main): no console connection was handed in
+                    this.InitialiseFakeCMConnection();
+                }
+                else
+                {
+                    this.InitialiseCMConnection();
+                }
 
                 if (this.InitialisePolicyCreation() == false)
                 {
                     throw new PolicyNotInitializedException("Policy creation failed.");
                 }
 
-                pluginUI = PluginUIFactory.CreatePluginUI2(featureType, objMIKCore, !editPolicy);
+                pluginUI = PluginUIFactory.CreatePluginUI2(featureType, objMIKCore, editPolicy);
 
                 if (pluginUI == null)
                 {
                     throw new PolicyNotInitializedException($"Unable to create {featureType.ToString()} user interface");
                 }
 
+                pluginUI.IsEditPolicy = editPolicy;
+
                 if (editPolicy)
                 {
                     LoadPolicy();
                 }
-
-                pluginUI.IsEditPolicy = editPolicy;
 
                 wizardTemplateControl.ShowBottomPanel = pluginUI.IsBottomNavigationRequired;
                 wizardTemplateControl.CreatePolicy = !editPolicy;
@@ -594,16 +603,18 @@ namespace IXVEVO.Server.MIK.UI.Templates.WizardTemplate
             wizardTemplateControl.StatusPanel.Animate = true;
             wizardTemplateControl.IsEnabled = false;
 
-            var dictMap = CloneDictionaryMap(pluginUI.PluginDataManager);
+            // Read the pages here, on the thread that owns them; the save below runs on a worker thread
+            IPluginInformationManager pluginDataManager = pluginUI.PluginDataManager;
+            var dictMap = CloneDictionaryMap(pluginDataManager);
 
             SavePolicyResult saveReport = null;
             if (pluginUI.IsTaskSequencePolicy)
             {
-                saveReport = await Task.Run(() => SavePolicy(objMIKCore, taskSequence, dictMap, editPolicy));
+                saveReport = await Task.Run(() => SavePolicy(pluginDataManager, objMIKCore, taskSequence, dictMap, editPolicy));
             }
             else
             {
-                saveReport = await Task.Run(() => SavePolicy(objMIKCore, configurationBaseline, dictMap, editPolicy));
+                saveReport = await Task.Run(() => SavePolicy(pluginDataManager, objMIKCore, configurationBaseline, dictMap, editPolicy));
             }
 
             if (saveReport.FailedPolicies.Count != 0)
@@ -657,10 +668,10 @@ namespace IXVEVO.Server.MIK.UI.Templates.WizardTemplate
             wizardTemplateControl.NavigationController.SelectedNode = nextNode;
         }
 
-        private SavePolicyResult SavePolicy(MIKCore mikCore, object baselineConfigurationItem, Dictionary<FeatureType, Dictionary<string, object>> dictionaryMap, bool policyEditFlag)
+        private SavePolicyResult SavePolicy(IPluginInformationManager pluginDataManager, MIKCore mikCore, object baselineConfigurationItem, Dictionary<FeatureType, Dictionary<string, object>> dictionaryMap, bool policyEditFlag)
         {
             SavePolicyResult result = new SavePolicyResult();
-            result.Success = pluginUI.PluginDataManager.SavePolicy(
+            result.Success = pluginDataManager.SavePolicy(
                     mikCore,
                     baselineConfigurationItem,
                     dictionaryMap,

@@ -52,7 +52,36 @@ namespace IXVEVO.Server.MIK.UI.Templates.WizardTemplate
                 }
 
                 SetValue(NavigationControllerProperty, value);
+
+                // Next, Previous, Start and the summary's Edit link change the page by setting SelectedNode
+                System.ComponentModel.DependencyPropertyDescriptor.FromProperty(NavigationController2.SelectedNodeProperty, typeof(NavigationController2))
+                    .AddValueChanged(value, NavigationController_SelectedNodeChanged);
             }
+        }
+
+        private void NavigationController_SelectedNodeChanged(object sender, EventArgs e)
+        {
+            NavigationNode2 selectedNode = ((NavigationController2)sender).SelectedNode;
+            if (selectedNode == null) return;
+
+            ShowSelectedNode(selectedNode);
+
+            TreeViewItem treeItem = FindTreeItem(treeNavigation, selectedNode);
+            if (treeItem != null && !treeItem.IsSelected)
+            {
+                treeItem.IsSelected = true;
+            }
+        }
+
+        private static TreeViewItem FindTreeItem(ItemsControl parent, NavigationNode2 node)
+        {
+            if (parent.ItemContainerGenerator.ContainerFromItem(node) is TreeViewItem item) return item;
+            foreach (object child in parent.Items)
+            {
+                if (parent.ItemContainerGenerator.ContainerFromItem(child) is TreeViewItem childItem
+                    && FindTreeItem(childItem, node) is TreeViewItem found) return found;
+            }
+            return null;
         }
 
         private void SummaryView_NotifyEditSetting(string settingId)
@@ -463,8 +492,15 @@ namespace IXVEVO.Server.MIK.UI.Templates.WizardTemplate
 
         private void treeNavigation_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
-            NavigationNode2 selectedNode = e.NewValue as NavigationNode2;
+            // A click in the tree selects the node; the SelectedNode watcher shows its page
+            if (e.NewValue is NavigationNode2 selectedNode)
+            {
+                NavigationController.SelectedNode = selectedNode;
+            }
+        }
 
+        private void ShowSelectedNode(NavigationNode2 selectedNode)
+        {
             try
             {
                 if (selectedNode.Title == Properties.Resources.SummaryTitle)
