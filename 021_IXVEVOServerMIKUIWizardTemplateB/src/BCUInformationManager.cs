@@ -1,5 +1,4 @@
 using IXVEVO.Server.MIK.SDKCore;
-using IXVEVO.Server.MIK.UI.Templates.Interfaces.Models;
 using System.Collections.Generic;
 using System;
 
