@@ -10,7 +10,7 @@ namespace IXVEVO.Server.MIK.Report
     [Serializable]
     class ComplianceReport : MIKReportImp
     {
-        protected List<DeviceComplianceInformation> resultList;
+        [NonSerialized] protected List<DeviceComplianceInformation> resultList;
 
         public ComplianceReport()
         {
@@ -27,7 +27,7 @@ namespace IXVEVO.Server.MIK.Report
             get
             {
                 if (!string.IsNullOrEmpty(collectionName) &&
-                    ReportType != ReportType.UNKNOW)
+                    ReportType != ReportType.NONE)
                     return true;
                 return false;
             }
@@ -73,7 +73,7 @@ namespace IXVEVO.Server.MIK.Report
         public override bool Load(string sReportName)
         {
             string loadPath = ReportIOUtils.GetReportFolderPath();
-            string saveTaskPath = String.Format("{0}\\{1}.{2}", loadPath, sReportName, "hwreport");
+            string saveTaskPath = Path.Combine(loadPath, String.Format("{0}.{1}", sReportName, "hwreport"));
             try
             {
                 Stream stream = new FileStream(saveTaskPath, FileMode.Open, FileAccess.ReadWrite);
@@ -81,6 +81,8 @@ namespace IXVEVO.Server.MIK.Report
                 ComplianceReport report = (ComplianceReport)formatter.Deserialize(stream);
                 stream.Dispose();
 
+                name = report.name;
+                lastUpdatedTime = report.lastUpdatedTime;
                 collectionName = report.collectionName;
                 ReportType = report.ReportType;
                 return true;

@@ -41,7 +41,7 @@ namespace IXVEVO.Server.MIK.Report
 
         public void GenerateReport(string collectionName, ReportType reportType)
         {
-            if (reportType == ReportType.Invalid)
+            if (reportType == ReportType.NONE)
             {
                 IsReportValid = false;
                 return;

@@ -514,7 +514,7 @@ namespace IXVEVO.Server.MIK.Report
 		public virtual bool Save(string sReportName)
 		{
 			string sPath = ReportIOUtils.GetReportFolderPath();
-			string sFilePath = String.Format("{0}\\{1}.{2}", sPath, sReportName, "hwreport");
+			string sFilePath = Path.Combine(sPath, String.Format("{0}.{1}", sReportName, "hwreport"));
 			name = sReportName;
 			lastUpdatedTime = DateTime.Now;
 			try
@@ -552,7 +552,8 @@ namespace IXVEVO.Server.MIK.Report
 	{
 		[NonSerialized()] private HardwareInventoryReportResult result;
 		private List<HardwareInventoryConditionStatement> criteriaList = new List<HardwareInventoryConditionStatement>();
-		[NonSerialized()] private Dictionary<GridViewColumn, bool> columnsCacheDictionary = new Dictionary<GridViewColumn, bool>();
+		// the header texts of the result view's columns (kept as text, so that the report needs no WPF to run)
+		[NonSerialized()] private Dictionary<string, bool> columnsCacheDictionary = new Dictionary<string, bool>();
 
 		public HardwareInventoryReport()
 		{
@@ -572,8 +573,22 @@ namespace IXVEVO.Server.MIK.Report
 			}
 			foreach (KeyValuePair<GridViewColumn, bool> item in dict)
 			{
-				columnsCacheDictionary.Add(item.Key, item.Value);
+				columnsCacheDictionary[HeaderText(item.Key)] = item.Value;
 			}
+		}
+
+		private static string HeaderText(GridViewColumn column)
+		{
+			if (column.Header.GetType() == typeof(String))
+			{
+				return (string)column.Header;
+			}
+			GridViewColumnHeader header = (column.Header as GridViewColumnHeader);
+			if (header.Content.GetType() == typeof(TextBlock))
+			{
+				return ((TextBlock)header.Content).Text;
+			}
+			return Convert.ToString(header.Content);
 		}
 
 		public override object Generate()
@@ -722,7 +737,7 @@ namespace IXVEVO.Server.MIK.Report
 		public override bool Load(string sReportName)
 		{
 			string sPath = ReportIOUtils.GetReportFolderPath();
-			string sFilePath = String.Format("{0}\\{1}.{2}", sPath, sReportName, "hwreport");
+			string sFilePath = Path.Combine(sPath, String.Format("{0}.{1}", sReportName, "hwreport"));
 			try
 			{
 				Stream stream = new FileStream(
@@ -765,24 +780,9 @@ namespace IXVEVO.Server.MIK.Report
 				}
 				StreamWriter sw = new StreamWriter(sFilePath);
 
-				foreach (GridViewColumn column in this.columnsCacheDictionary.Keys)
+				foreach (string header in this.columnsCacheDictionary.Keys)
 				{
-					if (column.Header.GetType() == typeof(String))
-					{
-						sw.Write(column.Header);
-					}
-					else
-					{
-						GridViewColumnHeader header = (column.Header as GridViewColumnHeader);
-						if (header.Content.GetType() == typeof(TextBlock))
-						{
-							sw.Write(((TextBlock)header.Content).Text);
-						}
-						else
-						{
-							sw.Write(header.Content);
-						}
-					}
+					sw.Write(header);
 					sw.Write(",");
 				}
 				sw.WriteLine();
@@ -875,7 +875,7 @@ namespace IXVEVO.Server.MIK.Report
 				}
 				catch (Exception ex)
 				{
-					LogService.GetInstance().Warn(ex);
+					LogService.GetInstance().Warn(ex.Message, ex);
 					return false;
 				}
 			}

@@ -76,7 +76,7 @@ namespace IXVEVO.Server.MIK.Report
                anyIntersections = false;
                for (int j = 1; j < tokens.Count; j += 2 )
                {
-                   if ((LogicalOperator)tokens[j] == LogicalOperator.Add)
+                   if ((LogicalOperator)tokens[j] == LogicalOperator.And)
                    {
                        var list1 = tokens[j - 1] as List<T>;
                        var list2 = tokens[j + 1] as List<T>;

@@ -14,7 +14,7 @@ namespace IXVEVO.Server.MIK.Report
 
         public static string GetReportFolderPath()
         {
-            return Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\IXVEVO\\IXVEVO MIK\\Reports";
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "IXVEVO", "IXVEVO MIK", "Reports");
         }
 
         public static List<string> GetSavedHardwareReportFileNames()
@@ -43,7 +43,7 @@ namespace IXVEVO.Server.MIK.Report
         public static IMIKReport LoadReport(string sReportName)
         {
             string sReportFolderPath = GetReportFolderPath();
-            string sFilePath = String.Format("{0}\\{1}.{2}", sReportFolderPath, sReportName, HardwareReportExt);
+            string sFilePath = Path.Combine(sReportFolderPath, String.Format("{0}.{1}", sReportName, HardwareReportExt));
 
             try
             {
@@ -68,7 +68,7 @@ namespace IXVEVO.Server.MIK.Report
             try
             {
                 string sReportFolderPath = GetReportFolderPath();
-                System.IO.File.Delete(String.Format("{0}\\{1}.{2}", sReportFolderPath, sReportName, HardwareReportExt));
+                System.IO.File.Delete(Path.Combine(sReportFolderPath, String.Format("{0}.{1}", sReportName, HardwareReportExt)));
                 return true;
             }
             catch (Exception e)

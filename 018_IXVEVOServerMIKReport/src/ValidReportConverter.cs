@@ -8,7 +8,7 @@ namespace IXVEVO.Server.MIK.Report
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if ((ReportType)value == ReportType.Invalid)
+            if ((ReportType)value == ReportType.NONE)
                 return false;
             return true;
         }

@@ -307,6 +307,20 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
                     {
                         row[key].StringValue = SiteCode + row.RowId.ToString("X5", CultureInfo.InvariantCulture);
                     }
+                    if (key == "CollectionID" && row.Values.TryGetValue("CollectionRules", out object rules) && rules is List<IResultObject> ruleList)
+                    {
+                        // direct membership rules: the site evaluates them into the collection's members
+                        string collectionId = row[key].StringValue;
+                        rows.RemoveAll(r => r.ObjectClass == "SMS_FullCollectionMembership" && r["CollectionID"].StringValue == collectionId);
+                        foreach (IResultObject rule in ruleList.Where(r => string.Equals(r.ObjectClass, "SMS_CollectionRuleDirect", StringComparison.OrdinalIgnoreCase)))
+                        {
+                            var member = new WqlResultObject(null, "SMS_FullCollectionMembership", false) { RowId = ++lastId };
+                            member["CollectionID"].StringValue = collectionId;
+                            member["ResourceID"].StringValue = rule["ResourceID"].StringValue;
+                            member["IsClient"].BooleanValue = true;
+                            rows.Add(member);
+                        }
+                    }
                     break;
                 case "SMS_CLIENTSETTINGS":
                     if (row["SettingsID"].IntegerValue == 0)

@@ -1,6 +1,6 @@
 // Stand-in for the site provider's WQL evaluation (part of the Configuration Manager SDK stand-in):
 // SELECT [DISTINCT] * | columns FROM class [[AS] alias] [INNER | LEFT | RIGHT JOIN class [[AS] alias] ON a.X = b.Y ...]
-// [WHERE comparisons joined by AND / OR, NOT, parentheses], LIKE with % and _, IN (values).
+// [WHERE comparisons joined by AND / OR, NOT, parentheses], [NOT] LIKE with % and _, IN (values).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -253,7 +253,8 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
                 Expect("NULL");
                 return row => (Value(row, property) == null) != negate;
             }
-            bool like = Accept("LIKE");
+            bool notLike = Accept("NOT");
+            bool like = Accept("LIKE") || notLike;
             string op = like ? "LIKE" : Next();
             bool isString = pos < tokens.Count && quoted[pos];
             string literal = Next();
@@ -262,7 +263,7 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
             {
                 var regex = new Regex("^" + Regex.Escape(literal).Replace("%", ".*").Replace("_", ".") + "$",
                     RegexOptions.IgnoreCase | RegexOptions.Singleline);
-                return row => Value(row, property) is object v && regex.IsMatch(ResultObjectProperty.ToText(v));
+                return row => Value(row, property) is object v && regex.IsMatch(ResultObjectProperty.ToText(v)) != notLike;
             }
             switch (op)
             {
