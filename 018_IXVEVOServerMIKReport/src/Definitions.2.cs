@@ -552,7 +552,7 @@ namespace IXVEVO.Server.MIK.Report
 	{
 		[NonSerialized()] private HardwareInventoryReportResult result;
 		private List<HardwareInventoryConditionStatement> criteriaList = new List<HardwareInventoryConditionStatement>();
-		// the header texts of the result view's columns (kept as text, so that the report needs no WPF to run)
+		// the header texts of the result view's columns (as text: the report is saved and run without WPF)
 		[NonSerialized()] private Dictionary<string, bool> columnsCacheDictionary = new Dictionary<string, bool>();
 
 		public HardwareInventoryReport()
@@ -565,30 +565,16 @@ namespace IXVEVO.Server.MIK.Report
 			this.criteriaList = new List<HardwareInventoryConditionStatement>(criteriaList);
 		}
 
-		public void SetColumnCacheDictionary(Dictionary<GridViewColumn, bool> dict)
+		public void SetColumnCacheDictionary(Dictionary<string, bool> dict)
 		{
 			if (columnsCacheDictionary != null)
 			{
 				columnsCacheDictionary.Clear();
 			}
-			foreach (KeyValuePair<GridViewColumn, bool> item in dict)
+			foreach (KeyValuePair<string, bool> item in dict)
 			{
-				columnsCacheDictionary[HeaderText(item.Key)] = item.Value;
+				columnsCacheDictionary.Add(item.Key, item.Value);
 			}
-		}
-
-		private static string HeaderText(GridViewColumn column)
-		{
-			if (column.Header.GetType() == typeof(String))
-			{
-				return (string)column.Header;
-			}
-			GridViewColumnHeader header = (column.Header as GridViewColumnHeader);
-			if (header.Content.GetType() == typeof(TextBlock))
-			{
-				return ((TextBlock)header.Content).Text;
-			}
-			return Convert.ToString(header.Content);
 		}
 
 		public override object Generate()
