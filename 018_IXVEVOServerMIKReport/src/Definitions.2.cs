@@ -861,7 +861,7 @@ namespace IXVEVO.Server.MIK.Report
 				}
 				catch (Exception ex)
 				{
-					LogService.GetInstance().Warn(ex.Message, ex);
+					LogService.GetInstance().Warn(ex);
 					return false;
 				}
 			}

@@ -327,7 +327,7 @@ namespace IXVEVO.Server.MIK.UI.Templates.Interfaces
 
 			catch (Exception e)
 			{
-				Logger.LogService.GetInstance().Error(e.Message, e, "UpdateBEAMDependentPolicies");
+				Logger.LogService.GetInstance().Error(e, "UpdateBEAMDependentPolicies");
 				return SDKCore.MIKResult.MIK_ERR_UNKNOWN_EXCEPTION;
 			}
 

@@ -13,6 +13,7 @@ namespace IXVEVO.Server.MIK.Logger
         void Info(string message, Exception exception, string methodName);
 
         void Warn(string message);
+        void Warn(Exception exception);
         void Warn(string message, string methodName);
         void Warn(string message, Exception exception);
         void Warn(string message, Exception exception, string methodName);

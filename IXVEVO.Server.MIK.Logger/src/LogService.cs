@@ -50,6 +50,7 @@ namespace IXVEVO.Server.MIK.Logger
         public void Info(string message, Exception exception, string methodName) => Write(LogEventLevel.Information, message, exception, methodName);
 
         public void Warn(string message) => Write(LogEventLevel.Warning, message, null, null);
+        public void Warn(Exception exception) => Write(LogEventLevel.Warning, exception?.Message, exception, null);
         public void Warn(string message, string methodName) => Write(LogEventLevel.Warning, message, null, methodName);
         public void Warn(string message, Exception exception) => Write(LogEventLevel.Warning, message, exception, null);
         public void Warn(string message, Exception exception, string methodName) => Write(LogEventLevel.Warning, message, exception, methodName);
