@@ -6,8 +6,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.PowerManagement
 {
     /// <summary>
     /// The Peak Shift page's data rules: the "PeakPower" JSON that SDKCore's power-management plugin stores
-    /// (days without peak hours are null), the times as "HH:mm" (24:00 is the end of the day) and the time-span
-    /// check made before the page is left or saved.
+    /// (days without peak hours are null), the times as "HH:mm" (24:00 is the end of the day).
     /// </summary>
     public static class PeakShiftSettings
     {
@@ -56,39 +55,6 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.PowerManagement
         {
             int minutes = (int)Math.Round((time - DateTime.MinValue).TotalMinutes);
             return string.Format(CultureInfo.InvariantCulture, "{0:00}:{1:00}", minutes / 60, minutes % 60);
-        }
-
-        /// <summary>Minutes from midnight of an "H:mm" time, 00:00 to 24:00.</summary>
-        public static bool TryParseTime(string text, out int minutes)
-        {
-            minutes = -1;
-            string[] parts = (text ?? "").Split(':');
-            if (parts.Length != 2 || !int.TryParse(parts[0], NumberStyles.None, CultureInfo.InvariantCulture, out int hours)
-                || !int.TryParse(parts[1], NumberStyles.None, CultureInfo.InvariantCulture, out int mins) || mins > 59)
-            {
-                return false;
-            }
-            minutes = hours * 60 + mins;
-            return minutes <= 24 * 60;
-        }
-
-        public static bool Validate(PeakPower peakPower, out string message)
-        {
-            foreach (string day in Days)
-            {
-                Datetime span = GetDay(peakPower.PeakShiftTimeSpans, day);
-                if (span == null || !span.Selected)
-                {
-                    continue;
-                }
-                if (!TryParseTime(span.StartTime, out int start) || !TryParseTime(span.StopTime, out int stop) || start >= stop)
-                {
-                    message = string.Format("Invalid time span for {0}: the start time must be before the stop time.", day);
-                    return false;
-                }
-            }
-            message = string.Empty;
-            return true;
         }
     }
 }

@@ -1,5 +1,6 @@
 using IXVEVO.Server.MIK.Logger;
 using IXVEVO.Server.MIK.SDKCore;
+using IXVEVO.Server.MIK.UI;
 using IXVEVO.Server.MIK.UI.Templates.Interfaces;
 using System;
 using System.Collections.Generic;
@@ -11,18 +12,15 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.PowerManagement
     /// Power Management (Peak Shift) policy wizard: one page, saved as the "PeakPower" JSON that SDKCore's
     /// power-management plugin reads.
     /// </summary>
-    public class PowerManagementUI2 : TabbedPluginUIBase2, ITabPageNavigationNotifier, ISummaryViewEditHandler
+    public class PowerManagementUI2 : TabbedPluginUIBase2, ISummaryViewEditHandler
     {
         private const string PageTitle = "Peak Shift";
         private const FeatureType featureType = FeatureType.POWER_MGMT_POLICY;
-        private static readonly Bitmap pluginImage = new Bitmap(typeof(PowerManagementUI2).Assembly.GetManifestResourceStream(
-            "IXVEVO.Server.MIK.UIWizardTemplate.PowerManagement.Images.power_management.png"));
 
         private Dictionary<string, object> pluginDictionary = new Dictionary<string, object>();
         private readonly Dictionary<string, object> pluginDefaultDictionaryData = new Dictionary<string, object>
         {
-            { PeakShiftSettings.PeakPowerKey, PeakShiftSettings.ToJson(PeakShiftSettings.FromJson(null)) },
-            { "Unmanage", "False" }
+            { PeakShiftSettings.PeakPowerKey, PeakShiftSettings.ToJson(PeakShiftSettings.FromJson(null)) }
         };
 
         public PowerManagementUI2()
@@ -34,7 +32,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.PowerManagement
                 Parent = null,
                 Children = null,
                 Title = PageTitle,
-                Icon = pluginImage,
+                Icon = IXVEVO.Server.MIK.UI.Properties.Resources.power_management_icon,
                 PageControl = new PeakShiftPage()
             });
             pluginInfoManager = new CommonInformationManager(featureType, pluginDefaultDictionaryData);
@@ -47,7 +45,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.PowerManagement
 
         public override bool BiosPasswordRequired => false;
 
-        public override Image PluginImage => pluginImage;
+        public override Image PluginImage => IXVEVO.Server.MIK.UI.Properties.Resources.power_management_icon;
 
         public override string PluginTitle => "Power Management";
 
@@ -86,16 +84,8 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.PowerManagement
 
         protected override void PopulateUIFromPluginDictionary(IPluginInformationManager pluginInformationManager)
         {
-            pluginInfoManager = pluginInformationManager;
             pluginDictionary = pluginInformationManager[featureType];
-            foreach (KeyValuePair<string, object> pair in pluginDefaultDictionaryData)
-            {
-                if (!pluginDictionary.ContainsKey(pair.Key))
-                {
-                    LogService.GetInstance().Error(string.Format("MIK SDK Power Management plugin properties dictionary lacks {0}; the default is used.", pair.Key));
-                    pluginDictionary[pair.Key] = pair.Value;
-                }
-            }
+            PluginHelper.updateDictionaryData(pluginDefaultDictionaryData, pluginDictionary);
             try
             {
                 Page.PeakPower = PeakShiftSettings.FromJson(pluginDictionary[PeakShiftSettings.PeakPowerKey] as string);
@@ -104,21 +94,6 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.PowerManagement
             {
                 LogService.GetInstance().Error("Failed to read the MIK SDK Power Management plugin properties dictionary data.", ex);
             }
-        }
-
-        public bool PreInitialise(string currentTabPageName)
-        {
-            return true;
-        }
-
-        public bool PostValidate(string tabPageName, out string message)
-        {
-            return PeakShiftSettings.Validate(Page.PeakPower, out message);
-        }
-
-        public bool PreSavePolicyCheck(out string errorMessage)
-        {
-            return PeakShiftSettings.Validate(Page.PeakPower, out errorMessage);
         }
 
         public string GetTabPageTitleFromSettingID(string settingID)

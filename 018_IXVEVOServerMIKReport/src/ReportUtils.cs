@@ -226,7 +226,7 @@ namespace IXVEVO.Server.MIK.Report
         public static List<DeviceComplianceInformation> GetComplianceInformationList(string collectionName, ReportType reportType)
         {
             string policyName = EnumUtils.GetDescriptionString(reportType);
-            var modelNames = new HashSet<string>(Query("SELECT * FROM SMS_ConfigurationItem WHERE IsLatest = TRUE")
+            var modelNames = new HashSet<string>(Query("SELECT * FROM SMS_ConfigurationItem WHERE IsLatest = 1")
                 .Where(ci => (ci.PropertyList["LocalizedDisplayName"] ?? "").IndexOf(policyName, StringComparison.OrdinalIgnoreCase) >= 0)
                 .Select(ci => ci.PropertyList["ModelName"]));
             var result = new List<DeviceComplianceInformation>();

@@ -12,6 +12,7 @@ using System.Security.Principal;
 using System.Text;
 using System.Windows.Controls;
 using System.Xml;
+using static IXVEVO.Server.MIK.Common.CommonConstants;
 
 
 namespace IXVEVO.Server.MIK.SDKCore

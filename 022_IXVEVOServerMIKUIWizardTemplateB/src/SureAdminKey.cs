@@ -83,7 +83,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.BiosPasswordPlugin
             return modulus;
         }
 
-        internal static string GetKeyEnrollmentData(string fullFilePath, string groupName)
+        private static string GetKeyEnrollmentData(string fullFilePath, string groupName)
         {
             string unencryptedPayload = "1?" + fullFilePath + "?" + groupName;
             byte[] unencryptedBytes = Encoding.ASCII.GetBytes(unencryptedPayload);

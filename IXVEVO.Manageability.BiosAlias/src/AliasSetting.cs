@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 
 namespace IXVEVO.Manageability.BiosAlias
 {
@@ -20,20 +19,5 @@ namespace IXVEVO.Manageability.BiosAlias
         public Dictionary<string, string> Labels { get; set; } = new Dictionary<string, string>();
         public Dictionary<string, string> Descriptions { get; set; } = new Dictionary<string, string>();
         public List<SettingDefinition> Settings { get; set; } = new List<SettingDefinition>();
-
-        /// <summary>The label in the current culture's language, else the English one, else the alias name (the
-        /// settings grid shows and sorts by it).</summary>
-        public string SettingName
-        {
-            get
-            {
-                string label;
-                if (Labels.TryGetValue(CultureInfo.CurrentCulture.TwoLetterISOLanguageName, out label) || Labels.TryGetValue("en", out label))
-                {
-                    return label;
-                }
-                return Name;
-            }
-        }
     }
 }

@@ -14,16 +14,13 @@ namespace IXVEVO.Manageability.BiosAlias
     public class Builder
     {
         /// <summary>Manifest name of the alias file embedded in this assembly.</summary>
-        public const string EmbeddedAliasFileName = "IXVEVO.Manageability.BiosAlias.aliases.xml";
+        private const string EmbeddedAliasFileName = "IXVEVO.Manageability.BiosAlias.aliases.xml";
 
-        private readonly string _language;
         private StringComparison _comparison = StringComparison.Ordinal;
 
-        /// <param name="language">Two-letter language whose labels, descriptions and titles are kept (English is
-        /// always kept as the fallback); empty keeps every language.</param>
+        /// <param name="language">Every caller passes an empty string; the texts of all languages are read.</param>
         public Builder(string language)
         {
-            _language = language ?? string.Empty;
         }
 
         /// <summary>Reads an alias file from disk; null when it is missing or not a valid alias file.</summary>
@@ -179,11 +176,7 @@ namespace IXVEVO.Manageability.BiosAlias
             var texts = new Dictionary<string, string>(caseInsensitive ? StringComparer.OrdinalIgnoreCase : StringComparer.Ordinal);
             foreach (XElement text in Children(parent, name))
             {
-                string language = Required(text, "Language");
-                if (_language.Length == 0 || string.Equals(language, _language, _comparison) || string.Equals(language, "en", _comparison))
-                {
-                    texts[language] = text.Value;
-                }
+                texts[Required(text, "Language")] = text.Value;
             }
             return texts;
         }

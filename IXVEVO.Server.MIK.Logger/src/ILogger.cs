@@ -10,18 +10,9 @@ namespace IXVEVO.Server.MIK.Logger
         void Info(Exception exception, string methodName);
         void Info(string message, string methodName);
         void Info(string message, Exception exception);
-        void Info(string message, Exception exception, string methodName);
 
         void Warn(string message);
         void Warn(Exception exception);
-        void Warn(string message, string methodName);
-        void Warn(string message, Exception exception);
-        void Warn(string message, Exception exception, string methodName);
-
-        void Debug(string message);
-        void Debug(string message, string methodName);
-        void Debug(string message, Exception exception);
-        void Debug(string message, Exception exception, string methodName);
 
         void Error(string message);
         void Error(Exception exception);

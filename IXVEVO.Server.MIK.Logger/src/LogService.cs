@@ -22,7 +22,6 @@ namespace IXVEVO.Server.MIK.Logger
         private LogService()
         {
             log = new LoggerConfiguration()
-                .MinimumLevel.Debug()
                 .WriteTo.File(LogFile, rollingInterval: RollingInterval.Day, shared: true,
                     outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff} [{Level:u3}] {Message:lj}{NewLine}{Exception}")
                 .CreateLogger();
@@ -47,18 +46,9 @@ namespace IXVEVO.Server.MIK.Logger
         public void Info(Exception exception, string methodName) => Write(LogEventLevel.Information, exception?.Message, exception, methodName);
         public void Info(string message, string methodName) => Write(LogEventLevel.Information, message, null, methodName);
         public void Info(string message, Exception exception) => Write(LogEventLevel.Information, message, exception, null);
-        public void Info(string message, Exception exception, string methodName) => Write(LogEventLevel.Information, message, exception, methodName);
 
         public void Warn(string message) => Write(LogEventLevel.Warning, message, null, null);
         public void Warn(Exception exception) => Write(LogEventLevel.Warning, exception?.Message, exception, null);
-        public void Warn(string message, string methodName) => Write(LogEventLevel.Warning, message, null, methodName);
-        public void Warn(string message, Exception exception) => Write(LogEventLevel.Warning, message, exception, null);
-        public void Warn(string message, Exception exception, string methodName) => Write(LogEventLevel.Warning, message, exception, methodName);
-
-        public void Debug(string message) => Write(LogEventLevel.Debug, message, null, null);
-        public void Debug(string message, string methodName) => Write(LogEventLevel.Debug, message, null, methodName);
-        public void Debug(string message, Exception exception) => Write(LogEventLevel.Debug, message, exception, null);
-        public void Debug(string message, Exception exception, string methodName) => Write(LogEventLevel.Debug, message, exception, methodName);
 
         public void Error(string message) => Write(LogEventLevel.Error, message, null, null);
         public void Error(Exception exception) => Write(LogEventLevel.Error, exception?.Message, exception, null);

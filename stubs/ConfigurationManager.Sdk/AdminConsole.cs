@@ -76,7 +76,6 @@ namespace Microsoft.ConfigurationManagement.AdminConsole
 namespace Microsoft.ConfigurationManagement.AdminConsole.Schema { internal class NamespaceMarker { } }
 namespace Microsoft.ConfigurationManagement.AdminConsole.Actions { internal class NamespaceMarker { } }
 namespace Microsoft.ConfigurationManagement.AdminConsole.AdminUI.WinFormsPlugins { internal class NamespaceMarker { } }
-namespace Microsoft.ConfigurationManagement.AdminConsole.Views { internal class NamespaceMarker { } }
 
 namespace Microsoft.ConfigurationManagement.AdminConsole.Views.Common
 {

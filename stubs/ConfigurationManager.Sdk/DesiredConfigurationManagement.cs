@@ -23,23 +23,15 @@ namespace Microsoft.ConfigurationManagement.DesiredConfigurationManagement.Opera
 namespace Microsoft.ConfigurationManagement.DesiredConfigurationManagement.ValidationRules { internal class NamespaceMarker { } }
 namespace Microsoft.ConfigurationManagement.DesiredConfigurationManagement.Expressions { internal class NamespaceMarker { } }
 namespace Microsoft.ConfigurationManagement.DesiredConfigurationManagement.ExpressionProcessor { internal class NamespaceMarker { } }
-namespace Microsoft.SystemsManagementServer.DesiredConfigurationManagement { internal class NamespaceMarker { } }
 
 namespace Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expressions
 {
     public sealed class DataType
     {
-        public static readonly DataType String = new DataType("String");
-        public static readonly DataType Int64 = new DataType("Int64");
+        public static readonly DataType String = new DataType();
+        public static readonly DataType Int64 = new DataType();
 
-        private readonly string name;
-
-        private DataType(string name)
-        {
-            this.name = name;
-        }
-
-        public override string ToString() => name;
+        private DataType() { }
     }
 
     public abstract class ExpressionBase

@@ -4,15 +4,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-namespace Microsoft.ConfigurationManagement { internal class NamespaceMarker { } }
-
 namespace Microsoft.ConfigurationManagement.ManagementProvider
 {
     public class SmsException : Exception
     {
         public SmsException() { }
         public SmsException(string message) : base(message) { }
-        public SmsException(string message, Exception inner) : base(message, inner) { }
     }
 
     public class SmsNamedValuesDictionary : Dictionary<string, object>

@@ -1,6 +1,6 @@
 // Stand-in for the site provider's WQL evaluation (part of the Configuration Manager SDK stand-in):
 // SELECT [DISTINCT] * | columns FROM class [[AS] alias] [INNER | LEFT | RIGHT JOIN class [[AS] alias] ON a.X = b.Y ...]
-// [WHERE comparisons joined by AND / OR, NOT, parentheses], [NOT] LIKE with % and _, IN (values).
+// [WHERE comparisons (=, <>, [NOT] LIKE with % and _, IN (values)) joined by AND / OR, parentheses].
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -144,13 +144,13 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
                     tokens.Add(text.Substring(start, i - start));
                     quoted.Add(false);
                 }
-                else if ((c == '<' || c == '>' || c == '!') && i + 1 < text.Length && (text[i + 1] == '=' || c == '<' && text[i + 1] == '>'))
+                else if (c == '<' && i + 1 < text.Length && text[i + 1] == '>')
                 {
                     tokens.Add(text.Substring(i, 2));
                     quoted.Add(false);
                     i += 2;
                 }
-                else if ("=<>(),*".IndexOf(c) >= 0)
+                else if ("=(),*".IndexOf(c) >= 0)
                 {
                     tokens.Add(c.ToString());
                     quoted.Add(false);
@@ -221,11 +221,6 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
 
         private Func<WqlResultObject, bool> ParseFactor()
         {
-            if (Accept("NOT"))
-            {
-                var inner = ParseFactor();
-                return row => !inner(row);
-            }
             if (Accept("("))
             {
                 var inner = ParseOr();
@@ -247,12 +242,6 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
                 Expect(")");
                 return row => values.Exists(v => Compare(Value(row, property), v) == 0);
             }
-            if (Accept("IS"))
-            {
-                bool negate = Accept("NOT");
-                Expect("NULL");
-                return row => (Value(row, property) == null) != negate;
-            }
             bool notLike = Accept("NOT");
             bool like = Accept("LIKE") || notLike;
             string op = like ? "LIKE" : Next();
@@ -268,22 +257,14 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
             switch (op)
             {
                 case "=": return row => Compare(Value(row, property), constant) == 0;
-                case "<>":
-                case "!=": return row => Compare(Value(row, property), constant) != 0;
-                case "<": return row => Compare(Value(row, property), constant) < 0;
-                case ">": return row => Compare(Value(row, property), constant) > 0;
-                case "<=": return row => Compare(Value(row, property), constant) <= 0;
-                case ">=": return row => Compare(Value(row, property), constant) >= 0;
+                case "<>": return row => Compare(Value(row, property), constant) != 0;
                 default: throw new SmsException("Unknown operator '" + op + "' in the query.");
             }
         }
 
         private static object ParseConstant(string literal)
         {
-            if (string.Equals(literal, "TRUE", StringComparison.OrdinalIgnoreCase)) return true;
-            if (string.Equals(literal, "FALSE", StringComparison.OrdinalIgnoreCase)) return false;
-            if (string.Equals(literal, "NULL", StringComparison.OrdinalIgnoreCase)) return null;
-            if (long.TryParse(literal, NumberStyles.Integer, CultureInfo.InvariantCulture, out long number)) return number;
+            if (decimal.TryParse(literal, NumberStyles.Float, CultureInfo.InvariantCulture, out decimal number)) return number;
             throw new SmsException("'" + literal + "' is not a value.");
         }
 
@@ -304,20 +285,18 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
             {
                 return b.CompareTo((string)constant == "1");
             }
-            if (constant is bool flag)
+            if (constant is decimal number)
             {
-                return ResultObjectProperty.ToBool(value).CompareTo(flag);
-            }
-            if (constant is long number)
-            {
-                try
+                decimal stored;
+                if (value is bool flag)
                 {
-                    return ResultObjectProperty.ToLong(value).CompareTo(number);
+                    stored = flag ? 1 : 0;
                 }
-                catch (FormatException)
+                else if (!decimal.TryParse(ResultObjectProperty.ToText(value), NumberStyles.Float, CultureInfo.InvariantCulture, out stored))
                 {
                     return 1;
                 }
+                return stored.CompareTo(number);
             }
             return string.Compare(ResultObjectProperty.ToText(value), (string)constant, StringComparison.OrdinalIgnoreCase);
         }

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Net;
 using Microsoft.ConfigurationManagement.ManagementProvider;
 
 namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
@@ -100,25 +99,8 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
         }
     }
 
-    /// <summary>Common base of a single object and a query result set.</summary>
-    public abstract class WqlResultObjectBase : IResultObject
-    {
-        public abstract IResultObjectProperty this[string propertyName] { get; }
-        public abstract Dictionary<string, string> PropertyList { get; }
-        public abstract Dictionary<string, IResultObject> EmbeddedProperties { get; set; }
-        public abstract string ObjectClass { get; }
-        public abstract ConnectionManagerBase ConnectionManager { get; }
-        public abstract void Put();
-        public abstract void Get();
-        public abstract void Delete();
-        public abstract List<IResultObject> GetArrayItems(string propertyName);
-        public abstract void SetArrayItems(string propertyName, List<IResultObject> items);
-        public abstract IResultObject GetSingleItem(string propertyName);
-        public abstract IEnumerator GetEnumerator();
-    }
-
     /// <summary>One WMI object: a stored instance, a new instance, or an embedded object.</summary>
-    public class WqlResultObject : WqlResultObjectBase
+    public class WqlResultObject : IResultObject
     {
         private readonly WqlConnectionManager connection;
         private readonly string className;
@@ -140,9 +122,9 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
         /// <summary>The site the object was read from or created on (it stays usable after its connection closes).</summary>
         private SiteStore Site => site ?? connection.ConnectedStore;
 
-        public override IResultObjectProperty this[string propertyName] => new ResultObjectProperty(this, propertyName);
+        public IResultObjectProperty this[string propertyName] => new ResultObjectProperty(this, propertyName);
 
-        public override Dictionary<string, string> PropertyList
+        public Dictionary<string, string> PropertyList
         {
             get
             {
@@ -158,17 +140,17 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             }
         }
 
-        public override Dictionary<string, IResultObject> EmbeddedProperties
+        public Dictionary<string, IResultObject> EmbeddedProperties
         {
             get => embedded;
             set => embedded = value ?? new Dictionary<string, IResultObject>(StringComparer.OrdinalIgnoreCase);
         }
 
-        public override string ObjectClass => className;
+        public string ObjectClass => className;
 
-        public override ConnectionManagerBase ConnectionManager => connection;
+        public ConnectionManagerBase ConnectionManager => connection;
 
-        public override void Put()
+        public void Put()
         {
             if (IsEmbedded)
             {
@@ -181,7 +163,7 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             Site.Put(this);
         }
 
-        public override void Get()
+        public void Get()
         {
             if (RowId != 0)
             {
@@ -189,7 +171,7 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             }
         }
 
-        public override void Delete()
+        public void Delete()
         {
             if (RowId == 0)
             {
@@ -199,7 +181,7 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             RowId = 0;
         }
 
-        public override List<IResultObject> GetArrayItems(string propertyName)
+        public List<IResultObject> GetArrayItems(string propertyName)
         {
             Values.TryGetValue(propertyName, out object value);
             if (value is List<IResultObject> list)
@@ -213,12 +195,12 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             return new List<IResultObject>();
         }
 
-        public override void SetArrayItems(string propertyName, List<IResultObject> items)
+        public void SetArrayItems(string propertyName, List<IResultObject> items)
         {
             Values[propertyName] = items == null ? null : new List<IResultObject>(items);
         }
 
-        public override IResultObject GetSingleItem(string propertyName)
+        public IResultObject GetSingleItem(string propertyName)
         {
             Values.TryGetValue(propertyName, out object value);
             if (value is IResultObject item)
@@ -228,7 +210,7 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             throw new SmsException("Property " + propertyName + " of " + className + " holds no object.");
         }
 
-        public override IEnumerator GetEnumerator()
+        public IEnumerator GetEnumerator()
         {
             yield break;
         }
@@ -274,7 +256,7 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
     }
 
     /// <summary>The rows a query returns, in the order they were stored.</summary>
-    public class WqlQueryResultsObject : WqlResultObjectBase
+    public class WqlQueryResultsObject : IResultObject
     {
         private readonly WqlConnectionManager connection;
         private readonly List<WqlResultObject> rows;
@@ -290,18 +272,18 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             return new SmsException("A query result is a set of objects; read each object from it.");
         }
 
-        public override IResultObjectProperty this[string propertyName] => throw NotAnObject();
-        public override Dictionary<string, string> PropertyList => throw NotAnObject();
-        public override Dictionary<string, IResultObject> EmbeddedProperties { get => throw NotAnObject(); set => throw NotAnObject(); }
-        public override string ObjectClass => throw NotAnObject();
-        public override ConnectionManagerBase ConnectionManager => connection;
-        public override void Put() { throw NotAnObject(); }
-        public override void Get() { rows.ForEach(row => row.Get()); }
-        public override void Delete() { throw NotAnObject(); }
-        public override List<IResultObject> GetArrayItems(string propertyName) { throw NotAnObject(); }
-        public override void SetArrayItems(string propertyName, List<IResultObject> items) { throw NotAnObject(); }
-        public override IResultObject GetSingleItem(string propertyName) { throw NotAnObject(); }
-        public override IEnumerator GetEnumerator() => rows.GetEnumerator();
+        public IResultObjectProperty this[string propertyName] => throw NotAnObject();
+        public Dictionary<string, string> PropertyList => throw NotAnObject();
+        public Dictionary<string, IResultObject> EmbeddedProperties { get => throw NotAnObject(); set => throw NotAnObject(); }
+        public string ObjectClass => throw NotAnObject();
+        public ConnectionManagerBase ConnectionManager => connection;
+        public void Put() { throw NotAnObject(); }
+        public void Get() { rows.ForEach(row => row.Get()); }
+        public void Delete() { throw NotAnObject(); }
+        public List<IResultObject> GetArrayItems(string propertyName) { throw NotAnObject(); }
+        public void SetArrayItems(string propertyName, List<IResultObject> items) { throw NotAnObject(); }
+        public IResultObject GetSingleItem(string propertyName) { throw NotAnObject(); }
+        public IEnumerator GetEnumerator() => rows.GetEnumerator();
     }
 
     /// <summary>Typed access to one property of a result object; converts between the stored form and the one asked for.</summary>

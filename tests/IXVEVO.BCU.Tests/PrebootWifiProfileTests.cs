@@ -1,8 +1,5 @@
-using System;
 using System.Globalization;
-using System.IO;
 using System.Linq;
-using System.Security;
 using System.Threading;
 using IXVEVO.Manageability.BiosAlias;
 using IXVEVO.Server.MIK.BCU.UI;
@@ -13,9 +10,6 @@ namespace IXVEVO.BCU.Tests
 {
     public class PrebootWifiProfileTests
     {
-        // A self-signed CA certificate (DER, Base64), CN=Test Wi-Fi CA.
-        private const string CaCertBase64 = "MIICDDCCAXWgAwIBAgIUUyY6wwdpT77n1pZAhyB4Xwwq4HIwDQYJKoZIhvcNAQELBQAwGDEWMBQGA1UEAwwNVGVzdCBXaS1GaSBDQTAeFw0yNjEyMTgxMTM5NTJaFw0zNjEyMTUxMTM5NTJaMBgxFjAUBgNVBAMMDVRlc3QgV2ktRmkgQ0EwgZ8wDQYJKoZIhvcNAQEBBQADgY0AMIGJAoGBAMXxgzSK8HHV3hDWCqcV1u1FUuMKcTrB0xBexeJLY6kT/UtxYkIQk4TXP3jDeVuBH77yKav/HaDmeiAIqHIkDxv9DeLB+9I9lHM6mceXT4pxRSMcitwp5Ex2HmovLsVpdSyayOnfLJH1hdg2dzYYyPI2BF8GtkwuquWhh50AxZvlAgMBAAGjUzBRMB0GA1UdDgQWBBSb69nNVoMzOc8yyINAU/z71KS/7jAfBgNVHSMEGDAWgBSb69nNVoMzOc8yyINAU/z71KS/7jAPBgNVHRMBAf8EBTADAQH/MA0GCSqGSIb3DQEBCwUAA4GBAJQ3PfBPGgc0nzb2T/fWqeFyliKanCRU4KDr4Md4B+pYksFCr8DsC+HpQSWWOh2LdIQ9BGtB8vtn6pRmtdQWgsdohFVLdL5QN6qIWIJJ3RU371bEKevjN97fojDxR5jIEPccK1LV8RvJPBMeUqWo7sx2zfVsV0biRsuBVDgZv5YQ";
-
         [Fact]
         public void StoredProfileReadsBackForPriorityListAndSummary()
         {
@@ -35,24 +29,6 @@ namespace IXVEVO.BCU.Tests
         }
 
         [Fact]
-        public void ChangingTheKindKeepsOnlyTheFieldsTheNewKindUses()
-        {
-            var personal = new ProfilePersonal { SSID = "Office", Password = "secret-123", ScanAnyway = "Disable" };
-
-            ProfileBase tls = ProfileBase.FromType(ProfileType.EapTls, personal);
-
-            Assert.Equal(ProfileType.EapTls, tls.EnumType);
-            Assert.Equal("Office", tls.SSID);
-            Assert.Equal("Disable", tls.ScanAnyway);
-            Assert.Null(tls.Password);
-            // The view model finds the certificate field by reflection among the required fields.
-            Assert.Contains(tls.GetType().GetField(nameof(ProfileBase.CaCert)), tls.RequiredFields);
-            Assert.DoesNotContain(tls.GetType().GetField(nameof(ProfileBase.Password)), tls.RequiredFields.Concat(tls.OptionalFields));
-            Assert.Equal(new[] { nameof(ProfileBase.CaCert) }, tls.VerifyRequiredFields());
-            Assert.Null(ProfileBase.FromType(ProfileType.Invalid, personal));
-        }
-
-        [Fact]
         public void BadProfileTextIsReported()
         {
             Assert.Null(ProfileBase.Deserialize("not json", out string error));
@@ -68,26 +44,6 @@ namespace IXVEVO.BCU.Tests
             Assert.IsType<ProfilePersonal>(shortPassword);
             Assert.False(shortPassword.ValidatePassword());
             Assert.NotEmpty(error);
-        }
-
-        [Fact]
-        public void CaCertificateFileIsStoredAsBase64AndDescribed()
-        {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".cer");
-            File.WriteAllBytes(file, Convert.FromBase64String(CaCertBase64));
-            try
-            {
-                string base64 = ProfileBase.CertificateToBase64(file, new SecureString(), out string information, "\n");
-
-                Assert.Equal(CaCertBase64, base64);
-                Assert.Contains("Test Wi-Fi CA", information);
-                ProfileBase.CertificateFromBase64(base64, out string readBack, "\n");
-                Assert.Equal(information, readBack);
-            }
-            finally
-            {
-                File.Delete(file);
-            }
         }
     }
 

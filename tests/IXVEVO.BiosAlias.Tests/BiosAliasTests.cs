@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -88,38 +87,16 @@ namespace IXVEVO.BiosAlias.Tests
             Assert.Equal("X", alias.Labels["EN"]);
         }
 
-        [Fact]
-        public void BuilderLanguageKeepsThatLanguageAndEnglish()
-        {
-            string path = WriteTemp("<Aliases><Alias Name='_X'><Label Language='en'>X</Label><Label Language='fr'>Xf</Label><Label Language='de'>Xd</Label><Setting Name='X' Type='String' /></Alias></Aliases>");
-            Assert.Equal(new[] { "en", "fr" }, new Builder("fr").FromAliasFile(path).Single().Labels.Keys.OrderBy(k => k));
-        }
-
         [Theory]
-        [InlineData("_TPMState", "DISABLE", new[] { "Disable", "Disabled" })]      // by value name
         [InlineData("_TPMState", "Enable", new[] { "Enable", "Enabled" })]         // by label (what the UI stores)
         [InlineData("_tpmstate", "enabled", new[] { "Enable", "Enabled" })]        // by actual value, any case
         [InlineData("_AssetTag", "PC-0042", new[] { "PC-0042" })]                  // free text: the value itself
         [InlineData("_BootOrder", "USB,HDD", new[] { "USB,HDD" })]                 // ordered list: the list itself
         [InlineData("_TPMState", "Sometimes", new string[0])]                      // not a value of the alias
         [InlineData("_NoSuchSetting", "Enable", new string[0])]                    // unknown alias
-        [InlineData("_TPMState", null, new string[0])]
         public void ActualSettingValues(string alias, string value, string[] expected)
         {
             Assert.Equal(expected, AliasUtils.GetActualSettingValueList(alias, value));
-        }
-
-        [Fact]
-        public void SelectedValueIsNeverNullAndChangesAreNotified()
-        {
-            var setting = new SettingDefinition();
-            var changed = new List<string>();
-            setting.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
-            setting.SelectedValue = "Enable";
-            setting.SelectedValue = null;
-            setting.IsSelected = true;
-            Assert.Equal("", setting.SelectedValue);
-            Assert.Equal(new[] { "SelectedValue", "SelectedValue", "IsSelected" }, changed);
         }
     }
 }

@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using IXVEVO.Manageability.BiosAlias;
+using IXVEVO.SDKCore.Tests;
 using IXVEVO.Server.MIK.SDKCore;
 using IXVEVO.Server.MIK.UIWizardTemplate.BCU;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
-using Microsoft.Win32;
 using Xunit;
 
 namespace IXVEVO.BiosConfiguration.Tests
@@ -16,33 +15,20 @@ namespace IXVEVO.BiosConfiguration.Tests
     /// (the page itself is WPF), kept by 021's BCUInformationManager and saved through 020's CommonInformationManager
     /// and SDKCore's MIKCore as a BCU policy on the site stand-in, then read back.
     /// </summary>
+    [Collection("site")]
     public class BcuPolicyTests
     {
         private const FeatureType Bcu = FeatureType.BCU;
-        private static readonly MIKCore Core = Connect();
         private static readonly CollectionOf<AliasSetting> Aliases = new Builder(string.Empty).FromEmbeddedAliasFile(true);
+        private readonly SiteFixture site;
+        private MIKCore Core => site.Core;
 
-        private static MIKCore Connect()
+        public BcuPolicyTests(SiteFixture site)
         {
-            // The console's registry setting MIKCore.GetInstance reads, pointed at this machine's site stand-in, and the
-            // P21 keys stored on the site, so that each BIOS setting is saved with its BEAM signatures.
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\ConfigMgr10\AdminUI\MRU\1"))
-            {
-                key.SetValue("ServerName", "localhost");
-                key.SetValue("SiteCode", "LAB");
-            }
-            MIKCore core = MIKCore.GetInstance();
-            string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
-            Assert.Equal(MIKResult.SUCCESS, core.StoreP21Certificate(P21Certificate.SIGN, Path.Combine(data, "sign.pfx"), new System.Security.SecureString()));
-            Assert.Equal(MIKResult.SUCCESS, core.StoreP21Certificate(P21Certificate.KEY_ENFORCEMENT, Path.Combine(data, "kek.pfx"), new System.Security.SecureString()));
-            return core;
+            this.site = site;
         }
 
-        private static BaselineConfigurationItem NewBaseline()
-        {
-            Assert.Equal(MIKResult.SUCCESS, Core.CreateEmptyBaseline("BIOS " + Guid.NewGuid().ToString("N").Substring(0, 8), out BaselineConfigurationItem baseline));
-            return baseline;
-        }
+        private BaselineConfigurationItem NewBaseline() => site.NewBaseline("BIOS");
 
         // BIOSConfigurationPage.CreatePluginPropertiesDictionary for one selected setting
         private static BCUData Selected(string alias, string value)
@@ -59,7 +45,7 @@ namespace IXVEVO.BiosConfiguration.Tests
             };
         }
 
-        private static bool Save(BCUInformationManager manager, BaselineConfigurationItem baseline, out List<string> failed)
+        private bool Save(BCUInformationManager manager, BaselineConfigurationItem baseline, out List<string> failed)
         {
             var map = new Dictionary<FeatureType, Dictionary<string, object>> { { Bcu, new Dictionary<string, object>(manager[Bcu]) } };
             return manager.SavePolicy(Core, baseline, map, out failed, false);

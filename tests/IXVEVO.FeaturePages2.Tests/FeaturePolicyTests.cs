@@ -80,8 +80,7 @@ namespace IXVEVO.FeaturePages2.Tests
                 { "Wake", model.Wake ? "On" : "Off" },
                 { "EnableWakeWithExternalMonitor", model.EnableWakeWhenMonitorAttached ? "On" : "Off" },
                 { "LockAfterDimInterval", model.LockAfterDimInterval },
-                { "PreDimInterval", model.PreDimInterval },
-                { "Unmanage", "False" }
+                { "PreDimInterval", model.PreDimInterval }
             };
 
             AssertHolds(page, SaveAndLoad(FeatureType.TimeOfFlight, new Dictionary<string, object>(page)));
@@ -114,7 +113,7 @@ namespace IXVEVO.FeaturePages2.Tests
             };
             string json = JsonConvert.SerializeObject(payload, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore, Formatting = Formatting.None });
 
-            Dictionary<string, object> loaded = SaveAndLoad(FeatureType.ProgrammableKeys, new Dictionary<string, object> { { "ProgrammableKeysPayload", json }, { "Unmanage", "False" } });
+            Dictionary<string, object> loaded = SaveAndLoad(FeatureType.ProgrammableKeys, new Dictionary<string, object> { { "ProgrammableKeysPayload", json } });
 
             // ProgrammableKey.PopulateUIFromPluginDictionary: the stored value is Base64 of the UTF-16 JSON
             var model = new BaseViewModel();

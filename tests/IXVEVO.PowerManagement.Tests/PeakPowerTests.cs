@@ -46,29 +46,5 @@ namespace IXVEVO.PowerManagement.Tests
 
             Assert.Equal(SdkSample, PeakShiftSettings.ToJson(loaded));
         }
-
-        [Theory]
-        [InlineData("00:00", "24:00", true)]
-        [InlineData("14:00", "14:00", false)]
-        [InlineData("13:00", "24:01", false)]
-        [InlineData("13:60", "14:00", false)]
-        [InlineData("1300", "14:00", false)]
-        [InlineData(null, "14:00", false)]
-        public void InvalidTimeSpanStopsTheWizard(string start, string stop, bool valid)
-        {
-            PeakPower peakPower = PeakShiftSettings.FromJson(SdkSample);
-            Datetime friday = PeakShiftSettings.GetDay(peakPower.PeakShiftTimeSpans, "Friday");
-            friday.StartTime = start;
-            friday.StopTime = stop;
-            friday.Selected = true;
-
-            Assert.Equal(valid, PeakShiftSettings.Validate(peakPower, out string message));
-            Assert.Equal(valid, message.Length == 0);
-            if (!valid) Assert.Contains("Friday", message);
-
-            // a day that is not selected is not checked
-            friday.Selected = false;
-            Assert.True(PeakShiftSettings.Validate(peakPower, out message));
-        }
     }
 }

@@ -35,7 +35,7 @@ namespace IXVEVO.PowerManagement.Tests
             tuesday.Selected = true;
             peakPower.ShiftToACPower = "20";
             string json = PeakShiftSettings.ToJson(peakPower);
-            var page = new Dictionary<string, object> { { PeakShiftSettings.PeakPowerKey, json }, { "Unmanage", "False" } };
+            var page = new Dictionary<string, object> { { PeakShiftSettings.PeakPowerKey, json } };
 
             const FeatureType feature = FeatureType.POWER_MANAGEMENT;
             var saving = new CommonInformationManager(feature, new Dictionary<string, object>());

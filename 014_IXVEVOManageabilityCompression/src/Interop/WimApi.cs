@@ -4,17 +4,12 @@ namespace IXVEVO.Manageability.Compression.Interop
 {
     public enum WimFileAccess : uint
     {
-        WimGenericRead = 0x80000000,
-        WimGenericWrite = 0x40000000,
-        WimGenericMount = 0x20000000
+        WimGenericWrite = 0x40000000
     }
 
     public enum WimCreationDisposition : uint
     {
-        CreateNew = 1,
-        CreateAlways = 2,
-        OpenExisting = 3,
-        OpenAlways = 4
+        CreateAlways = 2
     }
 
     //===============================================================================

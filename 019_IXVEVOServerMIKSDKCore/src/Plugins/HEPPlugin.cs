@@ -1,7 +1,6 @@
 using IXVEVO.Server.MIK.Common;
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -15,18 +14,12 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
     /// </summary>
     internal class HEPPlugin : MIKPlugin
     {
-        public HEPPlugin() : base()
-        {
-            FillProviderInfo();
-        }
-
         public HEPPlugin(MIKSCCM mikSCCM, string sBaselineName = "") : base(mikSCCM, sBaselineName)
         {
             featureType = FeatureType.HEP_POLICY;
             SetPluginName(featureType, sBaselineName);
             sPluginDescription = "MIK HEP Policy";
             sProgressMessageSubString = "HEP Policy";
-            sTemplateResourceNameDiscoveryScript = typeof(MIKPlugin).Namespace + ".Scripts.Templates.HEP-Discovery.ps1";
             sTemplateResourceNameRemediationScript = typeof(MIKPlugin).Namespace + ".Scripts.Templates.HEP-Remediation.ps1";
             FillProviderInfo();
 
@@ -113,10 +106,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
                 }
 
                 string invokerValue = enable ? "Enable" : "Disable";
-                MIKSiamXml getXml = new MIKSiamXml();
-                getXml.CreateSiamGetXml("HEPState");
-                string getXMLString = FormatXMLString(getXml.GetXMLString(), false);
-                string remediation = psGenerator.GeneratePSRemediationContent(featureType, sPluginName, providerInfo, getXMLString, FormatXMLString(execXml.GetXMLString()), "HEPMethodInvoker", invokerValue);
+                string remediation = psGenerator.GeneratePSRemediationContent(featureType, sPluginName, providerInfo, "", FormatXMLString(execXml.GetXMLString()), "HEPMethodInvoker", invokerValue);
                 if (remediation == null)
                 {
                     return ReturnType.FAILURE;
@@ -127,11 +117,11 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
             return AddDataToCIPropertiesDictionary(complianceData);
         }
 
+        // The pages write Enable/Disable or Enabled/Disabled
         internal static bool IsEnabled(object value)
         {
             string text = string.Format("{0}", value);
-            return text.Equals("Enable", StringComparison.OrdinalIgnoreCase) || text.Equals("Enabled", StringComparison.OrdinalIgnoreCase)
-                || text.Equals("True", StringComparison.OrdinalIgnoreCase) || text == "1";
+            return text == "Enable" || text == "Enabled";
         }
 
         private MIKResult CreateEnableCommands(string manifest, string password, out MIKSiamXml execXml)
@@ -179,8 +169,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
             }
 
             // CommandType08h is a variable-length array: its blob is the manifest data itself
-            CommandType08h manifestBody = new CommandType08h { hepManifestData = manifestData };
-            return AddSignedCommand(execXml, p21Utils, "set-hep-manifest-data", manifestBody.hepManifestData, password);
+            return AddSignedCommand(execXml, p21Utils, "set-hep-manifest-data", manifestData, password);
         }
 
         private MIKResult CreateDeactivateCommand(string password, out MIKSiamXml execXml)

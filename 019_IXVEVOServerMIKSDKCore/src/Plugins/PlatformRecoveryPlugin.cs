@@ -17,18 +17,12 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
     {
         private static readonly byte[] RecoveryVersion = { 0x60, 0x04 }; // BCD "4.60"
 
-        public PlatformRecoveryPlugin() : base()
-        {
-            FillProviderInfo();
-        }
-
         public PlatformRecoveryPlugin(MIKSCCM mikSCCM, string sBaselineName = "") : base(mikSCCM, sBaselineName)
         {
             featureType = FeatureType.PLATFORM_RECOVERY_POLICY;
             SetPluginName(featureType, sBaselineName);
             sPluginDescription = "MIK Platform Recovery Policy";
             sProgressMessageSubString = "Platform Recovery Policy";
-            sTemplateResourceNameDiscoveryScript = typeof(MIKPlugin).Namespace + ".Scripts.Templates.PlatformRecovery-Discovery.ps1";
             sTemplateResourceNameRemediationScript = typeof(MIKPlugin).Namespace + ".Scripts.Templates.PlatformRecovery-Remediation.ps1";
             FillProviderInfo();
 
@@ -109,10 +103,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
                 }
 
                 string invokerValue = enable ? "Enable" : "Disable";
-                MIKSiamXml getXml = new MIKSiamXml();
-                getXml.CreateSiamGetXml("OSRecoveryState");
-                string getXMLString = FormatXMLString(getXml.GetXMLString(), false);
-                string remediation = psGenerator.GeneratePSRemediationContent(featureType, sPluginName, providerInfo, getXMLString, FormatXMLString(execXml.GetXMLString()), "PRMethodInvoker", invokerValue);
+                string remediation = psGenerator.GeneratePSRemediationContent(featureType, sPluginName, providerInfo, "", FormatXMLString(execXml.GetXMLString()), "PRMethodInvoker", invokerValue);
                 if (remediation == null)
                 {
                     return ReturnType.FAILURE;
@@ -219,24 +210,18 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
             CommandType26h schedule = new CommandType26h
             {
                 osRecoveryCounter = counter,
-                dayOfTheWeek = (byte)DayOfTheWeek(properties),
-                hour = Convert.ToByte(Value(properties, "Hour") == "" ? "0" : Value(properties, "Hour")),
-                minute = Convert.ToByte(Value(properties, "Minute") == "" ? "0" : Value(properties, "Minute")),
+                dayOfTheWeek = ByteValue(properties, "DayOfTheWeek"),
+                hour = ByteValue(properties, "Hour"),
+                minute = ByteValue(properties, "Minute"),
                 windowsSize = 0
             };
             return HEPPlugin.AddSignedCommand(execXml, p21Utils, "set-os-recovery-schedule", P21Data.StructureToByteArray(schedule), password);
         }
 
-        // DayOfTheWeek arrives as a PRDayOfTheWeek, or as the day index "0".."6" (Sunday = 0), "7" meaning every day
-        private static PRDayOfTheWeek DayOfTheWeek(Dictionary<string, object> properties)
+        // A number, or for DayOfTheWeek a PRDayOfTheWeek; the page writes the days as a PRDayOfTheWeek bit mask. Missing: 0.
+        private static byte ByteValue(Dictionary<string, object> properties, string key)
         {
-            int index;
-            string text = Value(properties, "DayOfTheWeek");
-            if (!(properties.ContainsKey("DayOfTheWeek") && properties["DayOfTheWeek"] is PRDayOfTheWeek) && int.TryParse(text, out index))
-            {
-                return index >= 0 && index < 7 ? (PRDayOfTheWeek)(1 << index) : (PRDayOfTheWeek)0x7F;
-            }
-            return EnumValue(properties, "DayOfTheWeek", PRDayOfTheWeek.INVALID_DAY);
+            return Value(properties, key) == "" ? (byte)0 : Convert.ToByte(properties[key]);
         }
 
         // CommandType20h/21h hold variable-length arrays, so they are written field by field in declaration order

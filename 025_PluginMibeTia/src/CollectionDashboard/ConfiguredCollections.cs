@@ -15,7 +15,7 @@ namespace Plugin.MibeTia.CollectionDashboard
         /// <summary>Collections of the connected site; filled by the dashboard view when it connects.</summary>
         public static List<DeviceCollection> SiteCollections { get; set; } = new List<DeviceCollection>();
 
-        public static string FilePath { get; set; } = Path.Combine(
+        public static string FilePath { get; } = Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MibeTia", "ConfiguredCollections.json");
 
         public static List<DeviceCollection> Load()

@@ -32,9 +32,9 @@ namespace Microsoft.Graph
     }
 
     public class DirectoryObject { public string Id { get; set; } }
-    public class User : DirectoryObject { public string DisplayName { get; set; } public string Mail { get; set; } public string UserPrincipalName { get; set; } }
+    public class User : DirectoryObject { public string DisplayName { get; set; } public string Mail { get; set; } }
     public class Group : DirectoryObject { public string DisplayName { get; set; } public string Mail { get; set; } }
-    public class DriveItem { public string Name { get; set; } public string WebUrl { get; set; } public long? Size { get; set; } }
+    public class DriveItem { public string Name { get; set; } public string WebUrl { get; set; } }
 
     /// <summary>The in-memory directory the stand-in answers from.</summary>
     public static class GraphDirectory
@@ -159,7 +159,7 @@ namespace Microsoft.Graph
             return files;
         }
 
-        internal DriveItem Item(string name) => new DriveItem { Name = name, WebUrl = "https://graph.invalid/groups/" + groupId + "/drive/root/" + name, Size = Files()[name].Length };
+        internal DriveItem Item(string name) => new DriveItem { Name = name, WebUrl = "https://graph.invalid/groups/" + groupId + "/drive/root/" + name };
 
         public DriveItemRequestBuilder ItemWithPath(string path) => new DriveItemRequestBuilder(client, this, path);
         public CollectionRequestBuilder<DriveItem> Children => new CollectionRequestBuilder<DriveItem>(client, () => new CollectionPage<DriveItem>(Files().Keys.ToList().Select(Item)));

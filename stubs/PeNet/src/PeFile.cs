@@ -7,9 +7,6 @@ namespace PeNet
 {
     public class ImageSectionHeader
     {
-        public string Name { get; set; }
-        public uint VirtualSize { get; set; }
-        public uint VirtualAddress { get; set; }
         public uint SizeOfRawData { get; set; }
         public uint PointerToRawData { get; set; }
     }
@@ -38,17 +35,12 @@ namespace PeNet
             ImageSectionHeaders = new ImageSectionHeader[sectionCount];
             for (int i = 0; i < sectionCount; i++)
             {
-                peStream.Seek(sectionTable + i * SectionHeaderSize, SeekOrigin.Begin);
-                var name = reader.ReadBytes(8);
-                var header = new ImageSectionHeader
+                peStream.Seek(sectionTable + i * SectionHeaderSize + 16, SeekOrigin.Begin); // skip Name, VirtualSize, VirtualAddress
+                ImageSectionHeaders[i] = new ImageSectionHeader
                 {
-                    Name = System.Text.Encoding.ASCII.GetString(name).TrimEnd('\0'),
-                    VirtualSize = reader.ReadUInt32(),
-                    VirtualAddress = reader.ReadUInt32(),
                     SizeOfRawData = reader.ReadUInt32(),
                     PointerToRawData = reader.ReadUInt32()
                 };
-                ImageSectionHeaders[i] = header;
             }
         }
 

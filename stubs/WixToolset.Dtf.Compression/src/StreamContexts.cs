@@ -24,18 +24,16 @@ namespace WixToolset.Dtf.Compression
         object GetOption(string optionName, object[] parameters);
     }
 
-    /// <summary>Reads the files to pack from a directory; names are relative to it.</summary>
+    /// <summary>Reads the files to pack from a directory; names are relative to it (no name mapping: callers pass none).</summary>
     public class ArchiveFileStreamContext
     {
         private readonly string _archiveName;
         private readonly string _directory;
-        private readonly IDictionary<string, string> _files;
 
         public ArchiveFileStreamContext(string archiveName, string directory, IDictionary<string, string> files)
         {
             _archiveName = archiveName;
             _directory = directory;
-            _files = files;
         }
 
         public string GetArchiveName(int archiveNumber)
@@ -45,8 +43,7 @@ namespace WixToolset.Dtf.Compression
 
         public Stream OpenFileReadStream(string path, out FileAttributes attributes, out DateTime lastWriteTime)
         {
-            string source = _files != null && _files.TryGetValue(path, out var mapped) ? mapped : path;
-            string fullPath = Path.Combine(_directory ?? string.Empty, source.Replace('\\', Path.DirectorySeparatorChar));
+            string fullPath = Path.Combine(_directory ?? string.Empty, path.Replace('\\', Path.DirectorySeparatorChar));
             attributes = File.GetAttributes(fullPath);
             lastWriteTime = File.GetLastWriteTime(fullPath);
             return new FileStream(fullPath, FileMode.Open, FileAccess.Read, FileShare.Read);

@@ -15,7 +15,6 @@ namespace WixToolset.Dtf.Compression
             _source = source ?? throw new ArgumentNullException(nameof(source));
         }
 
-        public Stream Source => _source;
         public override bool CanRead => _source.CanRead;
         public override bool CanSeek => _source.CanSeek;
         public override bool CanWrite => _source.CanWrite;
@@ -74,8 +73,6 @@ namespace WixToolset.Dtf.Compression
             _source.Seek(offset, SeekOrigin.Begin);
         }
 
-        public Stream Source => _source;
-        public long Offset => _offset;
         public override bool CanRead => _source.CanRead;
         public override bool CanSeek => _source.CanSeek;
         public override bool CanWrite => _source.CanWrite;

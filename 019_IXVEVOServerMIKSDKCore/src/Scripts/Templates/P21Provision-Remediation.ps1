@@ -12,9 +12,6 @@ function Invoke-Siam([string]$method, [string]$xml) {{
     "$(Get-Date -Format o) {1}: $method returned $($r.ReturnValue)" | Out-File $logFile -Append
     return [int]$r.ReturnValue
 }}
-$getXml = @'
-{5}
-'@
 $commandXml = @'
 {6}
 '@
@@ -38,7 +35,6 @@ try {{
         if ($rc -eq 0) {{ $rc = Invoke-Siam 'put' $setLakXml }}
     }}
     if ($rc -eq 0) {{ $rc = Invoke-Siam 'put' $lockLakXml }}
-    if ($rc -eq 0) {{ $null = Invoke-Siam 'get' $getXml }}
     Write-Output "$rc"
     [System.Environment]::Exit($rc)
 }} catch {{

@@ -1,23 +1,15 @@
 # Velocity remediation (PSGenerator.GeneratePSRemediationContent): sets one setting with the '{4}' method of the
-# plugin's WMI provider class, then reads it back.
+# plugin's WMI provider class.
 $logFolder = {0}
 New-Item -ItemType Directory -Force -Path $logFolder | Out-Null
 $logFile = Join-Path $logFolder 'Remediation.log'
 $value = "{8}"
-$getXml = @'
-{5}
-'@
 $setXml = @'
 {6}
 '@
 try {{
     $result = Invoke-CimMethod -Namespace '{2}' -ClassName '{3}' -MethodName '{4}' -Arguments @{{ xml = $setXml }}
     "$(Get-Date -Format o) {1}: {4} {7} = '$value' returned $($result.ReturnValue)" | Out-File $logFile -Append
-    if ($getXml.Trim()) {{
-        $check = Invoke-CimMethod -Namespace '{2}' -ClassName '{3}' -MethodName 'get' -Arguments @{{ xml = $getXml }}
-        $now = ([xml]($check.xml)).SelectSingleNode("//*[@name='{7}']").InnerText
-        "$(Get-Date -Format o) {1}: {7} is now '$now'" | Out-File $logFile -Append
-    }}
     Write-Output "$([int]$result.ReturnValue)"
     [System.Environment]::Exit([int]$result.ReturnValue)
 }} catch {{

@@ -1,7 +1,7 @@
 // Stand-in for WixToolset.Dtf.Compression.Cab (not served by the package registry; the real engine calls the
 // Windows cabinet.dll). A plain managed cabinet engine: it writes single-folder cabinets with stored (uncompressed)
-// data blocks and reads cabinets whose folders are stored, which covers the cabinets this stand-in writes.
-// Compressed folders (MSZIP, Quantum, LZX) are refused with NotSupportedException.
+// data blocks and reads such cabinets back. Compressed folders (MSZIP, Quantum, LZX), reserved areas and cabinet
+// sets are refused with NotSupportedException.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,7 +14,6 @@ namespace WixToolset.Dtf.Compression.Cab
     {
         private const uint Signature = 0x4643534D; // "MSCF"
         private const int MaxBlock = 0x8000;
-        private const ushort FlagPrevCabinet = 1, FlagNextCabinet = 2, FlagReservePresent = 4;
 
         private class CabFile
         {
@@ -65,33 +64,17 @@ namespace WixToolset.Dtf.Compression.Cab
                 reader.ReadBytes(2); // version
                 int folderCount = reader.ReadUInt16();
                 int fileCount = reader.ReadUInt16();
-                ushort flags = reader.ReadUInt16();
+                if (reader.ReadUInt16() != 0) // flags: reserved areas and cabinet sets are not written by this stand-in
+                {
+                    throw new NotSupportedException("Cabinets with reserved areas or in a set are not supported by this stand-in.");
+                }
                 reader.ReadUInt16(); // setID
                 reader.ReadUInt16(); // iCabinet
-                int folderReserve = 0, dataReserve = 0;
-                if ((flags & FlagReservePresent) != 0)
-                {
-                    int headerReserve = reader.ReadUInt16();
-                    folderReserve = reader.ReadByte();
-                    dataReserve = reader.ReadByte();
-                    reader.ReadBytes(headerReserve);
-                }
-                if ((flags & FlagPrevCabinet) != 0)
-                {
-                    ReadString(reader);
-                    ReadString(reader);
-                }
-                if ((flags & FlagNextCabinet) != 0)
-                {
-                    ReadString(reader);
-                    ReadString(reader);
-                }
 
                 var folders = new List<(uint dataOffset, int blocks, int compression)>();
                 for (int i = 0; i < folderCount; i++)
                 {
                     folders.Add((reader.ReadUInt32(), reader.ReadUInt16(), reader.ReadUInt16()));
-                    reader.ReadBytes(folderReserve);
                 }
 
                 archiveStream.Seek(filesOffset, SeekOrigin.Begin);
@@ -116,7 +99,7 @@ namespace WixToolset.Dtf.Compression.Cab
                         {
                             throw new NotSupportedException("Compressed cabinet folders are not supported by this stand-in.");
                         }
-                        byte[] data = ReadFolder(reader, folder.dataOffset, folder.blocks, dataReserve);
+                        byte[] data = ReadFolder(reader, folder.dataOffset, folder.blocks);
                         foreach (var file in group)
                         {
                             using (var content = new MemoryStream(data, (int)file.FolderOffset, (int)file.Size, false))
@@ -134,7 +117,7 @@ namespace WixToolset.Dtf.Compression.Cab
             }
         }
 
-        private static byte[] ReadFolder(BinaryReader reader, uint dataOffset, int blocks, int dataReserve)
+        private static byte[] ReadFolder(BinaryReader reader, uint dataOffset, int blocks)
         {
             reader.BaseStream.Seek(dataOffset, SeekOrigin.Begin);
             var data = new MemoryStream();
@@ -143,7 +126,6 @@ namespace WixToolset.Dtf.Compression.Cab
                 reader.ReadUInt32(); // checksum
                 int compressed = reader.ReadUInt16();
                 reader.ReadUInt16(); // uncompressed size: same as compressed for stored blocks
-                reader.ReadBytes(dataReserve);
                 var block = reader.ReadBytes(compressed);
                 data.Write(block, 0, block.Length);
             }
