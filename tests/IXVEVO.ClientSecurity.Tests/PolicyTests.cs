@@ -1,9 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using IXVEVO.Server.MIK.SDKCore;
 using IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
+using Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Expressions;
+using Microsoft.SystemsManagementServer.DesiredConfigurationManagement.Rules;
+using Newtonsoft.Json;
 using Microsoft.Win32;
 using Xunit;
 
@@ -59,6 +65,56 @@ namespace IXVEVO.ClientSecurity.Tests
             var reread = new CSMInformationManager(PluginDictionaries("4"));
             Assert.True(reread.RetrievePolicy(core, baseline, out failed));
             Assert.Equal("6", reread[FeatureType.ClientSecurity]["PinMinLength"].ToString());
+        }
+
+        [Fact]
+        public void SureRecoverPolicy_SignsThePagesImageAndAgentLocations_StoresNoPassword_AndLoadsBack()
+        {
+            MIKCore core = Site();
+            Assert.Equal(MIKResult.SUCCESS, core.CreateEmptyBaseline("Sure Recover " + Guid.NewGuid().ToString("N").Substring(0, 8), out BaselineConfigurationItem baseline));
+            string recoveryKey = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "kek.pfx");
+            // the keys PlatformRecovery.xaml.cs PopulatePluginDictionaryFromUI writes
+            var page = new Dictionary<string, object>
+            {
+                { "PlatformRecovery", "Enable" }, { "SchedulePlatformRecovery", "Disable" }, { "DayOfTheWeek", "None" }, { "Hour", "9" }, { "Minute", "15" }, { "SecureErase", "Enable" },
+                { "RecoveryImageLocation", PRRecoveryImageLocation.CUSTOM }, { "CustomKeyForRecoveryPath", recoveryKey },
+                { "CustomPlatformImageSourceList", JsonConvert.SerializeObject(new[] { new CustomImage { CustomLocationURL = "http://images.lab.example/os", Username = "imageuser", Password = "ImagePassw0rd" }, new CustomImage { CustomLocationURL = "http://backup.lab.example/os" } }, Formatting.Indented) },
+                { "RecoveryAgentImageLocation", PRAgentRecoveryImageLocation.CUSTOM }, { "CustomAgentRecoveryLocation", "http://agent.lab.example/re" },
+                { "CustomAgentKeyForRecoveryPath", recoveryKey }, { "AgentUsername", "agentuser" }, { "AgentPassword", "AgentPassw0rd" },
+            };
+            Dictionary<FeatureType, Dictionary<string, object>> dictionaries = PluginDictionaries("5");
+            dictionaries[FeatureType.OSRecovery] = page;
+
+            Assert.True(new CSMInformationManager(dictionaries).SavePolicy(core, baseline, dictionaries, out List<string> failed, false), string.Join(",", failed));
+
+            ConfigurationItem item = core.GetSpecificConfigurationItemFromBaseline(FeatureType.PLATFORM_RECOVERY_POLICY, baseline).configurationItem;
+            var stored = new StringBuilder();
+            foreach (ScriptSetting setting in item.Settings.ChildSimpleSettings.OfType<ScriptSetting>())
+            {
+                stored.AppendLine(setting.DiscoveryScript.Script).AppendLine(setting.RemediationScript.Script);
+            }
+            foreach (Rule rule in item.Rules)
+            {
+                stored.AppendLine((rule.SecondOperand as ConstantValue)?.Value);
+            }
+            Assert.DoesNotContain("ImagePassw0rd", stored.ToString());
+            Assert.DoesNotContain("AgentPassw0rd", stored.ToString());
+            // the signed blobs (base64 in the exec XML): the agent's and the first image's location with their credentials
+            string blobs = string.Join("|", Regex.Matches(stored.ToString(), "[A-Za-z0-9+/]{300,}={0,2}").Cast<Match>().Select(blob => Encoding.UTF8.GetString(Convert.FromBase64String(blob.Value))));
+            Assert.Contains("agentuser\u000dAgentPassw0rdhttp://agent.lab.example/re", blobs);
+            Assert.Contains("imageuser\u000dImagePassw0rdhttp://images.lab.example/os", blobs);
+
+            Dictionary<FeatureType, Dictionary<string, object>> defaults = PluginDictionaries("4");
+            defaults[FeatureType.OSRecovery] = new Dictionary<string, object>();
+            var edit = new CSMInformationManager(defaults);
+            Assert.True(edit.RetrievePolicy(core, baseline, out failed), string.Join(",", failed));
+            Dictionary<string, object> loaded = edit[FeatureType.OSRecovery];
+            Assert.Equal("CUSTOM", loaded["RecoveryAgentImageLocation"].ToString());
+            Assert.Equal("http://agent.lab.example/re", loaded["CustomAgentRecoveryLocation"]);
+            Assert.Equal(recoveryKey, loaded["CustomAgentKeyForRecoveryPath"]);
+            Assert.Equal("agentuser", loaded["AgentUsername"]);
+            List<CustomImage> images = JsonConvert.DeserializeObject<List<CustomImage>>((string)loaded["CustomPlatformImageSourceList"]);
+            Assert.Equal(new[] { "http://images.lab.example/os|imageuser|", "http://backup.lab.example/os||" }, images.Select(image => image.CustomLocationURL + "|" + image.Username + "|" + image.Password));
         }
 
         [Fact]

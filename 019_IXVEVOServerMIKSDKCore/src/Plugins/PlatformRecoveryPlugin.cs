@@ -1,15 +1,17 @@
 using IXVEVO.Server.MIK.Common;
+using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace IXVEVO.Server.MIK.SDKCore.Plugins
 {
     /// <summary>
-    /// Sure Recover (platform recovery) policy. Every input key is stored as a setting whose rule holds its value; one
-    /// extra setting, PRMethodInvoker, carries the signed firmware commands built from them: the custom recovery
-    /// environment (CommandType20h) and custom OS image (CommandType21h) when their location is CUSTOM, the BIOS
+    /// Sure Recover (platform recovery) policy. Every input key but the passwords is stored as a setting whose rule holds
+    /// its value; one extra setting, PRMethodInvoker, carries the signed firmware commands built from them: the custom
+    /// recovery agent (CommandType20h) and the first custom OS image (CommandType21h) when their location is CUSTOM, the BIOS
     /// configuration flags (CommandType24h), the recovery schedule (CommandType26h) when scheduling is enabled, or the
     /// deprovision command (CommandType23h) when platform recovery is disabled. Blobs are signed with the P21 signing key.
     /// </summary>
@@ -27,6 +29,8 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
             FillProviderInfo();
 
             sPasswordAttributeName = "withPasswordPlainText";
+            pluginPropertiesIgnoreList.Add("Password", 1);
+            pluginPropertiesIgnoreList.Add("AgentPassword", 1);
 
             addOnPluginPropertiesStoreList.Add("FeatureType", 1);
             addOnPluginPropertiesStoreList.Add("PolicyGUID", 1);
@@ -86,8 +90,11 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
                 {
                     continue;
                 }
-                complianceData.Add(property.Key, new PluginComplianceData(property.Key, property.Value,
-                    string.Format("Write-Host \"{0}\"", PSGenerator.EscapeQuotes(string.Format("{0}", property.Value))),
+                // the image list is stored without its passwords, like the ignored Password and AgentPassword
+                object value = property.Key != "CustomPlatformImageSourceList" ? property.Value
+                             : JsonConvert.SerializeObject(CustomImages(Value(pluginPropertiesDictionary, property.Key)).Select(image => new CustomImage { CustomLocationURL = image.CustomLocationURL, Username = image.Username }), Formatting.Indented);
+                complianceData.Add(property.Key, new PluginComplianceData(property.Key, value,
+                    string.Format("Write-Host \"{0}\"", PSGenerator.EscapeQuotes(string.Format("{0}", value))),
                     "Write-Output \"0\"\r\n[System.Environment]::Exit(0)"));
             }
 
@@ -151,32 +158,24 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
                 return HEPPlugin.AddSignedCommand(execXml, p21Utils, "set-os-recovery-deprovision", P21Data.StructureToByteArray(deprovision), password);
             }
 
-            bool customEnvironment = EnumValue(properties, "RecoveryEnvironmentLocation", PRRecoveryEnvironmentLocation.IXVEVO) == PRRecoveryEnvironmentLocation.CUSTOM;
-            bool customImage = EnumValue(properties, "RecoveryImageLocation", PRRecoveryImageLocation.IXVEVO) == PRRecoveryImageLocation.CUSTOM;
-            if (customEnvironment || customImage)
+            if (EnumValue(properties, "RecoveryAgentImageLocation", PRAgentRecoveryImageLocation.IXVEVO) == PRAgentRecoveryImageLocation.CUSTOM)
             {
-                IRsaKey recoveryKey = RsaKeyHelper.keyFactory(Value(properties, "CustomKeyForRecoveryPath"));
-                if (recoveryKey == null)
+                CustomImage agent = new CustomImage { CustomLocationURL = Value(properties, "CustomAgentRecoveryLocation"), Username = Value(properties, "AgentUsername"), Password = Value(properties, "AgentPassword") };
+                result = AddCustomLocationCommand(execXml, p21Utils, "set-os-recovery-environment", Value(properties, "CustomAgentKeyForRecoveryPath"), agent, password);
+                if (result != MIKResult.SUCCESS)
                 {
-                    return MIKResult.INVALID_CERTIFICATE;
+                    return result;
                 }
-                byte[] modulus = recoveryKey.modulus();
-                string[] targets = customEnvironment && customImage ? new[] { "CustomRecoveryEnvironmentLocation", "CustomRecoveryLocation" }
-                                 : customEnvironment ? new[] { "CustomRecoveryEnvironmentLocation" } : new[] { "CustomRecoveryLocation" };
-                foreach (string locationKey in targets)
+            }
+            if (EnumValue(properties, "RecoveryImageLocation", PRRecoveryImageLocation.IXVEVO) == PRRecoveryImageLocation.CUSTOM)
+            {
+                // an older policy holds its one image under CustomRecoveryLocation, Username and Password
+                CustomImage image = CustomImages(Value(properties, "CustomPlatformImageSourceList")).FirstOrDefault()
+                                  ?? new CustomImage { CustomLocationURL = Value(properties, "CustomRecoveryLocation"), Username = Value(properties, "Username"), Password = Value(properties, "Password") };
+                result = AddCustomLocationCommand(execXml, p21Utils, "set-os-recovery-image", Value(properties, "CustomKeyForRecoveryPath"), image, password);
+                if (result != MIKResult.SUCCESS)
                 {
-                    result = HEPPlugin.NextCounter(p21Utils, out counter);
-                    if (result != MIKResult.SUCCESS)
-                    {
-                        return result;
-                    }
-                    byte[] blob = SerializeCustomLocation(counter, modulus, Value(properties, "Username"), Value(properties, "Password"), Value(properties, locationKey));
-                    string method = locationKey == "CustomRecoveryLocation" ? "set-os-recovery-image" : "set-os-recovery-environment";
-                    result = HEPPlugin.AddSignedCommand(execXml, p21Utils, method, blob, password);
-                    if (result != MIKResult.SUCCESS)
-                    {
-                        return result;
-                    }
+                    return result;
                 }
             }
 
@@ -216,6 +215,29 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
                 windowsSize = 0
             };
             return HEPPlugin.AddSignedCommand(execXml, p21Utils, "set-os-recovery-schedule", P21Data.StructureToByteArray(schedule), password);
+        }
+
+        // The page's fail-over image list: JSON of CustomImage
+        private static List<CustomImage> CustomImages(string json)
+        {
+            return JsonConvert.DeserializeObject<List<CustomImage>>(json) ?? new List<CustomImage>();
+        }
+
+        private static MIKResult AddCustomLocationCommand(MIKSiamXml execXml, P21Utils p21Utils, string method, string keyPath, CustomImage location, string password)
+        {
+            IRsaKey recoveryKey = RsaKeyHelper.keyFactory(keyPath);
+            if (recoveryKey == null)
+            {
+                return MIKResult.INVALID_CERTIFICATE;
+            }
+            byte[] counter;
+            MIKResult result = HEPPlugin.NextCounter(p21Utils, out counter);
+            if (result != MIKResult.SUCCESS)
+            {
+                return result;
+            }
+            byte[] blob = SerializeCustomLocation(counter, recoveryKey.modulus(), location.Username, location.Password, location.CustomLocationURL);
+            return HEPPlugin.AddSignedCommand(execXml, p21Utils, method, blob, password);
         }
 
         // A number, or for DayOfTheWeek a PRDayOfTheWeek; the page writes the days as a PRDayOfTheWeek bit mask. Missing: 0.
