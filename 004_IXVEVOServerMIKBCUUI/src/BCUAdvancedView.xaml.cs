@@ -38,9 +38,8 @@ namespace IXVEVO.Server.MIK.BCU.UI
             try
             {
                 _aliasSettings = bcuSettings;
+                _currentLanguage = _currentCulture.Substring(0, _currentCulture.IndexOf('-'));
                 _logger = LogService.GetInstance();
-                int dashIndex = _currentCulture.IndexOf('-');
-                _currentLanguage = dashIndex >= 0 ? _currentCulture.Substring(0, dashIndex) : _currentCulture;
                 InitializeComponent();
                 this.Loaded += BCUAdvancedView_Loaded;
 
@@ -471,7 +470,7 @@ namespace IXVEVO.Server.MIK.BCU.UI
 
                 SettingDefinition settingDefinition = (source.DataContext as AliasSetting).Settings[0];
 
-                SettingValue settingValue = settingDefinition.Values.FirstOrDefault();
+                SettingValue settingValue = settingDefinition.Values[0];
                 if (settingValue == null)
                 {
                     return;
@@ -972,7 +971,7 @@ namespace IXVEVO.Server.MIK.BCU.UI
 
         private List<string> CreateOrderedList(BcuSetting aliasSetting)
         {
-            List<string> orderedItems = new List<string>();
+            List<string> orderedItems = null;
             try
             {
                 if (!string.IsNullOrWhiteSpace((aliasSetting.Settings[0].SelectedValue).ToString()))
@@ -993,7 +992,7 @@ namespace IXVEVO.Server.MIK.BCU.UI
 
         private string CreateCsvOrderedList(List<string> items)
         {
-            return string.Join(", ", items);
+            return items.Aggregate((current, next) => current + ", " + next);
         }
 
         private void ValidateUserTextInput(TextBox textBox, string text)

@@ -41,7 +41,10 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.PowerManagement
             foreach (SelectedDay day in new[] { daySelector.Sunday, daySelector.Monday, daySelector.Tuesday, daySelector.Wednesday,
                 daySelector.Thursday, daySelector.Friday, daySelector.Saturday })
             {
-                if (!day.Selected) continue;
+                if (!day.Selected)
+                {
+                    continue;
+                }
                 Datetime span = PeakShiftSettings.GetDay(peakPower.PeakShiftTimeSpans, day.Day.ToString());
                 span.StartTime = start;
                 span.StopTime = stop;

@@ -382,14 +382,14 @@ namespace IXVEVO.Server.MIK.UI
 
         /// <summary>
         /// Adds one more FactorInstance to an existing FactorInstances element, so every factor
-        /// placed there belongs to the same FactorSet; the parameters go into a ParameterInstances
-        /// element created under that instance.
+        /// placed there belongs to the same FactorSet; the parameters go into the ParameterInstances
+        /// element CreateFactorInstance gives that instance.
         /// </summary>
         public void AND(XmlElement factorInstances, string declarationName, bool condition, Dictionary<string, string> parameters =null)
         {
             XmlElement factorInstanceNode = CreateFactorInstance(factorInstances, declarationName, condition);
 
-            // create parameter instances
+            // parameter instances of the new instance
             XmlElement parameterInstancesNode = factorInstanceNode["ParameterInstances"];
             if(parameters != null)
             {

@@ -1,4 +1,3 @@
-using IXVEVO.Server.MIK.DAL;
 using IXVEVO.Server.MIK.Logger;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using IXVEVO.Server.MIK.DAL;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -1,5 +1,4 @@
 using IXVEVO.Server.MIK.Logger;
-using IXVEVO.Server.MIK.DAL;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -51,17 +51,6 @@ namespace IXVEVO.Server.MIK.SDKCore
             return dictionaryResult;
         }
 
-        // Form 009 calls: a leading Type and the baseline passed as object.
-        public static bool IsPolicyPresent(Type caller, FeatureType feature, object item, MIKCore mikCore)
-        {
-            return IsPolicyPresent(feature, (BaselineConfigurationItem)item, mikCore);
-        }
-
-        public static bool IsPolicyPresent(Type caller, FeatureType feature, object item, MIKCore mikCore, out ConfigurationItemInfo configurationItemInfo)
-        {
-            return IsPolicyPresent(feature, (BaselineConfigurationItem)item, mikCore, out configurationItemInfo);
-        }
-
         public static bool IsPolicyPresent(FeatureType feature, BaselineConfigurationItem item, MIKCore mikCore)
         {
             ConfigurationItemInfo objItemInfo = mikCore.GetSpecificConfigurationItemFromBaseline(feature, item);

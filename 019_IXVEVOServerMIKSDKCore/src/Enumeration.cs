@@ -36,7 +36,7 @@ namespace IXVEVO.Server.MIK.SDKCore
         FAILED_TO_DEPLOY_COMPLIANCE_CLIENT_SETTINGS,
         INVALID_COLLECTION_POOL,
         SAME_BASELINE_ALREADY_EXISTS,
-        ParentNotProcessed, // swapped with SAME_FEATURE_TYPE_POLICY_ALREADY_EXISTS, as above
+        SAME_FEATURE_TYPE_POLICY_ALREADY_EXISTS,
         INVALID_INVENTORY_FEATURE_TYPE,
         INVALID_SITE_CODE,
         FAILED_TO_GET_MOF_FILE,
@@ -64,17 +64,15 @@ namespace IXVEVO.Server.MIK.SDKCore
         FAILED_TO_DISTRIBUTE_TASK_SEQUENCE,
         UPDATE_NOT_REQUIRED,
 
-        // Names other parts use for the members above.
+        // Names other parts use for the members above; their order keeps ToString() giving the original names.
         Success = SUCCESS,
         OK = SUCCESS,
         MIK_OK = SUCCESS,
-        SUCCESS = MIK_SUCCESS,
         RESULT_SUCCESS = SUCCESS,
         MIK_ERR_UNKNOWN_EXCEPTION = FAILED,
         MIK_ERR_INVALID_FEATURE = INVALID_FEATURE_TYPE,
         PluginNotFound = FAILED_TO_RETRIEVE_POLICY,
-        NotProcessed = FAILED_TO_RETRIEVE_POLICY,
-        SAME_FEATURE_TYPE_POLICY_ALREADY_EXISTS = ParentNotProcessed
+        SUCCESS = MIK_SUCCESS
     }
 
     public enum P21Commands
@@ -83,15 +81,13 @@ namespace IXVEVO.Server.MIK.SDKCore
         // original name (the stored rule values and the plugins' string compares use it).
         NONE = 0,
         CreatePackage = INITIAL_PROVISION,
-        INITIAL_PROVISION = 1,
         Create_Config = INITIAL_PROVISION,
         P21ProvArtifactsCommand = INITIAL_PROVISION,
-        UPDATE_PROVISION = 2,
+        INITIAL_PROVISION = 1,
         P21ProvArtifactsOnlyCommand = UPDATE_PROVISION,
-        PLATFORM_RESET = DE_PROVISION,
+        UPDATE_PROVISION = 2,
         DE_PROVISION = 3,
-        Locked = 4,
-        Enhanced = 5
+        PLATFORM_RESET = DE_PROVISION
     }
 
     public enum P21Certificate

@@ -92,10 +92,6 @@ namespace IXVEVO.Server.MIK.SDKCore
 
         // Features other parts name that no member above stands for (their own values).
         LID_LOCK_POLICY = 26,
-        UEFISettings = 27,
-        UEFISettingsSB = 28,
-        BitlockerTools = 29,
-        CommonPlatformInterface = 30,
         CertificateManagement = 31,
         SecureBoot = 32,
         PasswordManager = 33,
@@ -109,7 +105,6 @@ namespace IXVEVO.Server.MIK.SDKCore
         // Names other parts use for the members above.
         None = INVALID_POLICY,
         unknown = INVALID_POLICY,
-        SureStart = SURE_START_POLICY,
         SURESTART = SURE_START_POLICY,
         BIOS = SURE_START_POLICY,
         DeviceGuard = DEVICE_GUARD_POLICY,

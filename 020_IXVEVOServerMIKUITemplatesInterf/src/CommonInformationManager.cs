@@ -156,7 +156,7 @@ namespace IXVEVO.Server.MIK.UI.Templates.Interfaces
 			//store supported features
 			foreach (var pair in defaultDictionaryMap)
 			{
-				pluginDictionaryMap[pair.Key] = pair.Value == null ? null : new Dictionary<string, object>(pair.Value);
+				pluginDictionaryMap[pair.Key] = new Dictionary<string, object>(pair.Value);
 				supportedFeatures.Add(pair.Key);
 			}
 		}
@@ -403,9 +403,13 @@ namespace IXVEVO.Server.MIK.UI.Templates.Interfaces
 				foreach (var feature in this.supportedFeatures)
 				{
 					if (policyPresent && pluginDictionaryMap.ContainsKey(feature) && pluginDictionaryMap[feature] != null)
+					{
 						PluginHelper.updateDictionaryData(defaultDictionaryMap[feature], pluginDictionaryMap[feature]);
+					}
 					else
+					{
 						pluginDictionaryMap[feature] = new Dictionary<string, object>(defaultDictionaryMap[feature]);
+					}
 				}
 			}
 			catch (Exception e)

@@ -53,11 +53,17 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.BiosPasswordPlugin
                 if (apply)
                 {
                     if (newPassBox.Password.Length == 0)
+                    {
                         remPassCB.IsChecked = true;
+                    }
                     else if (curPassBox.Password.Length == 0)
+                    {
                         setPassCB.IsChecked = true;
+                    }
                     else
+                    {
                         changePassCB.IsChecked = true;
+                    }
                 }
                 UpdateControls();
             }
@@ -100,7 +106,9 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.BiosPasswordPlugin
         private void UpdateControls()
         {
             if (optionsPanel == null || newPasswordPanel == null)
+            {
                 return;
+            }
             optionsPanel.IsEnabled = ChangePassword;
             newPasswordPanel.IsEnabled = ChangePassword && remPassCB.IsChecked != true;
         }

@@ -454,12 +454,22 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.BiosPasswordPlugin
 
         public string GetTabPageTitleFromSettingID(string settingID)
         {
-            // The summary rows of each page run from Item1 + 1 to Item2 (their count varies with the choices made)
-            int.TryParse(settingID, out int id);
-            foreach (var page in settingIndex)
+            switch (settingID)
             {
-                if (id > page.Value.Item1 && id <= page.Value.Item2)
-                    return page.Key;
+                case "1":
+                case "2":
+                    return Properties.Resources.BIOSPassword;
+                case "3":
+                case "4":
+                case "5":
+                    return Properties.Resources.PR_SecurityProvisioning_Title;
+                case "6":
+                case "7":
+                case "8":
+                case "9":
+                case "10":
+                case "11":
+                    return Properties.Resources.BEAMmode;
             }
             return "";
         }

@@ -38,17 +38,29 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.BiosPasswordPlugin
         {
             message = string.Empty;
             if (!changePassword)
+            {
                 return true;
+            }
             if (!set && !remove && !change)
+            {
                 message = Resources.errorMsg1;
+            }
             else if ((remove || change) && string.IsNullOrEmpty(current))
+            {
                 message = Resources.errorMsg4;
+            }
             else if ((set || change) && string.IsNullOrEmpty(newPassword))
+            {
                 message = Resources.errorMsg2;
+            }
             else if ((set || change) && newPassword != confirmPassword)
+            {
                 message = Resources.errorMsg3;
+            }
             else if (change && newPassword == current)
+            {
                 message = Resources.errorMsg5;
+            }
             return message.Length == 0;
         }
 

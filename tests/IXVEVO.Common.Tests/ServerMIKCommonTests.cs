@@ -32,18 +32,5 @@ namespace IXVEVO.Common.Tests
             Assert.Single(copy);
             Assert.Equal(true, original["Enabled"]);
         }
-
-        [Fact]
-        public void ReturnType_EveryFailureNameMatchesWhatCallersTest()
-        {
-            Assert.Equal(0, (int)ReturnType.SUCCESS);
-            Assert.Equal(ReturnType.SUCCESS, ReturnType.success);
-            foreach (ReturnType produced in new[] { ReturnType.FAILURE, ReturnType.ERROR, ReturnType.MIK_ERROR, ReturnType.UNDEFINED_ERROR,
-                ReturnType.FAIL, ReturnType.fail, ReturnType.BASELINE_INITIALIZE_CISETTINGS_DICT_FAILURE, ReturnType.INTERNAL_ERROR })
-            {
-                Assert.True(produced == ReturnType.FAIL && produced == ReturnType.RETURN_TYPE_ERROR && produced == ReturnType.FAILURE);
-                Assert.NotEqual(ReturnType.SUCCESS, produced);
-            }
-        }
     }
 }

@@ -14,7 +14,7 @@ using Xunit;
 namespace IXVEVO.FeaturePages2.Tests
 {
     /// <summary>
-    /// The save and edit-load of the Sure Click, Programmable Key and Time of Flight wizards, under each plug-in's own
+    /// The save and edit-load of the Programmable Key and Time of Flight wizards (Sure Click's: tests/IXVEVO.Wizard.Tests), under each plug-in's own
     /// feature name, through 020's CommonInformationManager and SDKCore's MIKCore against the site stand-in.
     /// </summary>
     public class FeaturePolicyTests
@@ -56,15 +56,6 @@ namespace IXVEVO.FeaturePages2.Tests
                 Assert.True(loaded.ContainsKey(pair.Key), pair.Key + " missing");
                 Assert.Equal(pair.Value, loaded[pair.Key].ToString());
             }
-        }
-
-        [Fact]
-        public void SureClick_SettingsSavedUnderItsFeatureName_LoadBackForEdit()
-        {
-            // SureClick.PopulatePluginDictionaryFromUI: the three check boxes as "True"/"False"
-            var page = new Dictionary<string, object> { { "IsActivated", "True" }, { "IsEnabled", "False" }, { "AdvancedProtection", "True" } };
-
-            AssertHolds(page, SaveAndLoad(FeatureType.SureClick, new Dictionary<string, object>(page)));
         }
 
         [Fact]

@@ -26,9 +26,9 @@ namespace IXVEVO.Report.Tests
             InventoryClass(connection, "MICROSOFT|PROCESSOR|1.0", "Processor", ("Name", 8), ("MaxClockSpeed", 19));
             InventoryClass(connection, "MICROSOFT|PC_BIOS|1.0", "PC BIOS", ("SerialNumber", 8), ("ReleaseDate", 101));
 
-            Device(connection, 101, "PC-101", "EliteBook 840", "Intel Core i5", 3000, "SN-A");
-            Device(connection, 102, "PC-102", "ProBook 450", "AMD Ryzen 5", 3000, "SN-B");
-            Device(connection, 103, "PC-103", "ZBook Fury", "Intel Xeon", 2400, "SN-C");
+            Device(connection, 101, "PC-101", "Nimbus 840", "Intel Core i5", 3000, "SN-A");
+            Device(connection, 102, "PC-102", "Cirrus 450", "AMD Ryzen 5", 3000, "SN-B");
+            Device(connection, 103, "PC-103", "Stratus Fury", "Intel Xeon", 2400, "SN-C");
 
             Save(connection, "SMS_ConfigurationItem", new Dictionary<string, object> { { "ModelName", "ScopeId_1/SureStart_1" }, { "LocalizedDisplayName", "Sure Start Policy" }, { "IsLatest", true } });
             Save(connection, "SMS_CI_CurrentComplianceStatus", new Dictionary<string, object> { { "ResourceID", 101 }, { "ModelName", "ScopeId_1/SureStart_1" }, { "ComplianceState", 1 } });

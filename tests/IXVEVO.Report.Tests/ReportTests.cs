@@ -50,7 +50,7 @@ namespace IXVEVO.Report.Tests
             DeviceInformation device = Assert.Single(result.DeviceInfoList);
             Assert.Equal("101", device.DeviceId);
             Assert.Equal("PC-101", device.DeviceName);
-            Assert.Equal("EliteBook 840", device.Model);
+            Assert.Equal("Nimbus 840", device.Model);
             Assert.Equal("Intel Core i5", device.AdditionalProperties["Processor.Name"].Value);
             Assert.Equal("SN-A", device.AdditionalProperties["PC BIOS.SerialNumber"].Value);
             Assert.True(result.AdditionalColumnVisibilityMap["Processor.Name"]);
@@ -106,7 +106,7 @@ namespace IXVEVO.Report.Tests
             try
             {
                 Assert.True(report.Export(csv));
-                Assert.Equal(new[] { "Device ID, Name, Model, Compliance", "101,PC-101,EliteBook 840,Compliant", "102,PC-102,ProBook 450,Non Compliant" },
+                Assert.Equal(new[] { "Device ID, Name, Model, Compliance", "101,PC-101,Nimbus 840,Compliant", "102,PC-102,Cirrus 450,Non Compliant" },
                     File.ReadAllLines(csv).OrderBy(l => l.StartsWith("Device") ? "" : l).ToArray());
                 Assert.Equal("Sure Start Policy", ReportUtils.GetCINameFromModelName(results[0].ComplianceStatus.CI_ModelName));
 

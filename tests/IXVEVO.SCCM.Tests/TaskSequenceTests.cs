@@ -48,7 +48,7 @@ namespace IXVEVO.SCCM.Tests
         /// <summary>A group { driver step with a WMI condition, package install } and a reboot, saved as a new package.</summary>
         private static IResultObject SaveSample(WqlConnectionManager connection, string name)
         {
-            var wmi = new WMIQueryExpression(connection) { Namespace = @"root\cimv2", Query = "select * from Win32_ComputerSystem where Model like '%Elite%'" };
+            var wmi = new WMIQueryExpression(connection) { Namespace = @"root\cimv2", Query = "select * from Win32_ComputerSystem where Model like '%Nimbus%'" };
             var condition = new Condition(connection);
             condition.AddExpression(wmi.GetExpression());
             ApplyDriverPackage drivers = DriverStep(connection, "LAB000D1");
@@ -81,7 +81,7 @@ namespace IXVEVO.SCCM.Tests
             Assert.False(editor.IsGroupWithFilterExist("SMS_TaskSequence_Group", "Restart"));
             IResultObject driverStep = editor.TaskSequenceSteps[0].GetArrayItems("Steps")[0];
             var savedCondition = (IResultObject)driverStep["Condition"].ObjectValue;
-            Assert.Contains("Elite", savedCondition.GetArrayItems("Operands")[0]["Query"].StringValue);
+            Assert.Contains("Nimbus", savedCondition.GetArrayItems("Operands")[0]["Query"].StringValue);
         }
 
         [Fact]

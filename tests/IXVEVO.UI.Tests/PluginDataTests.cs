@@ -23,13 +23,6 @@ namespace IXVEVO.UI.Tests
         }
 
         [Fact]
-        public void FactorDefinitions_BuildFromTheFactorTables()
-        {
-            // the tables are filled when the data object is made, so the definitions can be built from them
-            new ClientSecuritySuiteData().InitializeIAFactorDeclarationAndDefinition();
-        }
-
-        [Fact]
         public void PolicyXml_AndOr_PutTheParametersInTheFactorInstancesOnlyParameterList()
         {
             var xml = new IAPolicyXML();

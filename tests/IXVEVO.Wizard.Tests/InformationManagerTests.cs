@@ -16,7 +16,7 @@ namespace IXVEVO.Wizard.Tests
     /// </summary>
     public class InformationManagerTests
     {
-        private const FeatureType Feature = FeatureType.SURE_CLICK_POLICY;
+        private const FeatureType Feature = FeatureType.SureClick;
         private static readonly MIKCore Core = Connect();
 
         private static MIKCore Connect()
@@ -37,7 +37,8 @@ namespace IXVEVO.Wizard.Tests
 
         private static Dictionary<string, object> Defaults(params string[] extra)
         {
-            var dictionary = new Dictionary<string, object> { { "withPassword", "" }, { "Unmanage", "False" }, { "Property-1", "Enable" } };
+            // SureClick.PopulatePluginDictionaryFromUI: the three check boxes as "True"/"False"
+            var dictionary = new Dictionary<string, object> { { "IsActivated", "True" }, { "IsEnabled", "True" }, { "AdvancedProtection", "True" } };
             for (int i = 0; i < extra.Length; i += 2) dictionary[extra[i]] = extra[i + 1];
             return dictionary;
         }
@@ -51,22 +52,22 @@ namespace IXVEVO.Wizard.Tests
         {
             BaselineConfigurationItem baseline = NewBaseline();
             var manager = new CommonInformationManager(Feature, Defaults());
-            manager[Feature]["Property-1"] = "Disable";
+            manager[Feature]["IsEnabled"] = "False";
 
             Assert.True(manager.SavePolicy(Core, baseline, Map(manager), out List<string> failed, false));
             Assert.Empty(failed);
 
             var edit = new CommonInformationManager(Feature, Defaults());
             Assert.True(edit.RetrievePolicy(Core, baseline, out failed));
-            Assert.Equal("Disable", edit[Feature]["Property-1"].ToString());
+            Assert.Equal("False", edit[Feature]["IsEnabled"].ToString());
             Assert.False(edit[Feature].ContainsKey("FeatureType"));
 
-            edit[Feature]["Property-1"] = "Enable";
+            edit[Feature]["IsEnabled"] = "True";
             Assert.True(edit.SavePolicy(Core, baseline, Map(edit), out failed, true));
 
             var again = new CommonInformationManager(Feature, Defaults());
             Assert.True(again.RetrievePolicy(Core, baseline, out failed));
-            Assert.Equal("Enable", again[Feature]["Property-1"].ToString());
+            Assert.Equal("True", again[Feature]["IsEnabled"].ToString());
         }
 
         [Fact]
@@ -74,21 +75,21 @@ namespace IXVEVO.Wizard.Tests
         {
             BaselineConfigurationItem baseline = NewBaseline();
             var old = new CommonInformationManager(Feature, Defaults());
-            old[Feature]["Property-1"] = "Disable";
+            old[Feature]["IsEnabled"] = "False";
             Assert.True(old.SavePolicy(Core, baseline, Map(old), out List<string> failed, false));
 
             // a newer plug-in knows one more setting than the stored policy holds
             var manager = new CommonInformationManager(Feature, Defaults("Property-2", "Enable"));
             Assert.True(manager.RetrievePolicy(Core, baseline, out failed));
             Dictionary<string, object> defaults = manager.GetDefaultDictionary(Feature);
-            Assert.Equal("Enable", defaults["Property-1"]);
+            Assert.Equal("True", defaults["IsEnabled"]);
 
             // the check and repair TabbedPluginUIBase2.PopulateUIFromPluginDictionary makes on each load
             Assert.False(PluginHelper.ValidateDictionaryData(defaults, manager.GetDictionary(Feature)));
             PluginHelper.updateDictionaryData(defaults, manager.GetDictionary(Feature));
 
             Assert.Equal("Enable", manager[Feature]["Property-2"]);
-            Assert.Equal("Disable", manager[Feature]["Property-1"].ToString());
+            Assert.Equal("False", manager[Feature]["IsEnabled"].ToString());
         }
 
         [Fact]
@@ -100,7 +101,7 @@ namespace IXVEVO.Wizard.Tests
 
             Assert.False(manager.RetrievePolicy(Core, baseline, out List<string> failed));
             Assert.Equal(new[] { name }, failed);
-            Assert.Equal("Enable", manager[Feature]["Property-1"]);
+            Assert.Equal("True", manager[Feature]["IsEnabled"]);
 
             Assert.False(manager.SavePolicy(Core, baseline, Map(manager), out failed, true));
             Assert.Equal(new[] { name }, failed);

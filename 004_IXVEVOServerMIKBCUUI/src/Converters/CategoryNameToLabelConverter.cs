@@ -47,8 +47,7 @@ namespace IXVEVO.Server.MIK.BCU.UI.Converters
                     if (string.IsNullOrWhiteSpace(_currentLanguage))
                     {
                         string language = Thread.CurrentThread.CurrentCulture.Name;
-                        int dashIndex = language.IndexOf('-');
-                        _currentLanguage = dashIndex >= 0 ? language.Substring(0, dashIndex) : language;
+                        _currentLanguage = language.Substring(0, language.IndexOf('-'));
                     }
 
                     CategorySetting category = _lstCategories.Where(item =>

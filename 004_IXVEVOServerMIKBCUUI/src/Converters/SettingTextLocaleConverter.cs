@@ -18,8 +18,7 @@ namespace IXVEVO.Server.MIK.BCU.UI.Converters
                 Dictionary<string, string> texts = (Dictionary<string, string>)value;
 
                 String language = Thread.CurrentThread.CurrentCulture.Name;
-                int dashIndex = language.IndexOf('-');
-                language = dashIndex >= 0 ? language.Substring(0, dashIndex) : language;
+                language = language.Substring(0, language.IndexOf('-'));
 
                 if (texts.ContainsKey(language))
                 {

@@ -46,7 +46,9 @@ namespace IXVEVO.Server.MIK.UI.Controls
         {
             string name = txtName.Text.Trim();
             if (name.Length != 0 && CreateBaselineHandler != null)
+            {
                 CreateBaselineHandler(name);
+            }
         }
     }
 }

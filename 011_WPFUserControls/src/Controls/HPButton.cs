@@ -44,7 +44,9 @@ namespace IXVEVO.Server.MIK.UI.Controls
         protected override void OnMouseEnter(EventArgs e)
         {
             if (Enabled)
+            {
                 BackColor = HoverColor;
+            }
             base.OnMouseEnter(e);
         }
 
@@ -57,14 +59,18 @@ namespace IXVEVO.Server.MIK.UI.Controls
         protected override void OnMouseDown(MouseEventArgs e)
         {
             if (Enabled)
+            {
                 BackColor = BackColorPressed;
+            }
             base.OnMouseDown(e);
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
         {
             if (Enabled)
+            {
                 BackColor = ClientRectangle.Contains(e.Location) ? HoverColor : backColorEnabled;
+            }
             base.OnMouseUp(e);
         }
     }

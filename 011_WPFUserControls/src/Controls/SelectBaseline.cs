@@ -30,9 +30,13 @@ namespace IXVEVO.Server.MIK.UI.Controls
             {
                 lstBaselines.Items.Clear();
                 if (value == null)
+                {
                     return;
+                }
                 foreach (var pair in value)
+                {
                     lstBaselines.Items.Add(pair);
+                }
             }
         }
 

@@ -12,11 +12,15 @@ namespace WPFUserControls.Helper
         public static string GetDescriptionString(Enum value)
         {
             if (value == null)
+            {
                 return string.Empty;
+            }
             string name = value.ToString();
             var field = value.GetType().GetField(name);
             if (field == null)
+            {
                 return name;
+            }
             var attributes = (DescriptionAttribute[])field.GetCustomAttributes(typeof(DescriptionAttribute), false);
             return attributes.Length > 0 ? attributes[0].Description : name;
         }

@@ -18,7 +18,9 @@ namespace IXVEVO.Server.MIK.UI.Controls
         public TreeNode GetNodeFromKey(string key)
         {
             if (string.IsNullOrEmpty(key))
+            {
                 return null;
+            }
             TreeNode[] found = Nodes.Find(key, true);
             return found.Length > 0 ? found[0] : null;
         }
@@ -26,7 +28,9 @@ namespace IXVEVO.Server.MIK.UI.Controls
         public void FilterItems(string searchString)
         {
             if (filter == null)
+            {
                 filter = new TreeFilterImp(this);
+            }
             filter.FilterItems(SearchMatch.GetMatchingItems(SearchMap, searchString));
         }
     }

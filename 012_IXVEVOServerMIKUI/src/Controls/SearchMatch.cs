@@ -12,7 +12,9 @@ namespace IXVEVO.Server.MIK.UI.Controls
         {
             var items = new List<object>();
             if (searchMap == null)
+            {
                 return items;
+            }
             foreach (var pair in searchMap)
             {
                 if (string.IsNullOrEmpty(searchString) ||

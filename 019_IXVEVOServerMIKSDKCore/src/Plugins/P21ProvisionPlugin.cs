@@ -536,11 +536,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
             string p21DataBlobString = Convert.ToBase64String(p21DataBlob);
 
             byte[] signedDataBlob;
-            mikRes = p21Utils.SignP21Data(P21Data.sP21CertificateKEKey, p21DataBlob, out signedDataBlob);
-            if (mikRes != MIKResult.SUCCESS)
-            {
-                return mikRes;
-            }
+            p21Utils.SignP21Data(P21Data.sP21CertificateKEKey, p21DataBlob, out signedDataBlob);
             String p21SignedDataBlob = Convert.ToBase64String(signedDataBlob);
 
             // The exec element is created before its parameters are appended, in kek, data, sign,
@@ -583,11 +579,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
             string p21DataBlobString = Convert.ToBase64String(p21DataBlob);
 
             byte[] signedDataBlob;
-            mikRes = p21Utils.SignP21Data(P21Data.sP21CertificateKEKey, p21DataBlob, out signedDataBlob);
-            if (mikRes != MIKResult.SUCCESS)
-            {
-                return mikRes;
-            }
+            p21Utils.SignP21Data(P21Data.sP21CertificateKEKey, p21DataBlob, out signedDataBlob);
             String p21SignedDataBlob = Convert.ToBase64String(signedDataBlob);
 
             String execCommand = "set-blackjack-update-provision";

@@ -139,10 +139,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
                     string sPutMIKSiamXml = FormatXMLString(mikSiamXmlPutWithPassword.GetXMLString(), false);
 
                     Dictionary<string, List<authStringProperties>> propertyAuthString = new Dictionary<string, List<authStringProperties>>();
-                    if (MIKCore.GetInstance(null).CheckForP21Keys() == MIKResult.SUCCESS)
-                    {
-                        AuthKeyGeneration(propertyName,propertyValue.ToString(),propertyAuthString);
-                    }
+                    AuthKeyGeneration(propertyName,propertyValue.ToString(),propertyAuthString);
 
                     mikSiamXmlRollBack.CreateSiamPutXMLWithRollBack(propertyAuthString, propertyName, propertyValue, "string");
                     string sPutMIKSiamXmlR = FormatXMLString(mikSiamXmlRollBack.GetXMLString(), true);

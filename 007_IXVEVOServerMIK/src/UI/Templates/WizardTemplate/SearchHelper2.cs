@@ -27,7 +27,10 @@ namespace IXVEVO.Server.MIK.UI.Templates.WizardTemplate
         public static void HighLightControlText(UIElement element, string searchText)
         {
             TextBlock textBlock = element as TextBlock;
-            if (textBlock == null || textBlock.Tag != null || string.IsNullOrEmpty(searchText)) return;
+            if (textBlock == null || textBlock.Tag != null || string.IsNullOrEmpty(searchText))
+            {
+                return;
+            }
             string text = textBlock.Text;
             textBlock.Inlines.Clear();
             int start = 0, index;
@@ -43,7 +46,10 @@ namespace IXVEVO.Server.MIK.UI.Templates.WizardTemplate
         public static void GetOriginalBackground(UIElement element)
         {
             TextBlock textBlock = element as TextBlock;
-            if (textBlock == null || textBlock.Tag != null) return;
+            if (textBlock == null || textBlock.Tag != null)
+            {
+                return;
+            }
             string text = textBlock.Text;
             textBlock.Inlines.Clear();
             textBlock.Inlines.Add(new Run(text));

@@ -62,7 +62,10 @@ namespace IXVEVO.Server.MIK.UI.Templates.WizardTemplate
         private void NavigationController_SelectedNodeChanged(object sender, EventArgs e)
         {
             NavigationNode2 selectedNode = ((NavigationController2)sender).SelectedNode;
-            if (selectedNode == null) return;
+            if (selectedNode == null)
+            {
+                return;
+            }
 
             ShowSelectedNode(selectedNode);
 
@@ -75,11 +78,17 @@ namespace IXVEVO.Server.MIK.UI.Templates.WizardTemplate
 
         private static TreeViewItem FindTreeItem(ItemsControl parent, NavigationNode2 node)
         {
-            if (parent.ItemContainerGenerator.ContainerFromItem(node) is TreeViewItem item) return item;
+            if (parent.ItemContainerGenerator.ContainerFromItem(node) is TreeViewItem item)
+            {
+                return item;
+            }
             foreach (object child in parent.Items)
             {
                 if (parent.ItemContainerGenerator.ContainerFromItem(child) is TreeViewItem childItem
-                    && FindTreeItem(childItem, node) is TreeViewItem found) return found;
+                    && FindTreeItem(childItem, node) is TreeViewItem found)
+                {
+                    return found;
+                }
             }
             return null;
         }
