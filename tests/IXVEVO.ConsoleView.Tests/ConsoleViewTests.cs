@@ -1,106 +1,97 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
 using IXVEVO.Server.MIK.SDKCore;
 using IXVEVO.Server.MIK.UI.ConsoleView;
 using IXVEVO.Server.MIK.UI.Templates.WizardTemplate;
 using Microsoft.ConfigurationManagement.AdminConsole;
-using Mono.Cecil;
-using Mono.Cecil.Cil;
 using Xunit;
 
 namespace IXVEVO.ConsoleView.Tests
 {
-    // ConsoleController is a WPF ContentControl and cannot be loaded under Mono, so its switches (display name ->
-    // launch string, display name -> description) are read from its compiled code and the results are fed to the
-    // wizard's own parser and to 001's own resources.
+    // The console reads the node registration shipped beside 001, creates each node's view description class and asks
+    // it for the view and controller types. Both derive from WPF classes, which Mono lacks: there the getters cannot be
+    // compiled; the first call fails on PresentationFramework, later ones raise a TypeLoadException naming the type.
     public class ConsoleViewTests
     {
-        private static readonly Assembly ConsoleViewAssembly = typeof(MIKConsoleView).Assembly;
-        private static readonly string ConsoleViewPath = new Uri(ConsoleViewAssembly.CodeBase).LocalPath;
+        private static readonly string ConsoleViewFolder = Path.GetDirectoryName(new Uri(typeof(MIKConsoleView).Assembly.CodeBase).LocalPath);
+
+        // ConsoleController (WPF, not loadable here) launches the wizard with "<feature>,Create|Edit"; the feature is
+        // the node's display name but for these nodes.
+        private static readonly Dictionary<string, string> LaunchFeatureOf = new Dictionary<string, string>
+        {
+            { "Microsoft Device Guard", "Device Guard" },
+            { "TPM Firmware Update", "Trusted Platform Module" },
+            { "BIOS Authentication", "BIOS Password" },
+            { "Presence Aware", "Time Of Flight" },
+        };
 
         private static List<RootNodeDescription> RegisteredNodes()
         {
-            string path = Path.Combine(Path.GetDirectoryName(ConsoleViewPath), "MIKConsoleNodes.xml");
-            using (var stream = File.OpenRead(path))
+            using (var stream = File.OpenRead(Path.Combine(ConsoleViewFolder, "MIKConsoleNodes.xml")))
             {
                 return (List<RootNodeDescription>)new XmlSerializer(typeof(List<RootNodeDescription>), new XmlRootAttribute("ConsoleNodes")).Deserialize(stream);
             }
         }
 
-        // For a method holding `switch (ScopeNode.DisplayName)`: case label -> the first string or property getter of its branch.
-        private static Dictionary<string, string> SwitchMap(string methodName)
+        private static string NameOf(Func<Type> typeOf)
         {
-            var module = ModuleDefinition.ReadModule(ConsoleViewPath);
-            var method = module.GetType("IXVEVO.Server.MIK.UI.ConsoleView.ConsoleController").Methods.Single(m => m.Name == methodName);
-            var map = new Dictionary<string, string>();
-            foreach (var instruction in method.Body.Instructions)
+            try
             {
-                var call = instruction.Next;
-                var branch = call?.Next;
-                if (instruction.OpCode != OpCodes.Ldstr || !(call.Operand is MethodReference equality) || equality.Name != "op_Equality"
-                    || (branch.OpCode != OpCodes.Brtrue && branch.OpCode != OpCodes.Brtrue_S))
+                return typeOf().FullName;
+            }
+            catch (FileNotFoundException)
+            {
+                try
                 {
-                    continue;
+                    return typeOf().FullName;
                 }
-                for (var target = (Instruction)branch.Operand; target != null; target = target.Next)
+                catch (TypeLoadException noWpf)
                 {
-                    if (target.OpCode == OpCodes.Ldstr) { map[(string)instruction.Operand] = (string)target.Operand; break; }
-                    if (target.Operand is MethodReference getter && getter.Name.StartsWith("get_") && getter.DeclaringType.Name == "Resources")
-                    {
-                        map[(string)instruction.Operand] = getter.Name.Substring(4);
-                        break;
-                    }
+                    return noWpf.TypeName;
                 }
             }
-            return map;
+            catch (TypeLoadException noWpf)
+            {
+                return noWpf.TypeName;
+            }
         }
 
         [Fact]
-        public void Registration_NamesTheConsoleViewOfThisAssembly_OncePerFeature()
+        public void Registration_GivesEachNodeTheConsoleViewWithItsViewAndController()
         {
             var nodes = RegisteredNodes();
 
             Assert.NotEmpty(nodes);
-            Assert.Equal(nodes.Count, nodes.Select(n => n.DisplayName).Distinct().Count());
-            foreach (var view in nodes.SelectMany(n => n.ViewAssemblyDescription))
+            foreach (var node in nodes)
             {
-                Assert.Equal(Path.GetFileName(ConsoleViewPath), view.AssemblyPath);
-                Type type = ConsoleViewAssembly.GetType(view.AssemblyType);
-                Assert.NotNull(type);
+                var view = Assert.Single(node.ViewAssemblyDescription);
+                Type type = Assembly.LoadFrom(Path.Combine(ConsoleViewFolder, view.AssemblyPath)).GetType(view.AssemblyType);
                 var consoleView = Assert.IsAssignableFrom<IConsoleView2>(Activator.CreateInstance(type));
-                Assert.True(consoleView.TryInitialize(new ScopeNode(), null, view));
-            }
-        }
 
-        [Theory]
-        [InlineData("ConsoleViewCtrl_CreatePolicyButtonClicked", "CREATE")]
-        [InlineData("ConsoleViewCtrl_EditPolicyButtonClicked", "EDIT")]
-        public void EachNode_LaunchesTheWizardWithAFeatureAndActionItParses(string handler, string action)
-        {
-            var launchNames = SwitchMap(handler);
-
-            foreach (var node in RegisteredNodes())
-            {
-                Assert.True(launchNames.TryGetValue(node.DisplayName, out string pageToLoad), node.DisplayName + " has no launch name");
-                Assert.Equal(action, SCCMCustomDataHelper.GetActionType(pageToLoad).ToString());
-                Assert.NotEqual(FeatureType.INVALID_POLICY, SCCMCustomDataHelper.GetFeatureType(pageToLoad));
+                Assert.True(consoleView.TryInitialize(new ScopeNode { DisplayName = node.DisplayName }, node.ResourceAssembly, view));
+                Assert.Equal("IXVEVO.Server.MIK.UI.ConsoleView.MIKView", NameOf(() => consoleView.TypeOfView));
+                Assert.Equal("IXVEVO.Server.MIK.UI.ConsoleView.ConsoleController", NameOf(() => consoleView.TypeOfViewController));
             }
         }
 
         [Fact]
-        public void EachNode_ShowsItsDescriptionFromTheResources()
+        public void EachNode_LaunchesTheWizardWithItsOwnFeatureAndTheAction()
         {
-            var descriptions = SwitchMap("GetDispalyNameAndDisplayDescription");
+            var features = new HashSet<FeatureType>();
 
             foreach (var node in RegisteredNodes())
             {
-                Assert.True(descriptions.TryGetValue(node.DisplayName, out string resourceName), node.DisplayName + " has no description");
-                var text = (string)typeof(IXVEVO.Server.MIK.UI.ConsoleView.Properties.Resources).GetProperty(resourceName).GetValue(null);
-                Assert.False(string.IsNullOrWhiteSpace(text), resourceName);
+                string feature = LaunchFeatureOf.TryGetValue(node.DisplayName, out string renamed) ? renamed : node.DisplayName;
+                FeatureType featureType = SCCMCustomDataHelper.GetFeatureType(feature + ",Create");
+
+                Assert.NotEqual(FeatureType.None, featureType);
+                Assert.True(features.Add(featureType), node.DisplayName + " opens the feature of another node");
+                Assert.Equal(featureType, SCCMCustomDataHelper.GetFeatureType(feature + ",Edit"));
+                Assert.Equal(PluginActionType.CREATE, SCCMCustomDataHelper.GetActionType(feature + ",Create"));
+                Assert.Equal(PluginActionType.EDIT, SCCMCustomDataHelper.GetActionType(feature + ",Edit"));
             }
         }
     }

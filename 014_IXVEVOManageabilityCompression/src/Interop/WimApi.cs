@@ -21,22 +21,22 @@ namespace IXVEVO.Manageability.Compression.Interop
     {
         private const string WimgApi = "wimgapi.dll";
 
-        [DllImport(WimgApi, CharSet = CharSet.Unicode, SetLastError = true)]
+        [DllImport(WimgApi, EntryPoint = "WIMCreateFile", CharSet = CharSet.Unicode, SetLastError = true)]
         public static extern nint WimCreateFile(string wimPath, uint desiredAccess, uint creationDisposition,
             uint flagsAndAttributes, uint compressionType, out uint creationResult);
 
-        [DllImport(WimgApi, CharSet = CharSet.Unicode, SetLastError = true)]
+        [DllImport(WimgApi, EntryPoint = "WIMCaptureImage", CharSet = CharSet.Unicode, SetLastError = true)]
         public static extern nint WimCaptureImage(nint wimHandle, string path, uint captureFlags);
 
-        [DllImport(WimgApi, SetLastError = true)]
+        [DllImport(WimgApi, EntryPoint = "WIMCloseHandle", SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool WimCloseHandle(nint handle);
 
-        [DllImport(WimgApi, CharSet = CharSet.Unicode, SetLastError = true)]
+        [DllImport(WimgApi, EntryPoint = "WIMMountImage", CharSet = CharSet.Unicode, SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool WimMountImage(string mountPath, string wimFileName, uint imageIndex, string tempPath);
 
-        [DllImport(WimgApi, CharSet = CharSet.Unicode, SetLastError = true)]
+        [DllImport(WimgApi, EntryPoint = "WIMUnmountImage", CharSet = CharSet.Unicode, SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool WimUnmountImage(string mountPath, string wimFileName, uint imageIndex,
             [MarshalAs(UnmanagedType.Bool)] bool commitChanges);
