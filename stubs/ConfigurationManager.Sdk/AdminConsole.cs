@@ -21,7 +21,11 @@ namespace Microsoft.ConfigurationManagement.AdminConsole
         public object SnapIn { get; set; }
     }
 
-    public class ActionDescription { }
+    /// <summary>An action on a node; EnabledCheck names the static method of AssemblyType that the console asks whether the action is enabled.</summary>
+    public class ActionDescription : AssemblyDescription
+    {
+        public string EnabledCheck { get; set; }
+    }
 
     public class AssemblyDescription
     {
@@ -51,6 +55,7 @@ namespace Microsoft.ConfigurationManagement.AdminConsole
         public NodeImagesDescription ImagesDescription { get; set; }
         public AssemblyDescription ResourceAssembly { get; set; }
         public List<ViewAssemblyDescription> ViewAssemblyDescription { get; set; }
+        public List<ActionDescription> ActionDescription { get; set; }
     }
 
     public class NodeNavigationAliasDescription

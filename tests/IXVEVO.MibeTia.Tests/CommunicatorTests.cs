@@ -35,16 +35,27 @@ namespace IXVEVO.MibeTia.Tests
         private static string[] Names(JObject devices) => devices["DeviceList"].Select(d => (string)d["Name"]).OrderBy(n => n).ToArray();
 
         [Fact]
-        public async Task Summary_CountsClientDevicesOfTheSiteOnceEach()
+        public async Task SiteSummary_CountsClientDevicesOnceEachAndDrillsIntoAHealthBucket()
         {
-            var counts = await Call(cb => Dashboard().GetAllDeviceCount(cb));
+            // The plug-in dashboard node's script object once a collection is configured (DashboardController).
+            var dashboard = new ScriptAndServerCommunicator(InventorySite.Connection);
 
+            var labels = await Call(cb => dashboard.GetConfiguredPluginDashboardLabels(cb));
+            Assert.Equal("Devices Health Status", (string)labels["HealthStatus"]);
+            var counts = await Call(cb => dashboard.GetAllDeviceCount(cb));
             Assert.Null(counts["Error"]);
             Assert.Equal(new[] { 1, 1, 1, 1 }, counts["DeviceHealthCounts"].ToObject<int[]>()); // good, fair, poor, no data
             Assert.Equal(new[] { 1, 1 }, counts["DeviceInstallationsSuccessCounts"].ToObject<int[]>());
             Assert.Equal(new[] { 1, 0 }, counts["DeviceInstallationsFailureCounts"].ToObject<int[]>());
             Assert.Equal(new[] { 0, 1 }, counts["DeviceActionRequiredCounts"].ToObject<int[]>());
             Assert.Equal(new[] { "Good", "Fair", "Poor", "No Data" }, counts["DeviceHealthLabels"].ToObject<string[]>());
+
+            // The page's drill-down on the "Poor" bucket: a device of a collection no dashboard is open for.
+            var (poor, tableLabels) = await CallTable(cb => dashboard.CreateDeviceList("\"7\"", "\"DeviceHealthCounts\"", cb));
+            Assert.Equal(new[] { "KIOSK-01" }, Names(poor));
+            Assert.Equal("Lumen AiO 24", (string)poor["DeviceList"][0]["Model"]);
+            Assert.Equal("Devices", (string)tableLabels["SelectedContainer"]);
+            Assert.Equal(JTokenType.Null, tableLabels["CollectionName"].Type);
         }
 
         [Fact]
@@ -55,7 +66,7 @@ namespace IXVEVO.MibeTia.Tests
             Assert.Equal("Image Assist Pilots", (string)labels["CollectionName"]);
             Assert.Equal(new[] { "PC-ALPHA", "PC-BRAVO", "PC-CHARLIE" }, Names(devices));
             var alpha = devices["DeviceList"].Single(d => (string)d["Name"] == "PC-ALPHA");
-            Assert.Equal("EliteBook 840", (string)alpha["Model"]);
+            Assert.Equal("Aster 14", (string)alpha["Model"]);
             Assert.Equal("Q78 Ver. 01.10", (string)alpha["BiosVersion"]);
             Assert.Equal("SN-ALPHA", (string)alpha["SerialNumber"]);
             Assert.Equal("Good", (string)alpha["DeviceHealthLabel"]);
@@ -66,14 +77,10 @@ namespace IXVEVO.MibeTia.Tests
         }
 
         [Fact]
-        public async Task DrillDown_ListsTheBucketsDevicesAndRepeatsWithoutDuplicates()
+        public async Task DrillDown_OnACountBucketRepeatsWithoutDuplicates()
         {
-            var dashboard = Dashboard();
+            var dashboard = new ScriptAndServerCommunicator(InventorySite.Connection);
             await Call(cb => dashboard.GetAllDeviceCount(cb));
-
-            var (fair, labels) = await CallTable(cb => dashboard.CreateDeviceList("\"6\"", "\"DeviceHealthCounts\"", cb));
-            Assert.Equal(new[] { "PC-BRAVO" }, Names(fair));
-            Assert.Equal("Devices", (string)labels["SelectedContainer"]);
 
             var (failed, _) = await CallTable(cb => dashboard.CreateDeviceList("CriticalInstallationsFailureCount", "DeviceInstallationsFailureCounts", cb));
             var (failedAgain, _) = await CallTable(cb => dashboard.CreateDeviceList("CriticalInstallationsFailureCount", "DeviceInstallationsFailureCounts", cb));
@@ -88,7 +95,7 @@ namespace IXVEVO.MibeTia.Tests
             await CallTable(cb => dashboard.CreateDeviceListBasedOnCollectionId(InventorySite.Pilots, "Image Assist Pilots", cb));
 
             // PC-BRAVO is 16777220; PC-ALPHA's 6777220 is a substring of it and must not match.
-            var found = await Call(cb => dashboard.CreateFilterDeviceDataList("ZBook", cb));
+            var found = await Call(cb => dashboard.CreateFilterDeviceDataList("Vireo", cb));
             Assert.Equal(new[] { "PC-BRAVO" }, Names(found));
 
             var cleared = await Call(cb => dashboard.CreateFilterDeviceDataList("", cb));

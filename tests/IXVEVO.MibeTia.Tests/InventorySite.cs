@@ -35,10 +35,10 @@ namespace IXVEVO.MibeTia.Tests
             Summary(connection, "16777220", "6", "Failure", "PROTECTED_BY_PASSWORD", ("CriticalInstallationsFailureCount", 1), ("RecommendedActionRequiredCount", 3));
             Summary(connection, "16777222", "7", "Success", "BIOS_NOT_PROTECTED", ("RecommendedInstallationsSuccessCount", 1));
 
-            System(connection, "6777220", "PC-ALPHA", "EliteBook 840", "Q78 Ver. 01.10", "SN-ALPHA");
-            System(connection, "16777220", "PC-BRAVO", "ZBook Fury", "T95 Ver. 01.02", "SN-BRAVO");
-            System(connection, "16777221", "PC-CHARLIE", "ProDesk 600", "P21 Ver. 02.00", "SN-CHARLIE");
-            System(connection, "16777222", "KIOSK-01", "EliteOne 800", "Q26 Ver. 01.01", "SN-KIOSK");
+            System(connection, "6777220", "PC-ALPHA", "Aster 14", "Q78 Ver. 01.10", "SN-ALPHA");
+            System(connection, "16777220", "PC-BRAVO", "Vireo Studio", "T95 Ver. 01.02", "SN-BRAVO");
+            System(connection, "16777221", "PC-CHARLIE", "Cobalt Tower 6", "P21 Ver. 02.00", "SN-CHARLIE");
+            System(connection, "16777222", "KIOSK-01", "Lumen AiO 24", "Q26 Ver. 01.01", "SN-KIOSK");
             Save(connection, "SMS_G_System_OPERATING_SYSTEM", new Dictionary<string, object> { { "ResourceID", "6777220" }, { "BuildNumber", "19045" }, { "Caption", "Windows 10 Enterprise" } });
             Save(connection, "SMS_G_System_BASEBOARD", new Dictionary<string, object> { { "ResourceID", "6777220" }, { "Product", "8723" } });
 
@@ -80,7 +80,7 @@ namespace IXVEVO.MibeTia.Tests
 
         private static void System(ConnectionManagerBase connection, string id, string name, string model, string bios, string serial)
         {
-            Save(connection, "SMS_G_System_COMPUTER_SYSTEM", new Dictionary<string, object> { { "ResourceID", id }, { "Name", name }, { "Model", model }, { "Manufacturer", "HP" }, { "SystemType", "x64-based PC" } });
+            Save(connection, "SMS_G_System_COMPUTER_SYSTEM", new Dictionary<string, object> { { "ResourceID", id }, { "Name", name }, { "Model", model }, { "Manufacturer", "IXVEVO" }, { "SystemType", "x64-based PC" } });
             Save(connection, "SMS_G_System_PC_BIOS", new Dictionary<string, object> { { "ResourceID", id }, { "SMBIOSBIOSVersion", bios }, { "SerialNumber", serial } });
         }
 

@@ -11,7 +11,7 @@ using Plugin.MibeTia.Entities;
 namespace Plugin.MibeTia.PluginDashboard
 {
     /// <summary>
-    /// Shows the dashboard page of the selected collection in a browser whose script object is a ScriptAndServerCommunicator.
+    /// Shows the dashboard page of the selected collection (or the summary of all, on the plug-in dashboard node) in a browser whose script object is a ScriptAndServerCommunicator.
     /// </summary>
     public class DashboardController : OverviewControllerBase
     {
@@ -22,7 +22,7 @@ namespace Plugin.MibeTia.PluginDashboard
             base.EndInit();
             if (!SerilogInitialize.IsLogExist()) { SerilogInitialize.SerilogInit("PatchAssistantLog.log"); }
 
-            var collectionName = ScopeNode.DisplayName.StartsWith(NodePrefix) ? ScopeNode.DisplayName.Substring(NodePrefix.Length) : ScopeNode.DisplayName;
+            var collectionName = ScopeNode.DisplayName.StartsWith(NodePrefix) ? ScopeNode.DisplayName.Substring(NodePrefix.Length) : null; // null: the plug-in dashboard node
             var configurationManager = new ConfigurationManagerConnection(ConnectionManager);
             ConfiguredCollections.SiteCollections = new HardwareInventory(configurationManager)
                 .GetDeviceSummary("SELECT CollectionID, Name FROM SMS_Collection")
@@ -34,9 +34,11 @@ namespace Plugin.MibeTia.PluginDashboard
             var browser = new WebBrowser
             {
                 Dock = DockStyle.Fill,
-                ObjectForScripting = configured
-                    ? new ScriptAndServerCommunicator(collectionName, configurationManager)
-                    : new ScriptAndServerCommunicator(collectionName),
+                ObjectForScripting = collectionName == null
+                    ? (ConfiguredCollections.Load().Count > 0 ? new ScriptAndServerCommunicator(configurationManager) : new ScriptAndServerCommunicator())
+                    : configured
+                        ? new ScriptAndServerCommunicator(collectionName, configurationManager)
+                        : new ScriptAndServerCommunicator(collectionName),
                 DocumentText = ReadPage("Dashboard.html")
                     .Replace("\"##COLLECTION##\"", JsonConvert.SerializeObject(new { id = configured ? collectionId : null, name = collectionName }))
             };
