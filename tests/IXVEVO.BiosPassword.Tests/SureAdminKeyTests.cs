@@ -32,7 +32,8 @@ namespace IXVEVO.BiosPassword.Tests
             Assert.True(File.Exists(file));
             using (var bitmap = new Bitmap(file))
             {
-                var result = new ZXing.BarcodeReader().Decode(bitmap);
+                // the file holds the code alone; read as such, the dense code survives the JPEG's loss
+                var result = new ZXing.BarcodeReader { Options = { PureBarcode = true } }.Decode(bitmap);
                 Assert.NotNull(result);
                 var qr = JsonConvert.DeserializeObject<Dictionary<string, string>>(result.Text);
                 Assert.Equal("lab-key", qr["KeyName"]);

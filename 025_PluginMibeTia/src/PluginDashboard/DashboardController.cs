@@ -30,17 +30,18 @@ namespace Plugin.MibeTia.PluginDashboard
                 .ToList();
             var collectionId = ConfiguredCollections.SiteCollections.FirstOrDefault(c => c.CollectionName == collectionName)?.CollectionId;
 
-            var configured = collectionId != null && ConfiguredCollections.IsConfigured(collectionId);
+            // the plug-in dashboard node: configured once any collection is
+            var configured = collectionName == null ? ConfiguredCollections.Load().Count > 0 : collectionId != null && ConfiguredCollections.IsConfigured(collectionId);
             var browser = new WebBrowser
             {
                 Dock = DockStyle.Fill,
                 ObjectForScripting = collectionName == null
-                    ? (ConfiguredCollections.Load().Count > 0 ? new ScriptAndServerCommunicator(configurationManager) : new ScriptAndServerCommunicator())
+                    ? (configured ? new ScriptAndServerCommunicator(configurationManager) : new ScriptAndServerCommunicator())
                     : configured
                         ? new ScriptAndServerCommunicator(collectionName, configurationManager)
                         : new ScriptAndServerCommunicator(collectionName),
                 DocumentText = ReadPage("Dashboard.html")
-                    .Replace("\"##COLLECTION##\"", JsonConvert.SerializeObject(new { id = configured ? collectionId : null, name = collectionName }))
+                    .Replace("\"##COLLECTION##\"", JsonConvert.SerializeObject(new { id = configured ? collectionId : null, name = collectionName, configured }))
             };
             Content = new WindowsFormsHost { Child = browser };
         }
