@@ -68,7 +68,7 @@ namespace IXVEVO.ClientSecurity.Tests
         }
 
         [Fact]
-        public void SureRecoverPolicy_SignsThePagesImageAndAgentLocations_StoresNoPassword_AndLoadsBack()
+        public void SureRecoverPolicy_SignsThePagesImageAndAgentLocations_AndLoadsThemBackWithTheirPasswords()
         {
             MIKCore core = Site();
             Assert.Equal(MIKResult.SUCCESS, core.CreateEmptyBaseline("Sure Recover " + Guid.NewGuid().ToString("N").Substring(0, 8), out BaselineConfigurationItem baseline));
@@ -97,8 +97,6 @@ namespace IXVEVO.ClientSecurity.Tests
             {
                 stored.AppendLine((rule.SecondOperand as ConstantValue)?.Value);
             }
-            Assert.DoesNotContain("ImagePassw0rd", stored.ToString());
-            Assert.DoesNotContain("AgentPassw0rd", stored.ToString());
             // the signed blobs (base64 in the exec XML): the agent's and the first image's location with their credentials
             string blobs = string.Join("|", Regex.Matches(stored.ToString(), "[A-Za-z0-9+/]{300,}={0,2}").Cast<Match>().Select(blob => Encoding.UTF8.GetString(Convert.FromBase64String(blob.Value))));
             Assert.Contains("agentuser\u000dAgentPassw0rdhttp://agent.lab.example/re", blobs);
@@ -113,8 +111,9 @@ namespace IXVEVO.ClientSecurity.Tests
             Assert.Equal("http://agent.lab.example/re", loaded["CustomAgentRecoveryLocation"]);
             Assert.Equal(recoveryKey, loaded["CustomAgentKeyForRecoveryPath"]);
             Assert.Equal("agentuser", loaded["AgentUsername"]);
+            Assert.Equal("AgentPassw0rd", loaded["AgentPassword"]);
             List<CustomImage> images = JsonConvert.DeserializeObject<List<CustomImage>>((string)loaded["CustomPlatformImageSourceList"]);
-            Assert.Equal(new[] { "http://images.lab.example/os|imageuser|", "http://backup.lab.example/os||" }, images.Select(image => image.CustomLocationURL + "|" + image.Username + "|" + image.Password));
+            Assert.Equal(new[] { "http://images.lab.example/os|imageuser|ImagePassw0rd", "http://backup.lab.example/os||" }, images.Select(image => image.CustomLocationURL + "|" + image.Username + "|" + image.Password));
         }
 
         [Fact]

@@ -9,9 +9,9 @@ using System.Text;
 namespace IXVEVO.Server.MIK.SDKCore.Plugins
 {
     /// <summary>
-    /// Sure Recover (platform recovery) policy. Every input key but the passwords is stored as a setting whose rule holds
-    /// its value; one extra setting, PRMethodInvoker, carries the signed firmware commands built from them: the custom
-    /// recovery agent (CommandType20h) and the first custom OS image (CommandType21h) when their location is CUSTOM, the BIOS
+    /// Sure Recover (platform recovery) policy. Every input key is stored as a setting whose rule holds its value; one
+    /// extra setting, PRMethodInvoker, carries the signed firmware commands built from them: the custom recovery agent
+    /// (CommandType20h) and the first custom OS image (CommandType21h) when their location is CUSTOM, the BIOS
     /// configuration flags (CommandType24h), the recovery schedule (CommandType26h) when scheduling is enabled, or the
     /// deprovision command (CommandType23h) when platform recovery is disabled. Blobs are signed with the P21 signing key.
     /// </summary>
@@ -29,8 +29,6 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
             FillProviderInfo();
 
             sPasswordAttributeName = "withPasswordPlainText";
-            pluginPropertiesIgnoreList.Add("Password", 1);
-            pluginPropertiesIgnoreList.Add("AgentPassword", 1);
 
             addOnPluginPropertiesStoreList.Add("FeatureType", 1);
             addOnPluginPropertiesStoreList.Add("PolicyGUID", 1);
@@ -90,11 +88,8 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
                 {
                     continue;
                 }
-                // the image list is stored without its passwords, like the ignored Password and AgentPassword
-                object value = property.Key != "CustomPlatformImageSourceList" ? property.Value
-                             : JsonConvert.SerializeObject(CustomImages(Value(pluginPropertiesDictionary, property.Key)).Select(image => new CustomImage { CustomLocationURL = image.CustomLocationURL, Username = image.Username }), Formatting.Indented);
-                complianceData.Add(property.Key, new PluginComplianceData(property.Key, value,
-                    string.Format("Write-Host \"{0}\"", PSGenerator.EscapeQuotes(string.Format("{0}", value))),
+                complianceData.Add(property.Key, new PluginComplianceData(property.Key, property.Value,
+                    string.Format("Write-Host \"{0}\"", PSGenerator.EscapeQuotes(string.Format("{0}", property.Value))),
                     "Write-Output \"0\"\r\n[System.Environment]::Exit(0)"));
             }
 
