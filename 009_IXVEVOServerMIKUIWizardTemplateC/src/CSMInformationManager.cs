@@ -42,21 +42,77 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
             bl = (BaselineConfigurationItem)configurationBaseline;
 
             this.mikCore = mikCore;
+           
+            LogService.GetInstance().Info("Saving {0} Feature  =", MIKPlugin.GetPluginName(FeatureType.ClientSecurity));
 
-            // The dictionaries this plug-in edits: client security, Sure Run, Sure Recover and P21 provisioning.
-            // A feature the baseline already holds is modified, one it doesn't hold yet (also when editing) is created.
-            foreach (var feature in dictionaryMap)
+            if (editFlag)
             {
-                LogService.GetInstance().Info("Saving {0} Feature  =", MIKPlugin.GetPluginName(feature.Key));
-
-                MIKResult result = BaselineHelper.IsPolicyPresent(feature.Key, bl, mikCore)
-                    ? mikCore.ModifyPolicy(feature.Key, bl, feature.Value)
-                    : mikCore.CreatePolicy(feature.Key, bl, feature.Value);
-                if (result != MIKResult.Success)
+                if (mikCore.ModifyPolicy(FeatureType.ClientSecurity, configurationBaseline, dictionaryMap[FeatureType.ClientSecurity]) != MIKResult.Success)
                 {
-                    failedPolicies.Add(MIKPlugin.GetPluginName(feature.Key));
+                    failedPolicies.Add(MIKPlugin.GetPluginName(FeatureType.ClientSecurity));
                 }
             }
+            else if (mikCore.CreatePolicy(FeatureType.ClientSecurity, configurationBaseline, dictionaryMap[FeatureType.ClientSecurity]) != MIKResult.Success)
+            {
+                failedPolicies.Add(MIKPlugin.GetPluginName(FeatureType.ClientSecurity));
+            }
+
+            //For Manage Secure Boot 
+            if (BaselineHelper.IsPolicyPresent(FeatureType.PlatformRecovery, bl, mikCore))
+            {
+                if (mikCore.ModifyPolicy(FeatureType.PlatformRecovery, configurationBaseline, dictionaryMap[FeatureType.PlatformRecovery]) != MIKResult.Success)
+                {
+                    failedPolicies.Add(MIKPlugin.GetPluginName(FeatureType.PlatformRecovery));
+                }
+            }
+            else if (mikCore.CreatePolicy(FeatureType.PlatformRecovery, configurationBaseline, dictionaryMap[FeatureType.PlatformRecovery]) != MIKResult.Success)
+            {
+                failedPolicies.Add(MIKPlugin.GetPluginName(FeatureType.PlatformRecovery));
+            }
+
+            MIKResult bitlockerResult;
+            if (editFlag)
+            {
+                bitlockerResult = mikCore.ModifyPolicy(FeatureType.HEP, configurationBaseline, dictionaryMap[FeatureType.HEP]);
+                if (bitlockerResult == MIKResult.PluginNotFound) // For TPM UnOwned get NotProcessed error.
+                {
+                    bitlockerResult = mikCore.CreatePolicy(FeatureType.HEP, configurationBaseline, dictionaryMap[FeatureType.HEP]);
+                }
+            }
+            else
+            {
+                bitlockerResult = mikCore.CreatePolicy(FeatureType.HEP, configurationBaseline, dictionaryMap[FeatureType.HEP]);
+                if (bitlockerResult == MIKResult.SAME_FEATURE_TYPE_POLICY_ALREADY_EXISTS)// For TPM UnOwned get NotProcessed error.
+                {
+                    bitlockerResult = mikCore.ModifyPolicy(FeatureType.HEP, configurationBaseline, dictionaryMap[FeatureType.HEP]);
+                }
+            }
+            if (bitlockerResult != MIKResult.Success)
+            {
+                failedPolicies.Add(MIKPlugin.GetPluginName(FeatureType.HEP));
+            }
+            MIKResult deviceGuardResult;
+            if (editFlag)
+            {
+                deviceGuardResult = mikCore.ModifyPolicy(FeatureType.PreBootAuthentication, configurationBaseline, dictionaryMap[FeatureType.PreBootAuthentication]);
+                if (deviceGuardResult == MIKResult.PluginNotFound) // For TPM UnOwned get NotProcessed error.
+                {
+                    deviceGuardResult = mikCore.CreatePolicy(FeatureType.PreBootAuthentication, configurationBaseline, dictionaryMap[FeatureType.PreBootAuthentication]);
+                }
+            }
+            else
+            {
+                deviceGuardResult = mikCore.CreatePolicy(FeatureType.PreBootAuthentication, configurationBaseline, dictionaryMap[FeatureType.PreBootAuthentication]);
+                if (deviceGuardResult == MIKResult.SAME_FEATURE_TYPE_POLICY_ALREADY_EXISTS) // For TPM UnOwned get NotProcessed error.
+                {
+                    deviceGuardResult = mikCore.ModifyPolicy(FeatureType.PreBootAuthentication, configurationBaseline, dictionaryMap[FeatureType.PreBootAuthentication]);
+                }
+            }
+            if (deviceGuardResult != MIKResult.Success)
+            {
+                failedPolicies.Add(MIKPlugin.GetPluginName(FeatureType.PreBootAuthentication));
+            }
+            CommonInformationManager.UpdateBEAMDependentPolicies(FeatureType.PlatformRecovery, mikCore);
             mikCore.SaveCounters();
             
             if(failedPolicies.Count == 0)
@@ -74,19 +130,60 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
             this.mikCore = mikCore;
             failedPolicies = new List<string>();
 
-            foreach (FeatureType feature in SupportedFeatureList)
+
+            MIKResult errorUefi = mikCore.RetrievePluginProperties(FeatureType.ClientSecurity, baselineConfigurationItem, out Dictionary<string, object> dataUefi);
+
+            MIKResult errorbManager = mikCore.RetrievePluginProperties(FeatureType.HEP, baselineConfigurationItem, out Dictionary<string, object> dataBitlocker);
+
+            if(errorbManager == MIKResult.Success)
             {
-                MIKResult error = mikCore.RetrievePluginProperties(feature, bl, out Dictionary<string, object> data);
-                if (error != MIKResult.Success)
+                if (dataBitlocker.ContainsKey("Manifest"))
                 {
-                    failedPolicies.Add(MIKPlugin.GetPluginName(feature));
-                    // Without the client security policy there is nothing to edit; the others keep their defaults.
-                    if (feature == FeatureType.ClientSecurity)
-                        return false;
-                    continue;
+                    try
+                    {
+
+                        byte[] base64EncodedBytes = System.Convert.FromBase64String((string)dataBitlocker["Manifest"]);
+
+                        string data = System.Text.Encoding.UTF8.GetString(base64EncodedBytes);
+
+                        dataBitlocker["Manifest"] = data;
+                       
+                    }
+                    catch
+                    {
+                        
+                    }
+
                 }
-                data.Remove("FeatureType");
-                base[feature] = data;
+                
+            }
+            MIKResult errorD = mikCore.RetrievePluginProperties(FeatureType.PreBootAuthentication, baselineConfigurationItem, out Dictionary<string, object> dataDeviceGuard);
+
+            MIKResult errorSecureBoot = mikCore.RetrievePluginProperties(FeatureType.PlatformRecovery, baselineConfigurationItem, out Dictionary<string, object> dataSecureBoot);
+
+
+            if (errorUefi != MIKResult.Success)
+            {
+                failedPolicies.Add(MIKPlugin.GetPluginName(FeatureType.ClientSecurity));
+                return false;
+            }
+            dataUefi.Remove("FeatureType");
+            base[FeatureType.ClientSecurity] = dataUefi;
+
+            if (errorbManager == MIKResult.Success)
+            {
+                dataBitlocker.Remove("FeatureType");
+                base[FeatureType.HEP] = dataBitlocker;
+            }
+            if (errorSecureBoot == MIKResult.Success)
+            {
+                dataSecureBoot.Remove("FeatureType");
+                base[FeatureType.PlatformRecovery] = dataSecureBoot;
+            }
+            if (errorD == MIKResult.Success)
+            {
+                dataDeviceGuard.Remove("FeatureType");
+                base[FeatureType.PreBootAuthentication] = dataDeviceGuard;
             }
 
             return true;

@@ -41,6 +41,7 @@ namespace IXVEVO.ClientSecurity.Tests
             {
                 { FeatureType.ClientSecurity, new Dictionary<string, object> { { "MFAWindowsLogonEnabled", "True" }, { "LogonPolicyAdmin", "1,4,16,32,2,640,4096" }, { "PinMinLength", pinMinLength }, { "PasswordBypassMaxAttempts", (uint)5 } } },
                 { FeatureType.HEP, new Dictionary<string, object> { { "HEPEnabled", "Enabled" }, { "Manifest", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HEPManifest.xml")) } } },
+                { FeatureType.PlatformRecovery, new Dictionary<string, object> { { "PlatformRecovery", "Disable" } } },
                 { FeatureType.PreBootAuthentication, new Dictionary<string, object> { { "SigningKeyPath", "" }, { "KEKeyCertificatePath", "" }, { "P21CommandType", P21Commands.CreatePackage } } },
             };
         }
@@ -51,6 +52,8 @@ namespace IXVEVO.ClientSecurity.Tests
             MIKCore core = Site();
             Assert.Equal(MIKResult.SUCCESS, core.CreateEmptyBaseline("Client Security " + Guid.NewGuid().ToString("N").Substring(0, 8), out BaselineConfigurationItem baseline));
 
+            // the baseline already holds a P21 policy (as when the BIOS password plug-in made it): the save modifies it
+            Assert.Equal(MIKResult.SUCCESS, core.CreatePolicy(FeatureType.PreBootAuthentication, baseline, PluginDictionaries("5")[FeatureType.PreBootAuthentication]));
             var created = new CSMInformationManager(PluginDictionaries("5"));
             Assert.True(created.SavePolicy(core, baseline, PluginDictionaries("5"), out List<string> failed, false), string.Join(",", failed));
 
