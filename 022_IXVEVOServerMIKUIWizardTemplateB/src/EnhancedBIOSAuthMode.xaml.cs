@@ -365,18 +365,78 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.BiosPasswordPlugin
 
         private void SaveTolocalDrive(LocalAccessKeyConfig keyConfig)
         {
-            _modulus = SureAdminKey.SaveTolocalDrive(keyConfig, txtBoxPassphrase.Text, ExportKeyPath);
+            LocalAccessKey accessKey = LocalAccessKey.GenerateKey(keyConfig, txtBoxPassphrase.Text);
+            _modulus = Convert.ToBase64String(accessKey.GetModulusByte());
+            accessKey.SaveQRFile(ExportKeyPath, null);
         }
 
         private async Task SaveToOneDriveAsync(LocalAccessKeyConfig keyConfig)
         {
             var selected = (Dictionary<string, string>)cmbGroupName.SelectedItem;
-            _modulus = await SureAdminKey.SaveToOneDriveAsync(activeDirectory, keyConfig, txtBoxPassphrase.Text, txtBoxOneDrive.Text, txtBoxKeyName.Text, selected);
+            string filePath;
+            if (!string.IsNullOrEmpty(txtBoxOneDrive.Text))
+            {
+                filePath = txtBoxOneDrive.Text + "/" + txtBoxKeyName.Text + ".jpg";
+            }
+            else
+            {
+                filePath = txtBoxKeyName.Text + ".jpg";
+            }
+
+            LocalAccessKey accessKey = LocalAccessKey.GenerateKey(keyConfig, txtBoxPassphrase.Text);
+            _modulus = Convert.ToBase64String(accessKey.GetModulusByte());
+
+            _modulus += GetKeyEnrollmentData(filePath, selected["Name"]);
+
+            string path = Path.GetTempPath();
+            path = accessKey.SaveQRFile(path, "1 ? " + filePath + "?" + selected["Name"]);
+
+            FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
+
+            await activeDirectory.UploadFileAsync(filePath, fileStream, selected["ID"]);
         }
 
         private void SaveToKms(LocalAccessKeyConfig localAccessKeyConfig)
         {
-            _modulus = SureAdminKey.SaveToKms(activeDirectory, localAccessKeyConfig, txtBoxPassphrase.Text, txtKms.Text);
+            Uri pathUri = new Uri((txtKms.Text.EndsWith("/") ? txtKms.Text.Substring(0, txtKms.Text.Length - 1) : txtKms.Text) + "/uploadkey");
+            string content = "2?{\"V\": \"1\",\"KMS\": {\"URL\": \"" + txtKms.Text + "\"}}";
+
+            LocalAccessKey accessKey = LocalAccessKey.GenerateKey(localAccessKeyConfig, txtBoxPassphrase.Text);
+            _modulus = Convert.ToBase64String(accessKey.GetModulusByte());
+            _modulus += Convert.ToBase64String(Encoding.ASCII.GetBytes(content));
+
+            AzureKms azureKms = new AzureKms
+            {
+                AADRevocation = localAccessKeyConfig.AADRevocation,
+                CanExport = localAccessKeyConfig.CanExport,
+                CanModKeyBkup = localAccessKeyConfig.CanModKeyBkup,
+                KeyAlgo = localAccessKeyConfig.KeyAlgo,
+                KeyBkupEn = localAccessKeyConfig.KeyBkupEn,
+                KeyName = localAccessKeyConfig.KeyName,
+                KeyExp = localAccessKeyConfig.KeyExp,
+                KeyEnrollmentData = content,
+                KeyId = Convert.ToBase64String(accessKey.GetKeyId()),
+                PvtKey = accessKey.GeneratePrivateKey(content),
+                Type = localAccessKeyConfig.Type,
+                Ver = localAccessKeyConfig.Version
+            };
+            activeDirectory.PostToKms(pathUri, JsonConvert.SerializeObject(azureKms));
+        }
+
+        private string GetKeyEnrollmentData(string fullFilePath, string groupName)
+        {
+            string unencryptedPayload = "1?" + fullFilePath + "?" + groupName;
+            byte[] unencryptedBytes = Encoding.ASCII.GetBytes(unencryptedPayload);
+
+            if (unencryptedBytes.Length > 300)
+            {
+                throw new ArgumentException("String too long");
+            }
+            else
+            {
+                // fits ok return this for QR
+                return Convert.ToBase64String(unencryptedBytes);
+            }
         }
 
         private bool ValidateInputControls()
