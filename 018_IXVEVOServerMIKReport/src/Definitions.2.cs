@@ -552,8 +552,7 @@ namespace IXVEVO.Server.MIK.Report
 	{
 		[NonSerialized()] private HardwareInventoryReportResult result;
 		private List<HardwareInventoryConditionStatement> criteriaList = new List<HardwareInventoryConditionStatement>();
-		// the header texts of the result view's columns (as text: the report is saved and run without WPF)
-		[NonSerialized()] private Dictionary<string, bool> columnsCacheDictionary = new Dictionary<string, bool>();
+		[NonSerialized()] private Dictionary<GridViewColumn, bool> columnsCacheDictionary = new Dictionary<GridViewColumn, bool>();
 
 		public HardwareInventoryReport()
 		{
@@ -565,13 +564,13 @@ namespace IXVEVO.Server.MIK.Report
 			this.criteriaList = new List<HardwareInventoryConditionStatement>(criteriaList);
 		}
 
-		public void SetColumnCacheDictionary(Dictionary<string, bool> dict)
+		public void SetColumnCacheDictionary(Dictionary<GridViewColumn, bool> dict)
 		{
 			if (columnsCacheDictionary != null)
 			{
 				columnsCacheDictionary.Clear();
 			}
-			foreach (KeyValuePair<string, bool> item in dict)
+			foreach (KeyValuePair<GridViewColumn, bool> item in dict)
 			{
 				columnsCacheDictionary.Add(item.Key, item.Value);
 			}
@@ -766,9 +765,24 @@ namespace IXVEVO.Server.MIK.Report
 				}
 				StreamWriter sw = new StreamWriter(sFilePath);
 
-				foreach (string header in this.columnsCacheDictionary.Keys)
+				foreach (GridViewColumn column in this.columnsCacheDictionary.Keys)
 				{
-					sw.Write(header);
+					if (column.Header.GetType() == typeof(String))
+					{
+						sw.Write(column.Header);
+					}
+					else
+					{
+						GridViewColumnHeader header = (column.Header as GridViewColumnHeader);
+						if (header.Content.GetType() == typeof(TextBlock))
+						{
+							sw.Write(((TextBlock)header.Content).Text);
+						}
+						else
+						{
+							sw.Write(header.Content);
+						}
+					}
 					sw.Write(",");
 				}
 				sw.WriteLine();

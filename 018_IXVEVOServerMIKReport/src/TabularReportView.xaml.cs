@@ -183,7 +183,7 @@ namespace IXVEVO.Server.MIK.Report
             dialog.ShowDialog();
             if (dialog.FileName != "")
             {
-                report.SetColumnCacheDictionary(this.columnsCacheDictionary.ToDictionary(c => HeaderText(c.Key), c => c.Value));
+                report.SetColumnCacheDictionary(this.columnsCacheDictionary);
                 if (report.Export(dialog.FileName))
                     MessageBox.Show(Properties.Resources.ExportReportSuccessMessage, Properties.Resources.toolTipExportReport);
                 else
@@ -191,20 +191,6 @@ namespace IXVEVO.Server.MIK.Report
             }
         }
 
-
-        private static string HeaderText(GridViewColumn column)
-        {
-            if (column.Header.GetType() == typeof(String))
-            {
-                return (string)column.Header;
-            }
-            GridViewColumnHeader header = (column.Header as GridViewColumnHeader);
-            if (header.Content.GetType() == typeof(TextBlock))
-            {
-                return ((TextBlock)header.Content).Text;
-            }
-            return Convert.ToString(header.Content);
-        }
 
         private void GenerateDynamicColumns(Dictionary<string, bool> additionalColumnMap)
         {

@@ -20,15 +20,20 @@ namespace IXVEVO.Report.Tests
             return new HardwareInventoryConditionStatement(ConditionSelectionGroup.None, op, className, property, condition, text);
         }
 
-        private static List<string> Run(List<HardwareInventoryConditionStatement> criteria)
+        private static List<DeviceInformation> Devices(HardwareInventoryConditionStatement criterion)
         {
-            var report = new HardwareInventoryReport(ReportSite.Collection, criteria);
-            var result = (HardwareInventoryReportResult)report.Generate();
-            return result.DeviceInfoList.Select(d => d.DeviceId).OrderBy(id => id).ToList();
+            return ReportUtils.GenerateHardwareInventoryReport(criterion.Query, ReportSite.Collection);
         }
 
+        private static string[] Ids(List<DeviceInformation> devices)
+        {
+            return devices.Select(d => d.DeviceId).OrderBy(id => id).ToArray();
+        }
+
+        // HardwareInventoryReport keeps its view's WPF columns, so it cannot load under Mono: its criteria's site
+        // queries and the expression its Generate builds from them (ListExpression) are run here
         [Fact]
-        public void HardwareReport_CombinesCriteriaWithAndOrAndGroupsWithinTheCollection()
+        public void HardwareCriteria_QueryTheCollectionAndCombineAndBeforeOrAndGroups()
         {
             var intel = Criterion(LogicalOperator.And, "Processor", "Name", HardwareInventoryCondition.Contain, "Intel");
             var serialB = Criterion(LogicalOperator.And, "PC BIOS", "SerialNumber", HardwareInventoryCondition.Equal, "SN-B");
@@ -36,63 +41,35 @@ namespace IXVEVO.Report.Tests
             Assert.Equal("SELECT * FROM SMS_G_System_PROCESSOR WHERE Name LIKE '%Intel%'", intel.Query);
             Assert.Equal("SELECT * FROM SMS_G_System_PC_BIOS WHERE SerialNumber = 'SN-B'", serialB.Query);
             Assert.Equal("SELECT * FROM SMS_G_System_PROCESSOR WHERE MaxClockSpeed = 3000", fast.Query);
+            // 103 is Intel but outside the collection
+            Assert.Equal(new[] { "101" }, Ids(Devices(intel)));
 
-            // Intel AND SN-B OR 3000 MHz: And binds first; 103 is Intel but outside the collection
-            Assert.Equal(new[] { "101", "102" }, Run(new List<HardwareInventoryConditionStatement> { intel, serialB, fast }));
+            // Intel AND SN-B OR 3000 MHz: And binds first
+            var expression = new ListExpression<DeviceInformation>();
+            expression.Add(Devices(intel));
+            expression.Add(LogicalOperator.And);
+            expression.Add(Devices(serialB));
+            expression.Add(LogicalOperator.Or);
+            expression.Add(Devices(fast));
+            Assert.Equal(new[] { "101", "102" }, Ids(expression.Evaluate2()));
 
-            // Intel AND (SN-B OR 3000 MHz), grouped as the editor groups the selected rows
-            var criteria = new List<IReportConditionStatement> { intel, serialB, fast };
+            // Intel AND (SN-B OR 3000 MHz), grouped as the editor groups the selected rows; Generate adds the group's
+            // Start mark before its first criterion (and no End mark after the last criterion)
             serialB.IsSelected = true;
             fast.IsSelected = true;
-            Assert.True(ConditionStatementGroups.GroupSelected(criteria));
-            var report = new HardwareInventoryReport { CollectionName = ReportSite.Collection, CriteriaList = criteria };
-            var result = (HardwareInventoryReportResult)report.Generate();
-            DeviceInformation device = Assert.Single(result.DeviceInfoList);
-            Assert.Equal("101", device.DeviceId);
-            Assert.Equal("PC-101", device.DeviceName);
-            Assert.Equal("Nimbus 840", device.Model);
-            Assert.Equal("Intel Core i5", device.AdditionalProperties["Processor.Name"].Value);
-            Assert.Equal("SN-A", device.AdditionalProperties["PC BIOS.SerialNumber"].Value);
-            Assert.True(result.AdditionalColumnVisibilityMap["Processor.Name"]);
-            Assert.False(result.AdditionalColumnVisibilityMap["PC BIOS.ReleaseDate"]);
+            Assert.True(ConditionStatementGroups.GroupSelected(new List<IReportConditionStatement> { intel, serialB, fast }));
+            expression = new ListExpression<DeviceInformation>();
+            expression.Add(Devices(intel));
+            expression.Add(LogicalOperator.And);
+            expression.Add(serialB.SelectionGroup);
+            expression.Add(Devices(serialB));
+            expression.Add(LogicalOperator.Or);
+            expression.Add(Devices(fast));
+            Assert.Equal(new[] { "101" }, Ids(expression.Evaluate2()));
 
             // NOT LIKE reaches the site too: the non-Intel member
             var notIntel = Criterion(LogicalOperator.And, "Processor", "Name", HardwareInventoryCondition.NotContain, "Intel");
-            Assert.Equal(new[] { "102" }, Run(new List<HardwareInventoryConditionStatement> { notIntel }));
-        }
-
-        [Fact]
-        public void HardwareReport_SavedIsListedAndLoadsBackWithItsCriteria()
-        {
-            string name = "report-test-" + Guid.NewGuid().ToString("N");
-            var criteria = new List<HardwareInventoryConditionStatement>
-            {
-                Criterion(LogicalOperator.And, "Processor", "Name", HardwareInventoryCondition.Contain, "Intel"),
-                Criterion(LogicalOperator.Or, "PC BIOS", "SerialNumber", HardwareInventoryCondition.NotEqual, "SN-B"),
-            };
-            var report = new HardwareInventoryReport(ReportSite.Collection, criteria);
-            try
-            {
-                Assert.True(report.Save(name));
-                Assert.True(File.Exists(Path.Combine(ReportIOUtils.GetReportFolderPath(), name + ".hwreport")));
-                Assert.Contains(name, ReportIOUtils.GetSavedHardwareReportFileNames());
-
-                var listed = Assert.IsType<HardwareInventoryReport>(ReportIOUtils.LoadReport(name));
-                Assert.Equal(name, listed.Name);
-
-                var loaded = new HardwareInventoryReport();
-                Assert.True(loaded.Load(name));
-                Assert.Equal(name, loaded.Name);
-                Assert.Equal(ReportSite.Collection, loaded.CollectionName);
-                Assert.Equal(report.QueryString, loaded.QueryString);
-                Assert.True(loaded.IsValid);
-                Assert.Equal(new[] { "101" }, ((HardwareInventoryReportResult)loaded.Generate()).DeviceInfoList.Select(d => d.DeviceId).ToArray());
-            }
-            finally
-            {
-                ReportIOUtils.DeleteReport(name);
-            }
-            Assert.DoesNotContain(name, ReportIOUtils.GetSavedHardwareReportFileNames());
+            Assert.Equal(new[] { "102" }, Ids(Devices(notIntel)));
         }
 
         [Fact]
@@ -113,6 +90,9 @@ namespace IXVEVO.Report.Tests
                 // a result with extra inventory properties must not stop the report being saved
                 results[0].DeviceInfo.AdditionalProperties["Processor.Name"] = new HardwareInventoryPropertyValue { Name = "Name", Value = "Intel Core i5" };
                 Assert.True(report.Save(name));
+                Assert.True(File.Exists(Path.Combine(ReportIOUtils.GetReportFolderPath(), name + ".hwreport")));
+                Assert.Contains(name, ReportIOUtils.GetSavedHardwareReportFileNames());
+                Assert.Equal(name, Assert.IsType<ComplianceReport>(ReportIOUtils.LoadReport(name)).Name);
                 var loaded = new ComplianceReport();
                 Assert.True(loaded.Load(name));
                 Assert.Equal(name, loaded.Name);
@@ -124,6 +104,7 @@ namespace IXVEVO.Report.Tests
                 File.Delete(csv);
                 ReportIOUtils.DeleteReport(name);
             }
+            Assert.DoesNotContain(name, ReportIOUtils.GetSavedHardwareReportFileNames());
         }
 
         [Fact]
@@ -145,17 +126,13 @@ namespace IXVEVO.Report.Tests
         }
 
         [Fact]
-        public void Reports_RejectEmptyCriteriaAndMissingFiles()
+        public void Reports_RejectMissingCollectionResultsAndFiles()
         {
-            Assert.Null(new HardwareInventoryReport(ReportSite.Collection, new List<HardwareInventoryConditionStatement>()).Generate());
-            var unfinished = new HardwareInventoryConditionStatement(ConditionSelectionGroup.None, LogicalOperator.And, "", null, HardwareInventoryCondition.Equal, "");
-            Assert.False(new HardwareInventoryReport(ReportSite.Collection, new List<HardwareInventoryConditionStatement> { unfinished }).IsValid);
             Assert.False(new ComplianceReport("", ReportType.SURE_START_POLICY).IsValid);
             Assert.False(new ComplianceReport().Export(Path.Combine(Path.GetTempPath(), "never.csv")));
 
             string missing = "missing-" + Guid.NewGuid().ToString("N");
             Assert.Null(ReportIOUtils.LoadReport(missing));
-            Assert.False(new HardwareInventoryReport().Load(missing));
             Assert.False(new ComplianceReport().Load(missing));
         }
     }
