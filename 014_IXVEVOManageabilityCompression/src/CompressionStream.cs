@@ -30,7 +30,7 @@ namespace IXVEVO.Manageability.Compression
         protected CompressionStream(Stream archiveStream, ILogger logger = null)
         {
             ArchiveStream = archiveStream;
-            Logger = logger ?? Logger ?? NullLogger.Instance;
+            Logger = logger ?? NullLogger.Instance;
         }
 
         protected delegate ICompressionUnpackStream UnpackStreamDelegate(Stream archiveStream);
