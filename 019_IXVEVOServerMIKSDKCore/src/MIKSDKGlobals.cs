@@ -49,13 +49,13 @@ namespace IXVEVO.Server.MIK.SDKCore
                     hardwareInventoryTypes.Add(HardwareInventoryFeatureType.BCU_PLUGIN_LOG);
                     break;
                 case FeatureType.SURE_VIEW_POLICY:
-                    // No inventory class exists for this log (MIKHardwareInventory.CreateInventory has no case)
+                    hardwareInventoryTypes.Add(HardwareInventoryFeatureType.SURE_VIEW_PLUGIN_LOG);
                     break;
                 case FeatureType.PROGRAMMABLE_KEY_POLICY:
-                    // No inventory class exists for this log (MIKHardwareInventory.CreateInventory has no case)
+                    hardwareInventoryTypes.Add(HardwareInventoryFeatureType.PROGRAMMABLE_KEY_PLUGIN_LOG);
                     break;
                 case FeatureType.TIME_OF_FLIGHT_POLICY:
-                    // No inventory class exists for this log (MIKHardwareInventory.CreateInventory has no case)
+                    hardwareInventoryTypes.Add(HardwareInventoryFeatureType.TIME_OF_FLIGHT_PLUGIN_LOG);
                     break;
                 case FeatureType.DEVICE_ACCESS_MANAGER_POLICY:
                     // No logs are supported currently
