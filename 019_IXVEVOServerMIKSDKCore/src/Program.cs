@@ -29,7 +29,6 @@ namespace IXVEVO.Server.MIK.SDKCore
         {
             BaselineConfigurationItem sccmConfigurationItem;
             MIKResult bIsConfigItemCreated = mikCore.CreateEmptyBaseline(configurationBaseline, out sccmConfigurationItem);
-            Console.WriteLine("CreateEmptyBaseline \"{0}\": {1}", configurationBaseline, bIsConfigItemCreated);
         }
         /**
          * Test Case 2. --> SureStart Feature Policy ((create, modify, deploy)1. Create 2. Modify --> Only modify one property submit 3. Deploy)

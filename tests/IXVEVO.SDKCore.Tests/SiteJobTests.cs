@@ -158,7 +158,6 @@ namespace IXVEVO.SDKCore.Tests
                 Console.SetOut(console);
             }
 
-            Assert.Contains("CreateEmptyBaseline \"HP MIK Baseline\"", output.ToString());
             Assert.Contains(MIKResult.INVALID_CERTIFICATE.ToString(), output.ToString());
             Assert.NotNull(site.Core.GetConfigurationItem("HP MIK Baseline"));
         }
