@@ -11,8 +11,6 @@ namespace IXVEVO.Server.MIK.BCU.UI
     /// <param name="aliasSettings"></param>
     public delegate void SavePolicyDelegate(CollectionOf<BcuSetting> aliasSettings);
 
-    // The "Order list saved" delegate OrderListSaved is declared beside its event in PopupOrderedList.xaml.cs.
-
     /// <summary>
     /// Event handler delegate for "Resource policy deployed" event
     /// </summary>

@@ -758,8 +758,7 @@ namespace Plugin.MibeTia
                         this._currentDeviceList[i].SystemType = (!string.IsNullOrEmpty(deviceDetail?.SystemType)) ? deviceDetail.SystemType : Resources.NoData;
                         this._currentDeviceList[i].Manufacturer = (!string.IsNullOrEmpty(deviceDetail?.Manufacturer)) ? deviceDetail.Manufacturer : Resources.NoData;
                         this._currentDeviceList[i].SystemId = (!string.IsNullOrEmpty(deviceDetail?.SystemId)) ? deviceDetail.SystemId : Resources.NoData;
-                        if (this._currentDeviceList[i].DeviceHealthLabel == null) // rows come back on later pages, searches and drill-downs: localize once
-                            this._currentDeviceList[i].LastOperationStatus = GetLocalizedLastOperationStatus(this._currentDeviceList[i].LastOperationStatus);
+                        this._currentDeviceList[i].LastOperationStatus = GetLocalizedLastOperationStatus(this._currentDeviceList[i].LastOperationStatus);
                         this._currentDeviceList[i].DeviceHealthLabel = GetLocalizedDeviceHealthLabel(this._currentDeviceList[i].PostRemediationDeviceHealthCode);
                     }
                 }
