@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Security;
 using System.Security.Cryptography.X509Certificates;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using WPFUserControls.Helper;
 
 namespace IXVEVO.Server.MIK.BCU.UI.PrebootWifi
 {
@@ -29,7 +29,7 @@ namespace IXVEVO.Server.MIK.BCU.UI.PrebootWifi
 
         protected ProfileBase()
         {
-            Type = Describe(EnumType);
+            Type = EnumUtils.GetDescriptionString(EnumType);
         }
 
         public abstract ProfileType EnumType { get; }
@@ -92,7 +92,7 @@ namespace IXVEVO.Server.MIK.BCU.UI.PrebootWifi
             string type = (string)source.GetValue(nameof(Type), StringComparison.OrdinalIgnoreCase);
             ProfileType kind = string.IsNullOrEmpty(type) ? ProfileType.Personal
                 : Enum.GetValues(typeof(ProfileType)).Cast<ProfileType>()
-                      .FirstOrDefault(t => t != ProfileType.Invalid && string.Equals(Describe(t), type, StringComparison.OrdinalIgnoreCase));
+                      .FirstOrDefault(t => t != ProfileType.Invalid && string.Equals(EnumUtils.GetDescriptionString(t), type, StringComparison.OrdinalIgnoreCase));
             ProfileBase profile = Create(kind);
             if (profile == null)
             {
@@ -196,12 +196,6 @@ namespace IXVEVO.Server.MIK.BCU.UI.PrebootWifi
                 case ProfileType.EapPeap: return new ProfileEapPeap();
                 default: return null;
             }
-        }
-
-        private static string Describe(ProfileType type)
-        {
-            var attribute = typeof(ProfileType).GetField(type.ToString()).GetCustomAttribute<DescriptionAttribute>();
-            return attribute?.Description ?? type.ToString();
         }
     }
 }
