@@ -22,19 +22,10 @@ namespace IXVEVO.Server.MIK.Report
     }
 
     /// <summary>
-    /// Enables the operator box of a criterion row once its field offers operators.
+    /// Enables the operator box of a criterion row once its field offers operators (the same rule as the field box).
     /// </summary>
-    public class OperatorComboboxEnableConverter : IValueConverter
+    public class OperatorComboboxEnableConverter : FieldsComboboxEnableConverter
     {
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            return value is IEnumerable items && items.GetEnumerator().MoveNext();
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            throw new NotSupportedException();
-        }
     }
 
     /// <summary>
