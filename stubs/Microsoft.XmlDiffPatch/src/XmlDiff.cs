@@ -18,10 +18,9 @@ using System.Xml;
 
 namespace Microsoft.XmlDiffPatch
 {
+    /// <summary>The caller asks for Precise; this stand-in has one algorithm (the pairing above).</summary>
     public enum XmlDiffAlgorithm
     {
-        Auto,
-        Fast,
         Precise
     }
 
