@@ -159,7 +159,7 @@ namespace IXVEVO.SDKCore.Tests
             }
 
             Assert.Contains(MIKResult.INVALID_CERTIFICATE.ToString(), output.ToString());
-            Assert.NotNull(site.Core.GetConfigurationItem("HP MIK Baseline"));
+            Assert.Contains(site.Core.GetAllConfigurationBaselines(), baseline => baseline.Name.EndsWith(" MIK Baseline"));
         }
     }
 }
