@@ -16,12 +16,10 @@ namespace IXVEVO.Server.MIK.Report
     {
         private const string InventoryViewPrefix = "SMS_G_System_";
         private static ConnectionManagerBase connectionManager;
-        private static List<HardwareInventoryClass> inventoryClasses;
 
         public static void Initialise(ConnectionManagerBase connection)
         {
             connectionManager = connection;
-            inventoryClasses = null;
         }
 
         #region collections
@@ -108,37 +106,13 @@ namespace IXVEVO.Server.MIK.Report
 
         #region hardware inventory
 
-        /// <summary>The inventory classes of the site (SMS_InventoryClass), with their properties.</summary>
+        /// <summary>The site's hardware inventory classes, with their properties, from HardwareInventoryClassTable.</summary>
         private static List<HardwareInventoryClass> InventoryClasses
         {
             get
             {
-                if (inventoryClasses != null)
-                {
-                    return inventoryClasses;
-                }
-                var classes = new List<HardwareInventoryClass>();
-                foreach (IResultObject inventoryClass in Query("SELECT * FROM SMS_InventoryClass"))
-                {
-                    var properties = new List<HardwareInventoryProperty>();
-                    foreach (IResultObject property in inventoryClass.GetArrayItems("Properties") ?? new List<IResultObject>())
-                    {
-                        string type = property.PropertyList["Type"];
-                        HardwareInventoryPropertyDataType dataType = HardwareInventoryPropertyDataType.Number;
-                        if (type == "8" || type == "8200") //8200= array type
-                        {
-                            dataType = HardwareInventoryPropertyDataType.String;
-                        }
-                        else if (type == "101")
-                        {
-                            dataType = HardwareInventoryPropertyDataType.DateTime;
-                        }
-                        properties.Add(new HardwareInventoryProperty(property.PropertyList["PropertyName"], dataType));
-                    }
-                    classes.Add(new HardwareInventoryClass(inventoryClass.PropertyList["SMSClassID"], inventoryClass.PropertyList["SMSGroupName"], properties));
-                }
-                inventoryClasses = classes;
-                return classes;
+                HardwareInventoryClassTable.InitializeHardwareInventoryTable(connectionManager);
+                return HardwareInventoryClassTable.HardwareInventoryClasses;
             }
         }
 

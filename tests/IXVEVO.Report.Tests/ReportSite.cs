@@ -7,8 +7,8 @@ using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 namespace IXVEVO.Report.Tests
 {
     /// <summary>
-    /// Connects to the SDK stand-in's site on this machine, saves the inventory the reports read (classes, three
-    /// devices, a Sure Start configuration item and its compliance) and hands the connection to ReportUtils, once per run.
+    /// Connects to the SDK stand-in's site on this machine, saves the inventory the reports read (three devices, a Sure
+    /// Start configuration item and its compliance) and hands the connection to ReportUtils, once per run.
     /// </summary>
     public static class ReportSite
     {
@@ -22,9 +22,6 @@ namespace IXVEVO.Report.Tests
         {
             var connection = new WqlConnectionManager();
             connection.Connect("localhost");
-
-            InventoryClass(connection, "MICROSOFT|PROCESSOR|1.0", "Processor", ("Name", 8), ("MaxClockSpeed", 19));
-            InventoryClass(connection, "MICROSOFT|PC_BIOS|1.0", "PC BIOS", ("SerialNumber", 8), ("ReleaseDate", 101));
 
             Device(connection, 101, "PC-101", "Nimbus 840", "Intel Core i5", 3000, "SN-A");
             Device(connection, 102, "PC-102", "Cirrus 450", "AMD Ryzen 5", 3000, "SN-B");
@@ -41,23 +38,6 @@ namespace IXVEVO.Report.Tests
                 ReportUtils.CreateCollection(new List<string> { "101", "102" }, Collection);
             }
             return connection;
-        }
-
-        private static void InventoryClass(ConnectionManagerBase connection, string classId, string groupName, params (string Name, int Type)[] properties)
-        {
-            var inventoryClass = connection.CreateInstance("SMS_InventoryClass");
-            inventoryClass["SMSClassID"].StringValue = classId;
-            inventoryClass["SMSGroupName"].StringValue = groupName;
-            var items = new List<IResultObject>();
-            foreach (var property in properties)
-            {
-                var item = connection.CreateEmbeddedObjectInstance("SMS_InventoryClassProperty");
-                item["PropertyName"].StringValue = property.Name;
-                item["Type"].IntegerValue = property.Type;
-                items.Add(item);
-            }
-            inventoryClass.SetArrayItems("Properties", items);
-            inventoryClass.Put();
         }
 
         private static void Device(ConnectionManagerBase connection, int id, string name, string model, string processor, int clockSpeed, string serial)

@@ -14,15 +14,9 @@ namespace IXVEVO.Report.Tests
             Assert.NotNull(ReportSite.Connection);
         }
 
-        private static HardwareInventoryConditionStatement Criterion(LogicalOperator op, string className, string field, HardwareInventoryCondition condition, string text)
+        private static List<DeviceInformation> Devices(string query)
         {
-            var property = ReportUtils.GetHardwareInventoryProperties(className).Single(p => p.Name == field);
-            return new HardwareInventoryConditionStatement(ConditionSelectionGroup.None, op, className, property, condition, text);
-        }
-
-        private static List<DeviceInformation> Devices(HardwareInventoryConditionStatement criterion)
-        {
-            return ReportUtils.GenerateHardwareInventoryReport(criterion.Query, ReportSite.Collection);
+            return ReportUtils.GenerateHardwareInventoryReport(query, ReportSite.Collection);
         }
 
         private static string[] Ids(List<DeviceInformation> devices)
@@ -30,46 +24,40 @@ namespace IXVEVO.Report.Tests
             return devices.Select(d => d.DeviceId).OrderBy(id => id).ToArray();
         }
 
-        // HardwareInventoryReport keeps its view's WPF columns, so it cannot load under Mono: its criteria's site
-        // queries and the expression its Generate builds from them (ListExpression) are run here
+        // HardwareInventoryReport keeps its view's WPF columns, and its criteria take their classes from the site
+        // server through PowerShell (HardwareInventoryClassTable), so neither runs under Mono: the site queries of
+        // criteria and the expression its Generate builds from their device lists (ListExpression) are run here
         [Fact]
         public void HardwareCriteria_QueryTheCollectionAndCombineAndBeforeOrAndGroups()
         {
-            var intel = Criterion(LogicalOperator.And, "Processor", "Name", HardwareInventoryCondition.Contain, "Intel");
-            var serialB = Criterion(LogicalOperator.And, "PC BIOS", "SerialNumber", HardwareInventoryCondition.Equal, "SN-B");
-            var fast = Criterion(LogicalOperator.Or, "Processor", "MaxClockSpeed", HardwareInventoryCondition.Equal, "3000");
-            Assert.Equal("SELECT * FROM SMS_G_System_PROCESSOR WHERE Name LIKE '%Intel%'", intel.Query);
-            Assert.Equal("SELECT * FROM SMS_G_System_PC_BIOS WHERE SerialNumber = 'SN-B'", serialB.Query);
-            Assert.Equal("SELECT * FROM SMS_G_System_PROCESSOR WHERE MaxClockSpeed = 3000", fast.Query);
+            var intel = Devices("SELECT * FROM SMS_G_System_PROCESSOR WHERE Name LIKE '%Intel%'");
+            var serialB = Devices("SELECT * FROM SMS_G_System_PC_BIOS WHERE SerialNumber = 'SN-B'");
+            var fast = Devices("SELECT * FROM SMS_G_System_PROCESSOR WHERE MaxClockSpeed = 3000");
             // 103 is Intel but outside the collection
-            Assert.Equal(new[] { "101" }, Ids(Devices(intel)));
+            Assert.Equal(new[] { "101" }, Ids(intel));
 
             // Intel AND SN-B OR 3000 MHz: And binds first
             var expression = new ListExpression<DeviceInformation>();
-            expression.Add(Devices(intel));
+            expression.Add(intel);
             expression.Add(LogicalOperator.And);
-            expression.Add(Devices(serialB));
+            expression.Add(serialB);
             expression.Add(LogicalOperator.Or);
-            expression.Add(Devices(fast));
+            expression.Add(fast);
             Assert.Equal(new[] { "101", "102" }, Ids(expression.Evaluate2()));
 
-            // Intel AND (SN-B OR 3000 MHz), grouped as the editor groups the selected rows; Generate adds the group's
-            // Start mark before its first criterion (and no End mark after the last criterion)
-            serialB.IsSelected = true;
-            fast.IsSelected = true;
-            Assert.True(ConditionStatementGroups.GroupSelected(new List<IReportConditionStatement> { intel, serialB, fast }));
+            // Intel AND (SN-B OR 3000 MHz): Generate adds a group's Start mark before its first criterion (and no End
+            // mark after the last criterion)
             expression = new ListExpression<DeviceInformation>();
-            expression.Add(Devices(intel));
+            expression.Add(intel);
             expression.Add(LogicalOperator.And);
-            expression.Add(serialB.SelectionGroup);
-            expression.Add(Devices(serialB));
+            expression.Add(ConditionSelectionGroup.Start);
+            expression.Add(serialB);
             expression.Add(LogicalOperator.Or);
-            expression.Add(Devices(fast));
+            expression.Add(fast);
             Assert.Equal(new[] { "101" }, Ids(expression.Evaluate2()));
 
             // NOT LIKE reaches the site too: the non-Intel member
-            var notIntel = Criterion(LogicalOperator.And, "Processor", "Name", HardwareInventoryCondition.NotContain, "Intel");
-            Assert.Equal(new[] { "102" }, Ids(Devices(notIntel)));
+            Assert.Equal(new[] { "102" }, Ids(Devices("SELECT * FROM SMS_G_System_PROCESSOR WHERE Name NOT LIKE '%Intel%'")));
         }
 
         [Fact]
@@ -108,7 +96,7 @@ namespace IXVEVO.Report.Tests
         }
 
         [Fact]
-        public void ReportUtils_AnswersCollectionsAndInventoryClassesFromTheSite()
+        public void ReportUtils_AnswersCollectionsFromTheSite()
         {
             var collections = ReportUtils.GetAllCollectionNames();
             Assert.Contains("All Systems", collections);
@@ -116,12 +104,6 @@ namespace IXVEVO.Report.Tests
             Assert.True(ReportUtils.IsCollectionPresent(ReportSite.Collection));
             Assert.False(ReportUtils.IsCollectionPresent("No Such Collection"));
 
-            Assert.Equal(new[] { "PC BIOS", "Processor" }, ReportUtils.GetHardwareInventoryClasses().ToArray());
-            var bios = ReportUtils.GetHardwareInventoryProperties("PC BIOS");
-            Assert.Equal(new[] { "SerialNumber", "ReleaseDate" }, bios.Select(p => p.Name).ToArray());
-            Assert.Equal(new[] { HardwareInventoryPropertyDataType.String, HardwareInventoryPropertyDataType.DateTime }, bios.Select(p => p.DataType).ToArray());
-            Assert.Equal(HardwareInventoryPropertyDataType.Number, ReportUtils.GetHardwareInventoryProperties("Processor")[1].DataType);
-            Assert.Equal("SMS_G_System_PC_BIOS", ReportUtils.GetHardareInventoryClassName("PC BIOS"));
             Assert.Empty(ReportUtils.GetHardwareInventoryProperties(""));
         }
 
