@@ -12,6 +12,9 @@ using IXVEVO.Common.Utilities.DigitalSignature;
 using Microsoft.Win32;
 using Xunit;
 
+// Mono 6.8 crashed now and then while test methods of several classes were started at once; they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace IXVEVO.Common.Tests
 {
     public class CommonUtilitiesTests : IDisposable
