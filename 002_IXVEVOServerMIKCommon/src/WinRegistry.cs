@@ -53,9 +53,18 @@ namespace IXVEVO.Server.MIK.Common
         public static int Write<T>(RegistryHive registryHive, string sSubKeyPath, string sKeyName, T sKeyValue)
         {
             RegistryKey localKey = RegistryKey.OpenBaseKey(registryHive, RegistryView.Registry64);
-            RegistryKey key = localKey.OpenSubKey(sSubKeyPath, true);
+            RegistryKey key;
+            try
+            {
+                key = localKey.OpenSubKey(sSubKeyPath, true);
 
-            if (key == null) { key = localKey.CreateSubKey(sSubKeyPath, RegistryKeyPermissionCheck.ReadWriteSubTree); }
+                if (key == null) { key = localKey.CreateSubKey(sSubKeyPath, RegistryKeyPermissionCheck.ReadWriteSubTree); }
+            }
+            catch (Exception)
+            {
+                localKey.Close();
+                return -1;
+            }
 
             try
             {
@@ -83,7 +92,16 @@ namespace IXVEVO.Server.MIK.Common
         public static int Delete(RegistryHive registryHive, string sSubKeyPath, string sKeyName)
         {
             RegistryKey localKey = RegistryKey.OpenBaseKey(registryHive, RegistryView.Registry64);
-            RegistryKey key = localKey.OpenSubKey(sSubKeyPath, true);
+            RegistryKey key;
+            try
+            {
+                key = localKey.OpenSubKey(sSubKeyPath, true);
+            }
+            catch (Exception)
+            {
+                localKey.Close();
+                return -1;
+            }
 
             if (key == null)
             {
