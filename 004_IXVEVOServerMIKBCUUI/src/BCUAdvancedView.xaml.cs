@@ -38,8 +38,8 @@ namespace IXVEVO.Server.MIK.BCU.UI
             try
             {
                 _aliasSettings = bcuSettings;
-                _currentLanguage = _currentCulture.Substring(0, _currentCulture.IndexOf('-'));
                 _logger = LogService.GetInstance();
+                _currentLanguage = _currentCulture.IndexOf('-') < 0 ? _currentCulture : _currentCulture.Substring(0, _currentCulture.IndexOf('-'));
                 InitializeComponent();
                 this.Loaded += BCUAdvancedView_Loaded;
 
@@ -992,7 +992,7 @@ namespace IXVEVO.Server.MIK.BCU.UI
 
         private string CreateCsvOrderedList(List<string> items)
         {
-            return items.Aggregate((current, next) => current + ", " + next);
+            return string.Join(", ", items);
         }
 
         private void ValidateUserTextInput(TextBox textBox, string text)
