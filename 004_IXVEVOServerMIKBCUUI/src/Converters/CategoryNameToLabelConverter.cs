@@ -47,7 +47,8 @@ namespace IXVEVO.Server.MIK.BCU.UI.Converters
                     if (string.IsNullOrWhiteSpace(_currentLanguage))
                     {
                         string language = Thread.CurrentThread.CurrentCulture.Name;
-                        _currentLanguage = language.Substring(0, language.IndexOf('-'));
+                        int dashIndex = language.IndexOf('-');
+                        _currentLanguage = dashIndex < 0 ? language : language.Substring(0, dashIndex);
                     }
 
                     CategorySetting category = _lstCategories.Where(item =>
