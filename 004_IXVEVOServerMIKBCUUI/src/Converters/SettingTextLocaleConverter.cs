@@ -18,7 +18,7 @@ namespace IXVEVO.Server.MIK.BCU.UI.Converters
                 Dictionary<string, string> texts = (Dictionary<string, string>)value;
 
                 String language = Thread.CurrentThread.CurrentCulture.Name;
-                language = language.Substring(0, language.IndexOf('-'));
+                language = language.Split('-')[0];
 
                 if (texts.ContainsKey(language))
                 {
