@@ -12,7 +12,15 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.PowerManagement
     {
 
         public static readonly DependencyProperty TimeSpansProperty = DependencyProperty.Register(
-           "TimeSpans", typeof(TimeSpans), typeof(PeakHourContainer));
+           "TimeSpans", typeof(TimeSpans), typeof(PeakHourContainer),
+           new PropertyMetadata(null, OnTimeSpansChanged));
+
+        private static void OnTimeSpansChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            PeakHourContainer container = (PeakHourContainer)d;
+            bool anySelected = e.NewValue != null && container.IsAnyTimespanSelected((TimeSpans)e.NewValue);
+            container.txtEmpty.Visibility = anySelected ? Visibility.Collapsed : Visibility.Visible;
+        }
 
         public TimeSpans TimeSpans
         {
