@@ -613,7 +613,8 @@ namespace IXVEVO.Server.MIK.UI.Templates.WizardTemplate
                             {
                                 SearchHelper2.GetOriginalBackground(fetchTextBlock);
                             }
-                            i = found;
+                            if (found != 0)
+                                i = found;
                         }
                     }
                     if (parentControl.Children != null)
@@ -649,7 +650,7 @@ namespace IXVEVO.Server.MIK.UI.Templates.WizardTemplate
                                         {
                                             if (childNodeItem.Exclude)
                                             {
-                                                childNodeItem.Hide = false;
+                                                childNodeItem.Exclude = false;
                                             }
 
                                             SearchHelper2.HighLightControlText(fetchTextBlock, searchBox.Text);
@@ -717,11 +718,11 @@ namespace IXVEVO.Server.MIK.UI.Templates.WizardTemplate
                     {
                         TextBlock textblock = fetchTextBlock as TextBlock;
                         if (textblock.Tag != null)
-                            return;
+                            continue;
                         if (textblock.TemplatedParent != null)
                         {
                         if (((FrameworkElement)(textblock.TemplatedParent)).Tag != null)
-                            return;
+                            continue;
                         }
                         string s = textblock.Text;
                         textblock.Inlines.Clear();
