@@ -67,7 +67,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.TabPageControls
 
         private void startPolicyButton_Click(object sender, EventArgs e)
         {
-            StartPolicyEvent();
+            if (StartPolicyEvent != null) StartPolicyEvent();
         }
 
         /// <summary> 
