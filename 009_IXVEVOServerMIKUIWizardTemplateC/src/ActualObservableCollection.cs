@@ -55,6 +55,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
         {
             foreach (var item in range)
             {
+                item.PropertyChanged += HandlePropertyChanged;
                 Items.Add(item);
             }
             OnPropertyChanged(new PropertyChangedEventArgs("Count"));
