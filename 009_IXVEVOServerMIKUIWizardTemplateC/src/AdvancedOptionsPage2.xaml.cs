@@ -19,9 +19,9 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
     {
         public static readonly DependencyProperty FingerprintsFalseAcceptRateProperty = DependencyProperty.Register("FingerprintsFalseAcceptRate", typeof(int), typeof(AdvancedOptionsPage2));
 
-        private List<string> fingerPrintMinList = new List<string> { "1", "2", "3", "4", "5", "6", "7" };
+        private List<string> fingerPrintMinList = new List<string> { "1", "2", "3", "4", "5", "6", "7", "8", "9", "10" };
         private List<string> fingerPrintMaxList = new List<string> { "2", "3", "4", "5", "6", "7", "8", "9", "10"};
-        private List<string> pinMinList = new List<string> { "4", "5", "6", "7", "8", "9", "10" };
+        private List<string> pinMinList = new List<string> { "4", "5", "6", "7", "8", "9", "10", "11", "12" };
         private List<string> pinMaxList = new List<string> { "4", "5", "6", "7", "8", "9", "10", "11", "12" };
 
         public string PasswordMaxAttempt
@@ -342,19 +342,21 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
             {
                 infoLabel.Content = "";
                 ActiveDirectoryGroupSID = new ObservableCollection<ActiveDirectoryGroup>(new List<ActiveDirectoryGroup>());
-                PrincipalContext pc = new PrincipalContext(ContextType.Domain);
-                GroupPrincipal gresult = new GroupPrincipal(pc);
-                PrincipalSearcher groupSearcher = new PrincipalSearcher(gresult);
                 List<ActiveDirectoryGroup> activeDirectorySIDList = new List<ActiveDirectoryGroup>();
-
-                foreach (Principal prin in groupSearcher.FindAll())
+                using (PrincipalContext pc = new PrincipalContext(ContextType.Domain))
+                using (GroupPrincipal gresult = new GroupPrincipal(pc))
+                using (PrincipalSearcher groupSearcher = new PrincipalSearcher(gresult))
+                using (PrincipalSearchResult<Principal> groupResults = groupSearcher.FindAll())
+                {
+                foreach (Principal prin in groupResults)
                 {         
                     var x = prin as GroupPrincipal; 
                     if (x != null)
                     {
                         var sid = x.Sid;
-                        activeDirectorySIDList.Add(new ActiveDirectoryGroup() { SIDName = sid.ToString(), IsSelected = false, GroupName = string.Format("(" + x.Name + ")") });
+                        activeDirectorySIDList.Add(new ActiveDirectoryGroup() { SIDName = sid.ToString(), IsSelected = false, GroupName = "(" + x.Name + ")" });
                     }
+                }
                 }
 
                 ActiveDirectoryGroupSID = new ObservableCollection<ActiveDirectoryGroup>( activeDirectorySIDList.Distinct().ToList());
