@@ -341,6 +341,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                         {
                             spPage.optDeprov.IsEnabled = true;
                             spPage.optUpdateProv.IsEnabled = true;
+                            spPage.StatusLbl.Content = string.Empty;
                         }
                     }
                     break;
