@@ -88,7 +88,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
         {
             get; set;
         }
-        public HEPPage(string customCategoryName)
+        public HEPPage(string customCategoryName) : this()
         {
             this.CustomCategoryName = customCategoryName;
         }
@@ -141,7 +141,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
             CustomApplications.AddRange(HepApplications.CustomCategories);
 
             ExpandAll(tvCategories, this.ExpandAllCategories);
-            ExpandAll(CustomCategoriesTreeView, this.ExpandAllCategories);
+            ExpandAll(CustomCategoriesTreeView, this.ExpandCustomCategories);
         }
 
         void ITabbedPluginPage.PopulatePluginDictionaryFromUI(IPluginInformationManager pluginInformationManager)
