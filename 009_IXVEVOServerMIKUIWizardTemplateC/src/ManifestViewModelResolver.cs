@@ -166,7 +166,11 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
         {
             var manifest = manifestViewModel.ManifestObject;
             FromCategories(manifestViewModel.Children, manifest);
-            FromCustomCategory(manifestViewModel.CustomCategories[0],manifest);
+            var customCategory = manifestViewModel.CustomCategories.FirstOrDefault();
+            if (customCategory != null)
+            {
+                FromCustomCategory(customCategory, manifest);
+            }
             manifest.UpdateManifestItems();
             return manifest;
         }
@@ -246,7 +250,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
             if (category.IsPersistenceCustomized )
             {
                 XElement remediationEntry = manifestObject.GetElements("remList", "name", watchedItem["remediation"]);
-                XElement customRemediation = remediationEntry.Elements().FirstOrDefault(r => r.Attribute("isCustom")?.Value == "true");
+                XElement customRemediation = remediationEntry?.Elements().FirstOrDefault(r => r.Attribute("isCustom")?.Value == "true");
                 if (customRemediation != null)
                 {
                     customRemediation.Attribute("action").Value = "download";
@@ -271,7 +275,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                         , true); //custom
                 }
                 //disable default item
-                XElement defaultRemediation = remediationEntry.Elements().FirstOrDefault(r => r.Attribute("isCustom")?.Value == "false");
+                XElement defaultRemediation = remediationEntry?.Elements().FirstOrDefault(r => r.Attribute("isCustom")?.Value == "false");
                 if (defaultRemediation?.Attribute("action") != null)
                 {
                     defaultRemediation.Attribute("action").Value = "none";
@@ -281,10 +285,10 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
             else
             {
                 XElement remediationEntry = manifestObject.GetElements("remList", "name", watchedItem["remediation"]);
-                var customElement = remediationEntry.Elements().FirstOrDefault(r => r.Attribute("isCustom")?.Value == "true");
+                var customElement = remediationEntry?.Elements().FirstOrDefault(r => r.Attribute("isCustom")?.Value == "true");
                 customElement?.Remove();
 
-                XElement defaultRemediation = remediationEntry.Elements().FirstOrDefault(r => r.Attribute("isCustom")?.Value == "false");
+                XElement defaultRemediation = remediationEntry?.Elements().FirstOrDefault(r => r.Attribute("isCustom")?.Value == "false");
                 if (defaultRemediation?.Attribute("action") != null)
                 {
                     defaultRemediation.Attribute("action").Value = "download";

@@ -79,6 +79,19 @@ namespace IXVEVO.ClientSecurity.Tests
         }
 
         [Fact]
+        public void Manifest_WithoutACustomGroup_IsSaved()
+        {
+            XDocument manifest = XDocument.Load(ManifestPath);
+            manifest.Descendants("group").Single(group => (string)group.Attribute("groupId") == "9999").Remove();
+
+            HEPApplications applications = ManifestViewModelResolver.ToViewModel(XMLHelper.LoadObjectFromXML(manifest.ToString()));
+            applications.Children.SelectMany(group => group.Children).Single(item => item.Id == Guid.Parse(ConfigMgrGuid)).IsSelected = true;
+            XDocument saved = XDocument.Parse(ManifestViewModelResolver.ToObject(applications).ToString());
+
+            Assert.Equal("1", (string)Item(saved, ConfigMgrGuid).Attribute("watchStatus"));
+        }
+
+        [Fact]
         public void StandardExecutables_AreCollectedFromEveryGroup()
         {
             var executables = Common.GetUniqueStandardExecutableWatchedItems();
