@@ -21,7 +21,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
 
         object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {            
-            string plainText = value.ToString();
+            string plainText = value == null ? string.Empty : value.ToString();
             this._originalEncodedPassword = Convert.ToBase64String(Encoding.UTF8.GetBytes(plainText));
             return string.IsNullOrEmpty(plainText) ? string.Empty : new string('*', MASK_LENGTH);
         }
