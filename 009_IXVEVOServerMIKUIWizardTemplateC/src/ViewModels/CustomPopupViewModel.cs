@@ -138,6 +138,8 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity.ViewModels
                 // be re-announced here so the installer markers and label appear or hide when the
                 // checkbox changes.
                 OnPropertyChanged("EnablePersistence");
+                EnableAddButton();
+                OnPropertyChanged("AddButtonEnabled");
                 OnPropertyChanged("DownloadUrlPublisherRequiredVisibility");
                 OnPropertyChanged("InstallerPublisherRequiredVisibility");
                 OnPropertyChanged("OriginalFilenamePublisherRequiredVisibility");
