@@ -41,6 +41,10 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
 
             newlyAddedCreds = new List<string>();
             List< string> selectedLst = new List<string>();
+            if (selectedCredntialLst.Count == 0)
+            {
+                return;
+            }
             string alreadySelected = selectedCredntialLst[0];
             foreach (string item in winLoginPolicyPrimaryCredentialsList)
             {
