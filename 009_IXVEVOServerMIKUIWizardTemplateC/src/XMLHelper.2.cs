@@ -78,7 +78,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                                    new XAttribute("timeout_in_minutes", "10"),
                                    new XAttribute("originalFileName", originalFileName),
                                    new XAttribute("isCustom", isCustom.ToString().ToLower())));
-            return true;
+            return xrem != null;
         }
 
         public XElement GetElements(string elementName, string attributeName, string attributeValue)
@@ -128,7 +128,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
 
                     var xmlManifest = m_Xml.ManifestXml;
                     var xremEntries = xmlManifest.Element("remList")
-                                                 .Elements()
+                                                 ?.Elements()
                                                  .FirstOrDefault(el => el.Attribute("name") != null && el.Attribute("name")
                                                                                                          ?.Value == id.ToString());
                     // If the rem entry for this item does not exist in RemList then create rem and remediation tag
@@ -197,6 +197,9 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                                                     ?.Value)
                                       .ToList();
 
+            if (watchedItemIds == null)
+                return;
+
             foreach (var id in activeWatchedItemIds)
             {
                 watchedItemIds.Remove(id);
@@ -230,7 +233,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                                                                 StringComparison.OrdinalIgnoreCase))
                              ?.Descendants("watchedItem");
 
-            if (items.Any())
+            if (items != null && items.Any())
                 items.Remove();
         }
 
@@ -346,7 +349,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                     var xremediation = manifestXml.Element("remList")
                                                   ?.Elements();
 
-                    var xremitem = xremediation.FirstOrDefault(r => r.Attribute("name") != null &&
+                    var xremitem = xremediation?.FirstOrDefault(r => r.Attribute("name") != null &&
                                                                     r.Attribute("name")?.Value == watchedItem["remediation"]);
 
                     // If there is a remediation item then create the remediation request to add it to the item

@@ -92,6 +92,22 @@ namespace IXVEVO.ClientSecurity.Tests
         }
 
         [Fact]
+        public void Manifest_WithAPersistentItemButNoRemediationList_IsReadAndSaved()
+        {
+            XDocument manifest = XDocument.Load(ManifestPath);
+            manifest.Root.Element("remList").Remove();
+            Item(manifest, ConfigMgrGuid).SetAttributeValue("enablePersistence", "true");
+            Item(manifest, ConfigMgrGuid).SetAttributeValue("remediation", ConfigMgrGuid);
+
+            HEPApplications applications = ManifestViewModelResolver.ToViewModel(XMLHelper.LoadObjectFromXML(manifest.ToString()));
+            applications.Children.SelectMany(group => group.Children).Single(item => item.Id == Guid.Parse(ConfigMgrGuid)).IsSelected = true;
+            XDocument saved = XDocument.Parse(ManifestViewModelResolver.ToObject(applications).ToString());
+
+            Assert.Equal("1", (string)Item(saved, ConfigMgrGuid).Attribute("watchStatus"));
+            Assert.Equal("true", (string)Item(saved, ConfigMgrGuid).Attribute("enablePersistence"));
+        }
+
+        [Fact]
         public void StandardExecutables_AreCollectedFromEveryGroup()
         {
             var executables = Common.GetUniqueStandardExecutableWatchedItems();
