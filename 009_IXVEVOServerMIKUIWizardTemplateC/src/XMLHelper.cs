@@ -50,7 +50,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                         XmlNodeList xmcustomItemList = manifestDoc.SelectNodes("/HEP_Manifest/watchedItems/group[@name='Custom']");
                         XmlNodeList PatchedxmcustomItemList = tempManifest.SelectNodes("/HEP_Manifest/watchedItems/group[@name='Custom']");
 
-                        if (xmcustomItemList != null && PatchedxmcustomItemList != null)
+                        if (xmcustomItemList != null && PatchedxmcustomItemList != null && xmcustomItemList.Count > 0 && PatchedxmcustomItemList.Count > 0)
                             foreach (XmlNode cFile in xmcustomItemList[0].ChildNodes)
                             {
                                 XmlNode importNode = tempManifest.ImportNode(cFile, true);
