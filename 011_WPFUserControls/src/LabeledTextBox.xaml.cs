@@ -44,7 +44,7 @@ namespace WPFUserControls
         public LabeledTextBox()
         {
             InitializeComponent();
-            PromptText = "Default";
+            SetCurrentValue(PromptTextProperty, "Default");
         }
 
         public string PromptText
