@@ -50,6 +50,7 @@ namespace WPFUserControls
         public NumericUpDown()
         {
             InitializeComponent();
+            TbMain.LostFocus += (s, args) => TbMain.Text = Value.ToString();
         }
 
         /// <summary>
@@ -151,7 +152,12 @@ namespace WPFUserControls
             // Empty text is skipped, so clearing the box leaves Value unchanged.
             if (!string.IsNullOrEmpty(tb.Text) && Regex.IsMatch(tb.Text, NumMatch, RegexOptions.IgnoreCase))
             {
-                Value = Convert.ToInt32(tb.Text);
+                int parsed;
+                // Digit-only text that does not fit in an Int32 is above any MaxValue.
+                if (!int.TryParse(tb.Text, out parsed)) parsed = MaxValue;
+                // A value below MinValue may be the start of a longer number, so it is not stored yet.
+                if (parsed < MinValue) return;
+                Value = parsed;
                 // With MinValue 0 and MaxValue 100, typing "250" first stores 250 and the next
                 // line then stores 100; ValueChanged is raised after the clamping.
                 if (Value <= MinValue) Value = MinValue;
