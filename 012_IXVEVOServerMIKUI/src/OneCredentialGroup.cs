@@ -12,6 +12,8 @@ namespace IXVEVO.Server.MIK.UI
     {
         public event EventHandler deleteButtonClick;
 
+        private ToolTip credToolTip;
+
         public string firstCredential
         {
             get
@@ -30,6 +32,7 @@ namespace IXVEVO.Server.MIK.UI
         {
             InitializeComponent();
             this.AutoScaleMode = AutoScaleMode.Inherit;
+            this.Disposed += (s, e) => { if (credToolTip != null) credToolTip.Dispose(); };
         }
 
         private void deleteButton_Click(object sender, EventArgs e)
@@ -40,9 +43,10 @@ namespace IXVEVO.Server.MIK.UI
 
         private void firstCredPic_MouseHover(object sender, EventArgs e)
         {
-            // A new ToolTip is created on every hover and shows the label's current text.
-            ToolTip tt = new ToolTip();
-            tt.SetToolTip(this.firstCredPic, this.firstCredText.Text);
+            // A single ToolTip is reused on every hover and shows the label's current text.
+            if (credToolTip == null)
+                credToolTip = new ToolTip();
+            credToolTip.SetToolTip(this.firstCredPic, this.firstCredText.Text);
         }
     }
 }
