@@ -137,9 +137,8 @@ namespace IXVEVO.Server.MIK.UI
 		{
 			try
 			{
-				// If the list has not loaded yet, the resulting exception is absorbed by the empty
-				// catch below.
-				if(0 == this.baselineItems.Count)
+				// A list that has not loaded yet is treated as empty.
+				if(this.baselineItems == null || 0 == this.baselineItems.Count)
 				{
 					lblNoBaseline.Visible = true;
 				}
@@ -166,6 +165,7 @@ namespace IXVEVO.Server.MIK.UI
 			// Requests that arrive while a creation is still running are ignored.
 			if (!this.createBaselineWorker.IsBusy)
 			{
+				this.btnSelectBaseline.Enabled = false;
 				this.createBaselineWorker.RunWorkerAsync(baselineName);
 			}
 		}
@@ -235,6 +235,11 @@ namespace IXVEVO.Server.MIK.UI
 			this.statusPanel.Animate = false;
 			this.tabBaseline.Enabled = true;
 			this.btnSelectBaseline.Enabled = true;
+			if (e.Error != null)
+			{
+				LogService.GetInstance().Error(e.Error.Message, MethodBase.GetCurrentMethod().Name);
+				return;
+			}
 			if (0 == this.baselineItems.Count)
 			{
 				// When the list is empty but the create tab is present, the user is sent there and
@@ -305,8 +310,8 @@ namespace IXVEVO.Server.MIK.UI
 
         private void createBaselinesWorker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
-			MIKResult result = (MIKResult)e.Result;
-			if (MIKResult.OK == result)
+			MIKResult result = e.Error == null ? (MIKResult)e.Result : default(MIKResult);
+			if (e.Error == null && MIKResult.OK == result)
 			{
 				this.statusPanel.Prompt = "A new baseline has been successfully created.";
 				this.statusPanel.Animate = false;
@@ -332,6 +337,7 @@ namespace IXVEVO.Server.MIK.UI
 			// Runs whether or not creation succeeded, so the user can retry after a failure.
 			this.tabBaseline.Enabled = true;
 			this.createBaseline.EnableCreateButton = true;
+			this.btnSelectBaseline.Enabled = true;
 		}
 
 		/// <summary>
