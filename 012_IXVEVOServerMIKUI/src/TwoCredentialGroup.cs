@@ -11,9 +11,12 @@ namespace IXVEVO.Server.MIK.UI
 {
     public partial class TwoCredentialGroup : UserControl
     {
+		private readonly ToolTip credTooltip = new ToolTip();
+
 		public TwoCredentialGroup()
 		{
 			InitializeComponent();
+			this.Disposed += (s, e) => credTooltip.Dispose();
 			// Replaces the Font scaling set in InitializeComponent, so this control scales the
 			// same way as its parent.
 			this.AutoScaleMode = AutoScaleMode.Inherit;
@@ -48,15 +51,13 @@ namespace IXVEVO.Server.MIK.UI
 
 		private void firstCredPic_MouseHover(object sender, EventArgs e)
 		{
-			// A new ToolTip is created on every hover and shows the label's current text.
-			ToolTip tooltip = new ToolTip();
-			tooltip.SetToolTip(firstCredPic, firstCredText.Text);
+			// The shared ToolTip shows the label's current text.
+			credTooltip.SetToolTip(firstCredPic, firstCredText.Text);
 		}
 
 		private void secondCredPic_MouseHover(object sender, EventArgs e)
 		{
-			ToolTip tooltip = new ToolTip();
-			tooltip.SetToolTip(secondCredPic, secondCredText.Text);
+			credTooltip.SetToolTip(secondCredPic, secondCredText.Text);
 		}
 
 		private void firstCredText_Click(object sender, EventArgs e)
