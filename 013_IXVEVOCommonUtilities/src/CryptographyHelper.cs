@@ -36,7 +36,11 @@ namespace IXVEVO.Common.Utilities
 			{
 				using (FileStream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
 				{
-					byte[] hash = SHA256.Create().ComputeHash(stream);
+					byte[] hash;
+					using (SHA256 sha256 = SHA256.Create())
+					{
+						hash = sha256.ComputeHash(stream);
+					}
 					StringBuilder hashString = new StringBuilder();
 					for (int i = 0; i < hash.Length; i++)
 					{
