@@ -117,7 +117,14 @@ namespace IXVEVO.Common.Utilities
 				throw new ArgumentNullException("smtpServer");
 			}
 
-			SmtpClient.Send(smtpServer, email);
+			try
+			{
+				SmtpClient.Send(smtpServer, email);
+			}
+			finally
+			{
+				email.Dispose();
+			}
 		}
 
 		static MailAddressCollection GetAddressCollection(string addresses, ref List<string> originalRecipients)
@@ -170,8 +177,10 @@ namespace IXVEVO.Common.Utilities
 			{
 				public void Send(string host, MailMessage email)
 				{
-					var smtp = new SmtpClient { Host = host };
-					smtp.Send(email);
+					using (var smtp = new SmtpClient { Host = host })
+					{
+						smtp.Send(email);
+					}
 				}
 			}
 		}
