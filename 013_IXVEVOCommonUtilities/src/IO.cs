@@ -82,7 +82,7 @@ namespace IXVEVO.Common.Utilities
             }
 
 			// if for 5 tries the write failed, need to check for values
-			return retry == 5 || File.ReadAllText(filePath) == content;
+			return retry == 5 || (content != null && Read(filePath, null) == content);
 		}
 
         public static bool Write(string filePath, string content, bool throwError, bool pathVerified = false)

@@ -58,6 +58,7 @@ namespace IXVEVO.Common.Tests
             string missing = Path.Combine(_dir, "none", "f.txt");
             Assert.Equal("default", IO.Read(missing, "default"));
             Assert.False(IO.Write(missing, "x", false));
+            Assert.False(IO.Write(missing, "x"));
             Assert.Throws<DirectoryNotFoundException>(() => IO.Write(missing, "x", true));
             Assert.Throws<DirectoryNotFoundException>(() => IO.AppendLine(missing, "x", true));
             Assert.Empty(IO.GetFiles(Path.Combine(_dir, "none")));
