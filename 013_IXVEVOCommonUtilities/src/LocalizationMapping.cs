@@ -73,7 +73,7 @@ namespace IXVEVO.Common.Utilities
 				case "TH":
 					return 874;
 				case "TR":
-					return 1252;
+					return 1254;
 				case "TW":
 					return 950;
 				case "TZ":
