@@ -34,7 +34,7 @@ namespace IXVEVO.Common.Utilities
         {
             try
             {
-                return (int)value;
+                return checked((int)value);
             }
             catch
             {
