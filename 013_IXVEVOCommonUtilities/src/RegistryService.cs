@@ -47,7 +47,16 @@ namespace IXVEVO.Common.Utilities
                return -1;
            }
 
-           subKey.DeleteValue(keyName);
+           try
+           {
+               subKey.DeleteValue(keyName);
+           }
+           catch (System.ArgumentException)
+           {
+               subKey.Close();
+               rootKey.Close();
+               return -1;
+           }
            subKey.Close();
            rootKey.Close();
            return 0;

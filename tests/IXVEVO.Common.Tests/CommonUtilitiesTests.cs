@@ -196,6 +196,7 @@ namespace IXVEVO.Common.Tests
             Assert.Equal(2, values.Count);
             Assert.Equal(0, registry.Delete(RegistryHive.CurrentUser, subKey, "Path"));
             Assert.Null(registry.Read(RegistryHive.CurrentUser, subKey, "Path"));
+            Assert.Equal(-1, registry.Delete(RegistryHive.CurrentUser, subKey, "Path"));
 
             Assert.Null(registry.ReadKeys(RegistryHive.CurrentUser, subKey + @"\missing"));
             Assert.Equal(-1, registry.Delete(RegistryHive.CurrentUser, subKey + @"\missing", "Path"));
