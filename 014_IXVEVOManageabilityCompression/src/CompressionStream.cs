@@ -30,7 +30,10 @@ namespace IXVEVO.Manageability.Compression
         protected CompressionStream(Stream archiveStream, ILogger logger = null)
         {
             ArchiveStream = archiveStream;
-            Logger = logger ?? NullLogger.Instance;
+            if (logger != null)
+            {
+                Logger = logger;
+            }
         }
 
         protected delegate ICompressionUnpackStream UnpackStreamDelegate(Stream archiveStream);
@@ -164,7 +167,7 @@ namespace IXVEVO.Manageability.Compression
             var di = new DirectoryInfo(srcDirectory);
             _packStreamContext = new PackStreamContext(ArchiveStream, di.FullName);
             Engine.Pack(_packStreamContext, di.EnumerateFiles(pattern ?? "*", recursive ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly).ToList()
-                        .ConvertAll(x => x.FullName.Substring(di.FullName.Length + 1)));
+                        .ConvertAll(x => x.FullName.Substring(di.FullName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length + 1)));
         }
 
         public virtual void PackFiles(string srcDirectory, Predicate<string> filter)
@@ -178,9 +181,9 @@ namespace IXVEVO.Manageability.Compression
 
             var di = new DirectoryInfo(srcDirectory);
             _packStreamContext = new PackStreamContext(ArchiveStream, di.FullName);
-            var securityFiles = di.EnumerateFiles("*", SearchOption.AllDirectories).Where(x => filter(x.FullName.Substring(di.FullName.Length + 1))).ToList();
+            var securityFiles = di.EnumerateFiles("*", SearchOption.AllDirectories).Where(x => filter(x.FullName.Substring(di.FullName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length + 1))).ToList();
             
-            var securityFilesToPack = securityFiles.ConvertAll(x => x.FullName.Substring(di.FullName.Length + 1));
+            var securityFilesToPack = securityFiles.ConvertAll(x => x.FullName.Substring(di.FullName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length + 1));
             Engine.Pack(_packStreamContext, securityFilesToPack);
         }
 

@@ -29,13 +29,13 @@ namespace IXVEVO.Compression.Tests
             Directory.Delete(_dir, true);
         }
 
-        private string Pack(Func<Stream, ICompressionPackStream> pack, string name)
+        private string Pack(Func<Stream, ICompressionPackStream> pack, string name, string source = null)
         {
             string archive = Path.Combine(_dir, name);
             using (var file = new FileStream(archive, FileMode.Create))
             using (var packStream = pack(file))
             {
-                packStream.PackFiles(Path.Combine(_dir, "src"));
+                packStream.PackFiles(source ?? Path.Combine(_dir, "src"));
             }
             return archive;
         }
@@ -67,6 +67,13 @@ namespace IXVEVO.Compression.Tests
         public void Cab_PacksAndUnpacksThroughOwnStreams()
         {
             AssertUnpacksBothFiles(Pack(CompressionStreamCab.Pack, "t.cab"), typeof(CompressionStreamCab));
+        }
+
+        [Fact]
+        public void SourceWithTrailingSeparator_KeepsEntryNames()
+        {
+            string source = Path.Combine(_dir, "src") + Path.DirectorySeparatorChar;
+            AssertUnpacksBothFiles(Pack(CompressionStreamZip.Pack, "t.zip", source), typeof(CompressionStreamZip));
         }
 
         [Fact]
