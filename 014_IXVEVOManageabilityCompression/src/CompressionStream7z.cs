@@ -119,8 +119,12 @@ namespace IXVEVO.Manageability.Compression
         public static new ICompressionUnpackStream Unpack(string archivePath)
         {
             var stream = new CompressionStream7z(archivePath);
-            return stream._sevenZipArchive == null ?
-                null : stream;
+            if (stream._sevenZipArchive == null)
+            {
+                stream.Dispose();
+                return null;
+            }
+            return stream;
         }
 
         public static new ICompressionPackStream Pack(string archivePath)
@@ -177,7 +181,7 @@ namespace IXVEVO.Manageability.Compression
                 if (disposing)
                 {
                     _sevenZipArchive?.Dispose();
-                    _binaryReader.Dispose();
+                    _binaryReader?.Dispose();
                     ArchiveStream?.Dispose();
                 }
                 _disposedValue = true;
