@@ -58,7 +58,12 @@ namespace IXVEVO.Manageability.Compression
             var binReader = new BinaryReader(archiveStream);
 
             var size = Marshal.SizeOf(typeof(ImageDosHeader));
-            var gch = GCHandle.Alloc(binReader.ReadBytes(size), GCHandleType.Pinned);
+            var dosBytes = binReader.ReadBytes(size);
+            if (dosBytes.Length < size)
+            {
+                return -1;
+            }
+            var gch = GCHandle.Alloc(dosBytes, GCHandleType.Pinned);
             var imageDosHeader = (ImageDosHeader)Marshal.PtrToStructure(gch.AddrOfPinnedObject(), typeof(ImageDosHeader));
             gch.Free();
 
@@ -71,7 +76,12 @@ namespace IXVEVO.Manageability.Compression
             archiveStream.Seek(imageDosHeader.e_lfanew, SeekOrigin.Begin);
 
             size = Marshal.SizeOf(typeof(ImageNtHeaders32));
-            gch = GCHandle.Alloc(binReader.ReadBytes(size), GCHandleType.Pinned);
+            var ntBytes = binReader.ReadBytes(size);
+            if (ntBytes.Length < size)
+            {
+                return -1;
+            }
+            gch = GCHandle.Alloc(ntBytes, GCHandleType.Pinned);
             var imageNtHeaders32 = (ImageNtHeaders32)Marshal.PtrToStructure(gch.AddrOfPinnedObject(), typeof(ImageNtHeaders32));
             gch.Free();
 
