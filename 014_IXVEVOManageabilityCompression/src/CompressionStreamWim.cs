@@ -150,7 +150,7 @@ namespace IXVEVO.Manageability.Compression
             foreach (var directorySourceInfo in source.GetDirectories())
             {
                 var nextTargetSubDir = destination.CreateSubdirectory(directorySourceInfo.Name);
-                CopyAll(directorySourceInfo, nextTargetSubDir, filter);
+                CopyAll(directorySourceInfo, nextTargetSubDir, filter == null ? null : p => filter(Path.Combine(directorySourceInfo.Name, p)));
             }
         }
 
