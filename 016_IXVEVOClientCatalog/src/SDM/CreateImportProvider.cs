@@ -285,7 +285,7 @@ namespace IXVEVO.Client.Catalog.SDM
             catch (Exception err)
             {
                 Log.Error(err.Message);
-                driverPackList.Add(selectedOS, driverList);
+                driverPackList.Add(selectedProduct[0], driverList);
                 return driverPackList;
             }
         }
