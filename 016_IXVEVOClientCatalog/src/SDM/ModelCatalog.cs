@@ -24,7 +24,7 @@ namespace IXVEVO.Client.Catalog.SDM
         public DataTable GetDPBPlatformList(string osCode, out string error, bool distinct=true)
         {
             var platforms = new DataTable();
-            XMLParser.GetParentIdAttributeAndChildNodeNameValues(GetFileSpecification(), $"/NewDataSet/ProductCatalog/ProductLine/ProductFamily/ProductModel[./DPBCompliant='true' and contains(./SupportedOSID, '{osCode}')]", ref platforms, out error, IdColumnName);
+            XMLParser.GetParentIdAttributeAndChildNodeNameValues(GetFileSpecification(), $"/NewDataSet/ProductCatalog/ProductLine/ProductFamily/ProductModel[./DPBCompliant='true' and contains(./SupportedOSID, '{osCode}')]", ref platforms, out error, IdColumnName, distinct);
             return platforms;
         }
         public List<string[]> GetDPBCompliantSoftpaqs(string[] nodeNameList, string filter, out string error, bool distinct = true)
