@@ -119,7 +119,7 @@ namespace IXVEVO.Client.Catalog.SDM
                 }
                 if (bSuccess)
                 {
-                    using (ICompressionUnpackStream stream = CompressionStreamCab.Unpack(driverPackCatalogArchive))
+                    using (ICompressionUnpackStream stream = selectionType == "create and import" ? CompressionStreamZip.Unpack(driverPackCatalogArchive) : CompressionStreamCab.Unpack(driverPackCatalogArchive))
                     {
                         #region Nested/Local Method
 
