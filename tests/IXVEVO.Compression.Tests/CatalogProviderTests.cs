@@ -116,6 +116,20 @@ namespace IXVEVO.Compression.Tests
         }
 
         [Fact]
+        public void CreateAndImport_PlatformWithMoreDetailsThanTheFirst_IsListedToo()
+        {
+            string catalog = string.Format(ModelCatalog, "").Replace("<ShortName>C</ShortName>", "<ShortName>C</ShortName><Generation>G2</Generation>");
+            _server.Put("sdm-extra/ProductCatalogUpdate.xml", Encoding.UTF8.GetBytes("<Update />"));
+            _server.Put("sdm-extra/ProductCatalog.zip", PackArchive(false, (Path.Combine("ProductCatalog", "modelcatalog.xml"), catalog)));
+            _server.SetLocation(KitRegistryInfo.SDMCatalogLocationValue, "sdm-extra/");
+
+            var provider = new Provider(CatalogType.SDMProvider, OSDWorkflow.CreateAndImportDriverPack);
+            Assert.True(provider.InitCatalog());
+
+            Assert.Equal(new[] { "8abc", "8abe" }, provider.GetPlatformList("222")["222"].Select(p => p.ID));
+        }
+
+        [Fact]
         public void CreateAndImport_MissingOrBadCatalog_FailsAndListsNothing()
         {
             string cache = Path.Combine(_server.Temp, "HPDriverPack", "Cache");

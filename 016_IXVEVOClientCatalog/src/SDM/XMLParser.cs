@@ -109,6 +109,13 @@ namespace IXVEVO.Client.Catalog.SDM
                         }
                     }
 
+                    foreach (XmlNode childNode in node.ChildNodes)
+                    {
+                        if (!table.Columns.Contains(childNode.Name))
+                        {
+                            table.Columns.Add(childNode.Name, System.Type.GetType("System.String"));
+                        }
+                    }
                     DataRow row = table.NewRow();
                     row[idAttributeName] = idValue;
                     foreach (XmlNode childNode in node.ChildNodes)
