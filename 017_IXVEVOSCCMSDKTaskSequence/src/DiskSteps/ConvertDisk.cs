@@ -28,6 +28,7 @@ namespace IXVEVO.SCCM.SDK.TaskSequence.DiskSteps
             {
                 Serilog.Log.Information("\"SMS_TaskSequence_ConvertDiskAction\" Embedded Object Instance could not be created.");
                 Serilog.Log.Error(e.ToString());
+                throw;
             }
         }
 
