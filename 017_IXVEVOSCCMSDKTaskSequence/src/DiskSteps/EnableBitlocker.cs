@@ -59,6 +59,7 @@ namespace IXVEVO.SCCM.SDK.TaskSequence.DiskSteps
             catch (Exception e)
             {
                 Log.Error(e.ToString());
+                throw;
             }
         }
 
