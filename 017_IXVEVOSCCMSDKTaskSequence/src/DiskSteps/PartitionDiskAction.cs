@@ -49,6 +49,7 @@ namespace IXVEVO.SCCM.SDK.TaskSequence.DiskSteps
             catch (Exception e)
             {
                 Serilog.Log.Error(e.ToString());
+                throw;
             }
         }
 
