@@ -34,6 +34,7 @@ namespace IXVEVO.SCCM.SDK.TaskSequence.DiskSteps
             catch (Exception ex)
             {
                 Log.Error(ex.Message);
+                throw;
             }
         }
         public object GetStep()
