@@ -73,6 +73,7 @@ namespace IXVEVO.SCCM.SDK.TaskSequence.DriversSteps
             {
                 Serilog.Log.Information("\"SMS_TaskSequence_ApplyDriverPackageAction\" Embedded Object Instance could not be created.");
                 Serilog.Log.Error(e.ToString());
+                throw;
             }
         }
 
