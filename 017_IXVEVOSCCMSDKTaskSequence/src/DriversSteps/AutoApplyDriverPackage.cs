@@ -41,6 +41,7 @@ namespace IXVEVO.SCCM.SDK.TaskSequence.DriversSteps
             {
                 Log.Error("\"SMS_TaskSequence_AutoApplyAction\" Embedded Object Instance could not be created.");
                 Log.Error(e.ToString());
+                throw;
             }
         }
 
