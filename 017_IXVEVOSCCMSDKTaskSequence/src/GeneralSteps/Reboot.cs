@@ -40,6 +40,7 @@ namespace IXVEVO.SCCM.SDK.TaskSequence.GeneralSteps
             catch (Exception e)
             {
                 Log.Error(e.ToString());
+                throw;
             }
         }
 
