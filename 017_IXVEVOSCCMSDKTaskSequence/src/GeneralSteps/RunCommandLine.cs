@@ -70,6 +70,7 @@ namespace IXVEVO.SCCM.SDK.TaskSequence.GeneralSteps
             catch (Exception e)
             {
                 Log.Error(e.ToString());
+                throw;
             }
         }
 
