@@ -32,6 +32,7 @@ namespace IXVEVO.SCCM.SDK.TaskSequence
             catch (Exception ex)
             {
                 Log.Error(ex.ToString());
+                throw;
             }
         }
 
