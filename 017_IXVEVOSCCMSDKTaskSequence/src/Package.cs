@@ -65,6 +65,7 @@ namespace IXVEVO.SCCM.SDK.TaskSequence
             {
                 Log.Information("Instance of \"SMS_TaskSequencePackage\" could not be created.");
                 Log.Error(ex.ToString());
+                throw;
             }
 
         }
@@ -83,6 +84,7 @@ namespace IXVEVO.SCCM.SDK.TaskSequence
             {
                 Log.Information("Instance of \"SMS_TaskSequencePackage\" could not be created.");
                 Log.Error(ex.ToString());
+                throw;
             }
 
         }
