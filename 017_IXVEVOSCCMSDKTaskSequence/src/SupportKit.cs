@@ -132,7 +132,12 @@ namespace IXVEVO.SCCM.SDK.TaskSequence
 
             try
             {
-                IResultObject collections1 = t_WMIConnection1.Connection.GetInstance("SMS_TaskSequencePackage.Name='" + EscapeWql(tsName) + "'");
+                IResultObject collections1 = null;
+                foreach (IResultObject tsObj in t_WMIConnection1.Connection.QueryProcessor.ExecuteQuery("SELECT * FROM SMS_TaskSequencePackage WHERE Name='" + EscapeWql(tsName) + "'"))
+                {
+                    collections1 = tsObj;
+                    break;
+                }
                 if (collections1 != null)
                 {
                     Log.Information("Successfully fetched Task Sequence package.");
@@ -197,9 +202,9 @@ namespace IXVEVO.SCCM.SDK.TaskSequence
                     distributedPkgs++;
 
                 }
-                catch (SmsException)
+                catch (SmsException sE)
                 {
-                    distributedPkgs = 0;
+                    Log.Error("Failed to distribute package " + refPackageID + ": " + sE.Message);
                 }
             }
             if (distributedPkgs > 0)
