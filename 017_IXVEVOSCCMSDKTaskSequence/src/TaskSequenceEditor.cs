@@ -69,7 +69,7 @@ namespace IXVEVO.SCCM.SDK.TaskSequence
             }
             catch (SmsException)
             {
-                throw new SmsException();
+                throw;
             }
         }
 
@@ -256,7 +256,7 @@ namespace IXVEVO.SCCM.SDK.TaskSequence
             catch (Exception ex)
             {
                 Serilog.Log.Error("Failed to get the SMS_TaskSequence Object.\n Error:{0}", ex.Message);
-                return null;
+                throw;
             }
         }
 

@@ -115,6 +115,16 @@ namespace IXVEVO.SCCM.Tests
         }
 
         [Fact]
+        public void EditorFailsWhenTheSavedSequenceCannotBeReadInsteadOfStartingEmpty()
+        {
+            WqlConnectionManager connection = Connect();
+            IResultObject package = SaveSample(connection, "Driver rollout");
+            connection.Close();
+
+            Assert.Throws<SmsException>(() => new TaskSequenceEditor(connection, package));
+        }
+
+        [Fact]
         public void SupportKitListsDistributesAndDeletes()
         {
             PointConsoleAt("localhost");
