@@ -38,7 +38,15 @@ namespace IXVEVO.SCCM.SDK.TaskSequence
             RegistryKey subKey = baseKey.OpenSubKey(sSubKeyPath, true);
             if (subKey == null)
             {
-                subKey = baseKey.CreateSubKey(sSubKeyPath, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                try
+                {
+                    subKey = baseKey.CreateSubKey(sSubKeyPath, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                }
+                catch (Exception ex)
+                {
+                    baseKey.Close();
+                    return -1;
+                }
             }
             try
             {
