@@ -94,7 +94,7 @@ namespace IXVEVO.Server.MIK.Report
 			{
 				IToken lastToken = Tokens.Last();
 
-				if ((braceType == BraceTokenType.CLOSED_BRACE && lastToken is Operand) || ((braceType == BraceTokenType.OPEN_BRACE) && lastToken is Operator))
+				if ((braceType == BraceTokenType.CLOSED_BRACE && (lastToken is Operand || IsClosedBrace(lastToken))) || ((braceType == BraceTokenType.OPEN_BRACE) && (lastToken is Operator || IsOpenBrace(lastToken))))
 				{
 					BraceToken token = new BraceToken() { Brace = braceType };
 					Tokens.Add(token);
