@@ -50,7 +50,8 @@ namespace IXVEVO.Server.MIK.Report
             {
                 if (!sFilePath.Equals(""))
                 {
-                    StreamWriter fileWriter = new StreamWriter(sFilePath);
+                    using (StreamWriter fileWriter = new StreamWriter(sFilePath))
+                    {
                     fileWriter.WriteLine("Device ID, Name, Model, Compliance");
                     foreach (var row in resultList)
                     {
@@ -60,6 +61,7 @@ namespace IXVEVO.Server.MIK.Report
                     
                     fileWriter.Flush();
                     fileWriter.Dispose();
+                    }
                 }
             }
             catch (Exception ex)
@@ -76,10 +78,13 @@ namespace IXVEVO.Server.MIK.Report
             string saveTaskPath = Path.Combine(loadPath, String.Format("{0}.{1}", sReportName, "hwreport"));
             try
             {
-                Stream stream = new FileStream(saveTaskPath, FileMode.Open, FileAccess.ReadWrite);
-                BinaryFormatter formatter = new BinaryFormatter();
-                ComplianceReport report = (ComplianceReport)formatter.Deserialize(stream);
-                stream.Dispose();
+                ComplianceReport report;
+                using (Stream stream = new FileStream(saveTaskPath, FileMode.Open, FileAccess.Read))
+                {
+                    BinaryFormatter formatter = new BinaryFormatter();
+                    report = (ComplianceReport)formatter.Deserialize(stream);
+                    stream.Dispose();
+                }
 
                 name = report.name;
                 lastUpdatedTime = report.lastUpdatedTime;

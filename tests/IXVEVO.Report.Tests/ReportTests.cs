@@ -96,6 +96,26 @@ namespace IXVEVO.Report.Tests
         }
 
         [Fact]
+        public void ComplianceReport_ExportFailingOnARow_LeavesTheFileFreeForTheNextExport()
+        {
+            string csv = Path.Combine(Path.GetTempPath(), "compliance-test-" + Guid.NewGuid().ToString("N") + ".csv");
+            var report = new ComplianceReport(ReportSite.Collection, ReportType.SURE_START_POLICY);
+            var results = (List<DeviceComplianceInformation>)report.Generate();
+            results.Add(new DeviceComplianceInformation());
+            try
+            {
+                Assert.False(report.Export(csv));
+                results.RemoveAt(results.Count - 1);
+                Assert.True(report.Export(csv));
+                Assert.Equal(3, File.ReadAllLines(csv).Length);
+            }
+            finally
+            {
+                File.Delete(csv);
+            }
+        }
+
+        [Fact]
         public void ReportUtils_AnswersCollectionsFromTheSite()
         {
             var collections = ReportUtils.GetAllCollectionNames();
