@@ -68,7 +68,9 @@ namespace IXVEVO.Server.MIK.Report
             catch (Exception e)
             {
                 IXVEVO.Server.MIK.Logger.LogService.GetInstance().Error(e);
-
+                StatusMessageHelper.WriteMessage("");
+                MessageBox.Show(e.Message, MIK.Report.Properties.Resources.ErrorMessageTitle);
+                return;
             }
             StatusMessageHelper.WriteMessage("");
 
@@ -116,7 +118,6 @@ namespace IXVEVO.Server.MIK.Report
             if (complianceReport == null)
                 return;
 
-            if (!complianceReport.IsValid)
             {
                 var collectionName = complianceReportControl.CollectionName;
                 complianceReport.CollectionName = collectionName;
