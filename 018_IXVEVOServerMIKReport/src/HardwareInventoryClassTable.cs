@@ -19,6 +19,7 @@ namespace IXVEVO.Server.MIK.Report
         static Dictionary<string, List<string>> hardwareInventoryDictionary = null;
         static List<HardwareInventoryClass> hardwareInventoryClasses = new List<HardwareInventoryClass>();
         static ConnectionManagerBase _connectionManager = null;
+        static bool hardwareInventoryTableInitialised = false;
 
         /// <summary>
         /// Initializes the hardware inventory table.
@@ -27,7 +28,7 @@ namespace IXVEVO.Server.MIK.Report
         public static void InitializeHardwareInventoryTable(ConnectionManagerBase connectionManager)
         {
 
-            if (hardwareInventoryDictionary != null)
+            if (hardwareInventoryTableInitialised)
             {
                 LogService.GetInstance().Info(string.Format($"Hardware inventory table already initialised."));
                 return;
@@ -43,7 +44,10 @@ namespace IXVEVO.Server.MIK.Report
             if (arr.Count() > 0)
                 hostname = arr[0];
             hardwareInventoryDictionary = new Dictionary<string, List<string>>();
+            hardwareInventoryClasses.Clear();
             PowerShell power = PowerShell.Create();
+            try
+            {
 
             String script = String.Format($"Get-CimInstance -ComputerName {hostname} -NameSpace ROOT\\SMS\\site_{siteCode}  -ClassName SMS_InventoryReport -Filter ('Description = \"Hardware\"') | Get-CimInstance");
             LogService.GetInstance().Info(string.Format(script));
@@ -57,7 +61,7 @@ namespace IXVEVO.Server.MIK.Report
             {
                 var psObjectRes = power.Invoke();
 
-                if (psObjectRes != null)
+                if (psObjectRes != null && psObjectRes.Count > 0)
                 {
                     var reportClasses = psObjectRes[0].Properties["ReportClasses"].Value as Microsoft.Management.Infrastructure.CimInstance[];
 
@@ -85,6 +89,11 @@ namespace IXVEVO.Server.MIK.Report
                     break;
 
             } while (true);
+            }
+            finally
+            {
+                power.Dispose();
+            }
 
 
             try
@@ -133,6 +142,7 @@ namespace IXVEVO.Server.MIK.Report
                         hardwareInventoryClasses.Add(new HardwareInventoryClass(classId, className, hardwareInventoryProperties));
                     }
                 }
+                hardwareInventoryTableInitialised = true;
             }
             catch (Exception ex)
             {
