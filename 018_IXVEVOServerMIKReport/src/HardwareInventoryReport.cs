@@ -73,6 +73,8 @@ namespace IXVEVO.Server.MIK.Report
 
                 HardwareInventoryReportResult hardwareReport = new HardwareInventoryReportResult();
                 bool ConfigMgrQuerySuccess = UpdateCMInventoryDataFromQuery(out string errorMessage, hardwareReport);
+                if (cancelFlag != null && cancelFlag.WaitOne(0))
+                    return false;
                 hardwareReport.AdditionalColumnVisibilityMap = HardwareInventoryPropertyColumns;
                 if (ConfigMgrQuerySuccess && hardwareReport.DeviceInfoList.Count == 0)
                 {
@@ -150,6 +152,8 @@ namespace IXVEVO.Server.MIK.Report
 
                 string resultHeader;
                 List<PSObject> results = Helpers.ExecuteCommandWithPowerShellSDK("Get-WmiObject -Query \"" + queryString + "\" -Namespace root/sms/site_" + Helpers.GetSiteCode(), out ErrorMessage, powerShellRunSpace, out resultHeader);
+                if (!String.IsNullOrEmpty(ErrorMessage))
+                    return false;
                 Dictionary<string, DeviceInformation> idDeviceMap = new Dictionary<string, DeviceInformation>();
 
 
@@ -167,7 +171,8 @@ namespace IXVEVO.Server.MIK.Report
                                 deviceIdsToSearch.Add(prop.Value.ToString());
                                 deviceInformation.ResourceID = prop.Value.ToString();
                                 deviceInformation.DeviceName = prop.Value.ToString();
-                                idDeviceMap.Add(prop.Value.ToString(), deviceInformation);
+                                if (!idDeviceMap.ContainsKey(prop.Value.ToString()))
+                                    idDeviceMap.Add(prop.Value.ToString(), deviceInformation);
                             }
                             else
                             {
@@ -207,9 +212,13 @@ namespace IXVEVO.Server.MIK.Report
                 string query3 = "select  Manufacturer,Product,SKUNumber, Name, Description from  sms_g_system_systemenclosure where resourceid = ";
                 string query4 = "select   BIOSVersion, SMBIOSBIOSVersion, ReleaseDate from  sms_g_system_BIOS where resourceid = ";
                 List<PSObject> tasks1 = Helpers.ExecuteCommandWithPowerShellSDK("Get-WmiObject -Query \"" + query1 + "\" -Namespace root/sms/site_" + Helpers.GetSiteCode(), out ErrorMessage, powerShellRunSpace, out resultHeader);
+                if (!String.IsNullOrEmpty(ErrorMessage))
+                    return false;
 
                 foreach (PSObject obj in tasks1)
                 {
+                    if (powerShellRunSpaceClosedFlag != null && powerShellRunSpaceClosedFlag.WaitOne(0))
+                        return false;
                     Logger.LogService.GetInstance().Info("Obtaining specific device information for " + obj.Properties["Name"].Value.ToString());
                     string resourceID = obj.Properties["ResourceID"].Value.ToString();
                     DeviceInformation deviceInfo;
@@ -221,9 +230,9 @@ namespace IXVEVO.Server.MIK.Report
                     if (deviceInfo == null)
                         break;
                     List<PSObject> task2 = Helpers.ExecuteCommandWithPowerShellSDK("Get-WmiObject -Query \"" + query2 + resourceID + ";\" -Namespace root/sms/site_" + Helpers.GetSiteCode(), out ErrorMessage, powerShellRunSpace, out resultHeader);
-                    result = task2.ElementAt(0);
+                    result = task2.FirstOrDefault();
                     if (result == null)
-                        break;
+                        continue;
                     foreach (PSPropertyInfo prop in result.Properties)
                     {
                         if (prop.Value != null)
@@ -234,9 +243,9 @@ namespace IXVEVO.Server.MIK.Report
                             }
                     }
                     List<PSObject> task3 = Helpers.ExecuteCommandWithPowerShellSDK("Get-WmiObject -Query \"" + query3 + resourceID + ";\" -Namespace root/sms/site_" + Helpers.GetSiteCode(), out ErrorMessage, powerShellRunSpace, out resultHeader);
-                    result = task3.ElementAt(0);
+                    result = task3.FirstOrDefault();
                     if (result == null)
-                        break;
+                        continue;
                     foreach (PSPropertyInfo prop in result.Properties)
                     {
                         if (prop.Value != null)
@@ -260,7 +269,7 @@ namespace IXVEVO.Server.MIK.Report
                             }
                     }
                     List<PSObject> task4 = Helpers.ExecuteCommandWithPowerShellSDK("Get-WmiObject -Query \"" + query4 + resourceID + ";\" -Namespace root/sms/site_" + Helpers.GetSiteCode(), out ErrorMessage, powerShellRunSpace, out resultHeader);
-                    result = task4.ElementAt(0);
+                    result = task4.FirstOrDefault();
                     if (result == null)
                         continue;
                     foreach (PSPropertyInfo prop in result.Properties)
