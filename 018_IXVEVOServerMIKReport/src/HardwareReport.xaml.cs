@@ -70,6 +70,10 @@ namespace IXVEVO.Server.MIK.Report
             catch (Exception ex)
             {
                 LogService.GetInstance().Error(ex);
+                StatusMessageHelper.WriteMessage("");
+                btnBuildNewReport.IsEnabled = true;
+                MessageBox.Show(ex.Message, Properties.Resources.ErrorMessageTitle);
+                return;
             }
 
             tbcReportTab.SelectedIndex = 1;
@@ -178,7 +182,6 @@ namespace IXVEVO.Server.MIK.Report
         {
             if (Report == null)
                 return;
-            if (!Report.IsValid)
             {
                 string collectionName = cboCollection.SelectedItem as string;
                 hinvReport.CollectionName = collectionName;
