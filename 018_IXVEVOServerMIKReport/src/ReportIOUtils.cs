@@ -47,7 +47,7 @@ namespace IXVEVO.Server.MIK.Report
             try
             {
 
-                using (Stream openFileStream = File.Open(sFilePath, FileMode.Open, FileAccess.ReadWrite))
+                using (Stream openFileStream = File.Open(sFilePath, FileMode.Open, FileAccess.Read))
                 {
                     BinaryFormatter deserializer = new BinaryFormatter();
                     IMIKReport report = (IMIKReport)deserializer.Deserialize(openFileStream);
