@@ -133,6 +133,8 @@ namespace IXVEVO.Server.MIK.Report
             if (clearGroupsButtonBorder.Visibility == Visibility.Visible)
                 return;
             GridViewColumnHeader header = e.Data.GetData(typeof(GridViewColumnHeader)) as GridViewColumnHeader;
+            if (header == null)
+                return;
 
             string group = "";
             IValueConverter groupConverter = null;
@@ -246,7 +248,7 @@ namespace IXVEVO.Server.MIK.Report
                     {
                         string label = (gridViewColumnHeader.Content as TextBlock).Text;
                         bool isSelected = pair.Value;
-                        string[] categoryColumnSplit = label.Split('.');
+                        string[] categoryColumnSplit = label.Split(new[] { '.' }, 2);
 
                         WPFUserControls.ColumnSelection columnSelection = categoryColumnSplit.Count() < 2
                             ? new WPFUserControls.ColumnSelection { Label = label, IsEnabled = isSelected, Category = "PC Demographics" }
