@@ -22,9 +22,11 @@ namespace IXVEVO.Server.MIK.SDKCore
         {
             if (!isInit)
             {
-                var certificateKey = new X509Certificate2(Pkey, Password, X509KeyStorageFlags.Exportable);
-                var csp = (RSACryptoServiceProvider)certificateKey.PrivateKey;
-                CryptoServiceProvider.ImportParameters(csp.ExportParameters(true));
+                using (var certificateKey = new X509Certificate2(Pkey, Password, X509KeyStorageFlags.Exportable))
+                using (var csp = (RSACryptoServiceProvider)certificateKey.PrivateKey)
+                {
+                    CryptoServiceProvider.ImportParameters(csp.ExportParameters(true));
+                }
                 isInit = true;
             }
         }
