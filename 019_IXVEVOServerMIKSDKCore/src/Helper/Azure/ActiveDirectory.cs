@@ -259,6 +259,18 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper.Azure
                         files.Add(new Dictionary<string, string> { { "Name", i.Name }, { "WebUrl", i.WebUrl } });
                     }
                 }
+
+                while (items?.NextPageRequest != null)
+                {
+                    items = await items.NextPageRequest.GetAsync();
+                    if (items?.Count > 0)
+                    {
+                        foreach (var i in items)
+                        {
+                            files.Add(new Dictionary<string, string> { { "Name", i.Name }, { "WebUrl", i.WebUrl } });
+                        }
+                    }
+                }
             }
             catch (ServiceException e)
             {
@@ -288,19 +300,22 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper.Azure
                 httpWebRequest.Accept = "application/json";
                 byte[] body = System.Text.Encoding.UTF8.GetBytes(content);
                 httpWebRequest.ContentLength = body.Length;
-                Stream stream = httpWebRequest.GetRequestStream();
-                stream.Write(body, 0, body.Length);
-                stream.Close();
-                HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
-
-                if (httpWebResponse.StatusCode == HttpStatusCode.OK)
+                using (Stream stream = httpWebRequest.GetRequestStream())
                 {
-                    httpWebResponse.Close();
-                    return true;
+                    stream.Write(body, 0, body.Length);
+                    stream.Close();
                 }
-                else
+                using (HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse())
                 {
-                    throw new KMSException(httpWebResponse.StatusCode.ToString());
+                    if (httpWebResponse.StatusCode == HttpStatusCode.OK)
+                    {
+                        httpWebResponse.Close();
+                        return true;
+                    }
+                    else
+                    {
+                        throw new KMSException(httpWebResponse.StatusCode.ToString());
+                    }
                 }
             }
             catch (WebException ex)
@@ -309,9 +324,25 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper.Azure
 
                 if (ex.Response != null)
                 {
-                    string responseString = new StreamReader(ex.Response.GetResponseStream()).ReadToEnd();
-                    JObject data = JObject.Parse(responseString);
-                    errorCode = (string)data["errorCode"];
+                    using (WebResponse errorResponse = ex.Response)
+                    using (StreamReader reader = new StreamReader(errorResponse.GetResponseStream()))
+                    {
+                        string responseString = reader.ReadToEnd();
+                        JObject data;
+                        try
+                        {
+                            data = JObject.Parse(responseString);
+                        }
+                        catch (JsonReaderException)
+                        {
+                            data = null;
+                        }
+                        if (data == null)
+                        {
+                            throw;
+                        }
+                        errorCode = (string)data["errorCode"];
+                    }
 
                 }
                 else
