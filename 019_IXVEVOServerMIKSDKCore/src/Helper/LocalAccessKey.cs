@@ -53,7 +53,17 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper
 
         public string GetModulus()
         {
-            return new System.Numerics.BigInteger(key.Modulus).ToString();
+            return ToUnsignedDecimal(key.Modulus);
+        }
+
+        private static string ToUnsignedDecimal(byte[] bigEndian)
+        {
+            byte[] little = new byte[bigEndian.Length + 1];
+            for (int i = 0; i < bigEndian.Length; i++)
+            {
+                little[i] = bigEndian[bigEndian.Length - 1 - i];
+            }
+            return new System.Numerics.BigInteger(little).ToString();
         }
 
         public byte[] GetModulusByte()
@@ -63,7 +73,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper
 
         public string GetP()
         {
-            return new System.Numerics.BigInteger(key.P).ToString();
+            return ToUnsignedDecimal(key.P);
         }
 
         public byte[] GetPByte()
@@ -78,7 +88,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper
 
         public string GetQ()
         {
-            return new System.Numerics.BigInteger(key.Q).ToString();
+            return ToUnsignedDecimal(key.Q);
         }
 
         public byte[] GetQByte()
