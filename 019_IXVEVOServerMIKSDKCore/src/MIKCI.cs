@@ -169,6 +169,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             catch (Exception e)
             {
                 log.Error($"Exception occurred", e);
+                throw;
             }
         }
 
@@ -298,7 +299,8 @@ namespace IXVEVO.Server.MIK.SDKCore
             {
                 // Policy name is sent
                 configurationBaselineName = configurationBaseline;
-                configurationBaselineID = GetConfigurationItemID(configurationBaselineName);
+                IResultObject baselineObj = GetConfigurationItemByName(configurationBaselineName, true);
+                configurationBaselineID = (null == baselineObj) ? 0 : baselineObj["CI_ID"].IntegerValue;
             }
             else if (configurationBaseline.GetType().Name.Equals("BaselineConfigurationItem"))
             {
@@ -465,12 +467,20 @@ namespace IXVEVO.Server.MIK.SDKCore
 
             // Update the operand filters of the setting list for config item
             // also append rules
-            foreach (var settingPair in mikPlugin.ciPropertiesDictionary)
+            try
             {
-                CreateSettingAndComplianceRule(ref existingConfigurationItem, settingPair);
-            }
+                foreach (var settingPair in mikPlugin.ciPropertiesDictionary)
+                {
+                    CreateSettingAndComplianceRule(ref existingConfigurationItem, settingPair);
+                }
 
-            conn.StoreNewItem(existingConfigurationItem);
+                conn.StoreNewItem(existingConfigurationItem);
+            }
+            catch (Exception e2)
+            {
+                log.Error($"Exception occurred", e2);
+                returnValue = ReturnType.ERROR;
+            }
             if (returnValue == ReturnType.ERROR)
             {
                 log.Error("Error occurred while creating Configuration Baseline/Configuration Item");
