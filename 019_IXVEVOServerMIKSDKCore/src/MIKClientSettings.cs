@@ -31,7 +31,8 @@ namespace IXVEVO.Server.MIK.SDKCore
             }
             catch (Exception e)
             {
-                return false;
+                log.Error(String.Format("Unable to query client settings: {0}", e.Message));
+                throw;
             }
             foreach (IResultObject oClientSetting in oClientSettings)
             {
