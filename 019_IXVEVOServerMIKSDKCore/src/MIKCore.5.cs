@@ -142,6 +142,11 @@ namespace IXVEVO.Server.MIK.SDKCore
                 // Enable CG/OSD with Mandatory in IT profile and {Baseline ID} profile
                 ComplianceSettingStatus enableCompliance = ComplianceSettingStatus.ENABLE;
                 ReturnType rType = mikSDK.EnableDisableDCMClientAgent(mikSCCM.GetSiteServerCode(), enableCompliance);
+                if (rType == ReturnType.FAILURE)
+                {
+                    log.Error("Unable to enable the compliance client agent");
+                    return MIKResult.FAILED_TO_ENABLE_COMPLIANCE_CLIENT_SETTINGS;
+                }
                 string propName = "MIK CI Deployment";
 
                 bool flag = mikSDK.CheckForExistenceOfClientSettings(propName);
