@@ -182,8 +182,9 @@ namespace IXVEVO.Server.MIK.SDKCore
 
                 results = mikSCCM.RunQuery(query);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                log.Error("Exception occurred", ex, "GetAllCollections");
                 return null;
             }
 
@@ -202,9 +203,9 @@ namespace IXVEVO.Server.MIK.SDKCore
                     collectionNameList.Add(result.PropertyList["Name"]);
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                log.Error("Exception occurred", ex, "GetAllCollectionNames");
             }
 
             return collectionNameList;
@@ -520,7 +521,7 @@ namespace IXVEVO.Server.MIK.SDKCore
                 return null;
             }
 
-            DeploymentType scriptType = new DeploymentType(msi, "MSI", "Native");
+            DeploymentType scriptType = new DeploymentType(msi, "Script", "Native");
 
             scriptType.Title = sAppTitle;
             scriptType.Description = sAppDescription;
@@ -620,10 +621,18 @@ namespace IXVEVO.Server.MIK.SDKCore
 
             IResultObject results = connectionManager.QueryProcessor.ExecuteQuery(retrieveDPQuery);
 
+            bool dpFound = false;
             foreach (IResultObject result in results)
             {
                 distributionPoint["ServerNALPath"].StringValue = result["NALPath"].StringValue;
                 distributionPoint["SiteCode"].StringValue = result["SiteCode"].StringValue;
+                dpFound = true;
+            }
+
+            if (false == dpFound)
+            {
+                log.Error(string.Format("Unable to retrieve the distribution point \"{0}\"", sDistributionPointName), "DistributeApplication");
+                return 1;
             }
 
             distributionPoint.Put();
