@@ -475,7 +475,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             parameters.AppendChild(param);
             param.SetAttribute("name", propertyName);
             param.SetAttribute("interpretAs", typeValue);
-            param.InnerText = propertyValue;
+            param.InnerText = string.Format("{0}", (object)propertyValue);
         }
 
         public void CreateParam( XmlElement parameters,  string propertyName,  dynamic propertyValue)
@@ -483,7 +483,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             XmlElement param = this.CreateElement("param");
             parameters.AppendChild(param);
             param.SetAttribute("name", propertyName);
-            param.InnerText = propertyValue;
+            param.InnerText = string.Format("{0}", (object)propertyValue);
         }
     }
 }
