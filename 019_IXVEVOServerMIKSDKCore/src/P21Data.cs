@@ -22,9 +22,15 @@ namespace IXVEVO.Server.MIK.SDKCore
         {
             int size = Marshal.SizeOf(obj);
             IntPtr ptr = Marshal.AllocHGlobal(size);
-            Marshal.Copy(bytearray, 0, ptr, size);
-            obj = Marshal.PtrToStructure(ptr, obj.GetType());
-            Marshal.FreeHGlobal(ptr);
+            try
+            {
+                Marshal.Copy(bytearray, 0, ptr, size);
+                obj = Marshal.PtrToStructure(ptr, obj.GetType());
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(ptr);
+            }
         }
 
         public static CommandType20h GenerateCommandType20hObject()
