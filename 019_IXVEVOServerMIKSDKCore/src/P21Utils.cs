@@ -77,6 +77,10 @@ namespace IXVEVO.Server.MIK.SDKCore
                     // Obtain modulus
                     modulus = publicKeyParams.Modulus;
                 }
+                else
+                {
+                    return MIKResult.FAILED;
+                }
             }
             catch (Exception ex)
             {
@@ -107,10 +111,20 @@ namespace IXVEVO.Server.MIK.SDKCore
             try
             {
 
-                X509Certificate2 storedCertificate = new X509Certificate2(storedCertificateBytes);
-                var rsaCSP = new RSACryptoServiceProvider();
-                rsaCSP.FromXmlString(storedCertificate.PrivateKey.ToXmlString(true));
-                signature = rsaCSP.SignData(inputData, CryptoConfig.MapNameToOID("SHA256"));
+                X509Certificate2 storedCertificate = new X509Certificate2(storedCertificateBytes, (string)null, X509KeyStorageFlags.Exportable);
+                try
+                {
+                    using (AsymmetricAlgorithm privateKey = storedCertificate.PrivateKey)
+                    using (var rsaCSP = new RSACryptoServiceProvider())
+                    {
+                        rsaCSP.FromXmlString(privateKey.ToXmlString(true));
+                        signature = rsaCSP.SignData(inputData, CryptoConfig.MapNameToOID("SHA256"));
+                    }
+                }
+                finally
+                {
+                    storedCertificate.Reset();
+                }
                 ReverseByteArray(ref signature);
             }
             catch (Exception ex)
