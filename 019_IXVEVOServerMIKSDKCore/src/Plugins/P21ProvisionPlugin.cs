@@ -382,7 +382,12 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
                     // The public modulus of the key stored under sP21CertificateSKKey is reversed
                     // in place before Base64 encoding. The script thus gets the bytes in the
                     // opposite order from GetPublicKeyModulus; e.g. {01,02,03} becomes {03,02,01}.
-                    p21Utils.GetPublicKeyModulus(P21Data.sP21CertificateSKKey, out base64rsaParameters);
+                    MIKResult modulusRes = p21Utils.GetPublicKeyModulus(P21Data.sP21CertificateSKKey, out base64rsaParameters);
+                    if (modulusRes != MIKResult.SUCCESS)
+                    {
+                        log.Error("Unable to retrieve the public key modulus");
+                        return ReturnType.FAILURE;
+                    }
                     Array.Reverse(base64rsaParameters);
 
                     string PublicKeyModulusBase64 = Convert.ToBase64String(base64rsaParameters);
@@ -536,7 +541,11 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
             string p21DataBlobString = Convert.ToBase64String(p21DataBlob);
 
             byte[] signedDataBlob;
-            p21Utils.SignP21Data(P21Data.sP21CertificateKEKey, p21DataBlob, out signedDataBlob);
+            mikRes = p21Utils.SignP21Data(P21Data.sP21CertificateKEKey, p21DataBlob, out signedDataBlob);
+            if (mikRes != MIKResult.SUCCESS)
+            {
+                return mikRes;
+            }
             String p21SignedDataBlob = Convert.ToBase64String(signedDataBlob);
 
             // The exec element is created before its parameters are appended, in kek, data, sign,
@@ -579,7 +588,11 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
             string p21DataBlobString = Convert.ToBase64String(p21DataBlob);
 
             byte[] signedDataBlob;
-            p21Utils.SignP21Data(P21Data.sP21CertificateKEKey, p21DataBlob, out signedDataBlob);
+            mikRes = p21Utils.SignP21Data(P21Data.sP21CertificateKEKey, p21DataBlob, out signedDataBlob);
+            if (mikRes != MIKResult.SUCCESS)
+            {
+                return mikRes;
+            }
             String p21SignedDataBlob = Convert.ToBase64String(signedDataBlob);
 
             String execCommand = "set-blackjack-update-provision";
