@@ -101,15 +101,17 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
                 string eLoggginPS1 = Resource.GetEmbeddedResourceStreamData("IXVEVO.Server.MIK.SDKCore.Scripts.Templates.EventLogging.ps1");
                 Debug.Assert(!string.IsNullOrEmpty(eLoggginPS1), "Unable to retrieve embedded resource discovery script IXVEVO.Server.MIK.SDKCore.Scripts.Templates.EventLogging.ps1");
                 // Create the Programmable Key discovery script
-                string discoveryScript = eLoggginPS1 + psGenerator.GeneratePSDiscoveryContent(featureType, sPluginName, (dynamic)pluginPropertiesDictionary[ProgrammableKeyPayload], !isUnmanagedCI);
+                string discoveryScript = psGenerator.GeneratePSDiscoveryContent(featureType, sPluginName, (dynamic)pluginPropertiesDictionary[ProgrammableKeyPayload], !isUnmanagedCI);
 
                 // Create the Programmable Key remediation script
-                string remediationScript = eLoggginPS1 + psGenerator.GeneratePSRemediationContent(featureType, sPluginName, (dynamic)pluginPropertiesDictionary[ProgrammableKeyPayload], !isUnmanagedCI);
+                string remediationScript = psGenerator.GeneratePSRemediationContent(featureType, sPluginName, (dynamic)pluginPropertiesDictionary[ProgrammableKeyPayload], !isUnmanagedCI);
 
                 if ("" == discoveryScript || "" == remediationScript)
                 {
                     return false;
                 }
+                discoveryScript = eLoggginPS1 + discoveryScript;
+                remediationScript = eLoggginPS1 + remediationScript;
                 ScriptCISetting bitLockerCISetting = new ScriptCISetting(ProgrammableKeyPayload, CISettingType.SCRIPT, DataType.String, discoveryScript, remediationScript);
 
 
