@@ -66,6 +66,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
                 if (psGenerator.InitializePSGenerator() > 0)
                 {
                     log.Error("Unable to Initialize PS Generator");
+                    psGenerator = null;
                     return ReturnType.FAILURE;
                 }
             }
