@@ -427,7 +427,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             }
             else if (pluginOperation == PluginOperation.EDIT)
             {
-                SureViewPolicyDictInput["AddPrinter"] = "Disabled";
+                SureViewPolicyDictInput["Property-1"] = "Disable";
 
                 if (baselineInputType == BaselineInputType.BASELINE_PROPERTY)
                     mikCore.ModifyPolicy(FeatureType.SURE_VIEW_POLICY, configurationBaselineProperties, SureViewPolicyDictInput);
@@ -479,7 +479,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             }
             else if (pluginOperation == PluginOperation.EDIT)
             {
-                VelocityPolicyDictInput["AddPrinter"] = "Disabled";
+                VelocityPolicyDictInput["Property-1"] = "Disable";
 
                 if (baselineInputType == BaselineInputType.BASELINE_PROPERTY)
                     mikCore.ModifyPolicy(FeatureType.VELOCITY_POLICY, configurationBaselineProperties, VelocityPolicyDictInput);
@@ -531,7 +531,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             }
             else if (pluginOperation == PluginOperation.EDIT)
             {
-                ConferencingKeyboardPolicyDictInput["AddPrinter"] = "Disabled";
+                ConferencingKeyboardPolicyDictInput["Property-1"] = "Disable";
 
                 if (baselineInputType == BaselineInputType.BASELINE_PROPERTY)
                     mikCore.ModifyPolicy(FeatureType.CONFERENCING_KEYBOARD_POLICY, configurationBaselineProperties, ConferencingKeyboardPolicyDictInput);
@@ -583,7 +583,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             }
             else if (pluginOperation == PluginOperation.EDIT)
             {
-                AudioPolicyDictInput["AddPrinter"] = "Disabled";
+                AudioPolicyDictInput["Property-1"] = "Disable";
 
                 if (baselineInputType == BaselineInputType.BASELINE_PROPERTY)
                     mikCore.ModifyPolicy(FeatureType.AUDIO_POLICY, configurationBaselineProperties, AudioPolicyDictInput);
@@ -697,7 +697,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             }
             else if (pluginOperation == PluginOperation.EDIT)
             {
-                PlatformRecoveryPolicyDictInput["AddPrinter"] = "Disabled";
+                PlatformRecoveryPolicyDictInput["SchedulePlatformRecovery"] = "Disable";
 
                 if (baselineInputType == BaselineInputType.BASELINE_PROPERTY)
                     mikCore.ModifyPolicy(FeatureType.PLATFORM_RECOVERY_POLICY, configurationBaselineProperties, PlatformRecoveryPolicyDictInput);
@@ -803,7 +803,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             }
             else if (pluginOperation == PluginOperation.EDIT)
             {
-                SureClickPolicyDictInput["AddPrinter"] = "Disabled";
+                SureClickPolicyDictInput["Property-1"] = "Disable";
 
                 if (baselineInputType == BaselineInputType.BASELINE_PROPERTY)
                     mikCore.ModifyPolicy(FeatureType.SURE_CLICK_POLICY, configurationBaselineProperties, SureClickPolicyDictInput);
