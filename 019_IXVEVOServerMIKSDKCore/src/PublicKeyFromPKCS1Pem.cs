@@ -39,6 +39,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             catch(Exception e)
             {
                 LogService.GetInstance().Error(e.Message);
+                throw;
             }
 
             return modulus;
