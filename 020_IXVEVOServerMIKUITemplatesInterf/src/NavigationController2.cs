@@ -132,12 +132,7 @@ namespace IXVEVO.Server.MIK.UI.Templates.Interfaces
                     return node.Parent.Children[nodeIndex];
                 else
                 {
-                    nodeIndex = Nodes.IndexOf(node.Parent);
-                    nodeIndex--;
-                    if(nodeIndex > 0)
-                        return Nodes[nodeIndex];
-                    else
-                        return node.Parent;
+                    return node.Parent;
                 }
             }
             else
