@@ -381,7 +381,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.BCU
             {
                 if (!defaultLanguage)
                 {
-                    categoryLabel = _lstCategories.Where(category => category.Name == categoryName).Select(category => category.Titles[_currentLanguage]).First();
+                    categoryLabel = _lstCategories.Where(category => category.Name == categoryName).Select(category => category.Titles.ContainsKey(_currentLanguage) ? category.Titles[_currentLanguage] : category.Titles["en"]).First();
                 }else
                 {
                     categoryLabel = _lstCategories.Where(category => category.Name == categoryName).Select(category => category.Titles["en"]).First();
