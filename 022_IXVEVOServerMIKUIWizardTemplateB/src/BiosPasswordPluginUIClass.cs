@@ -196,7 +196,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.BiosPasswordPlugin
                if (strresult.Contains("True"))
                {
                    BCUData bcuSetupPswd = pluginDict["_SetupPassword"];
-                   string strnewPswd = bcuSetupPswd.propertyValue;
+                   string strnewPswd = bcuSetupPswd?.propertyValue;
                    if (bcuSetupPswd != null && strnewPswd != null && strnewPswd.Length > 0)
                        summaryDataDict[propertyDisplayNames["_SetupPassword"]] = "Set";
                    else
