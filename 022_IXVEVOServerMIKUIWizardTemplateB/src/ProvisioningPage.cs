@@ -64,6 +64,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.BiosPasswordPlugin
                 }
                 catch
                 {
+                    isCertificateSubmitted = false;
                     
                 }
                 
