@@ -219,7 +219,8 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ProgrammableKey
                 }
                 try
                 {
-                    BaseViewModel settingsViewModel = null;
+                    BaseViewModel settingsViewModel = new BaseViewModel();
+                    view.DataContext = settingsViewModel;
                     if (_pluginDictionary.ContainsKey(Constants.PAYLOAD_PROGRAMMABLE_KEY) && !string.IsNullOrEmpty((_pluginDictionary[Constants.PAYLOAD_PROGRAMMABLE_KEY]?.ToString())))
                     {
                         settingsViewModel = new BaseViewModel();
