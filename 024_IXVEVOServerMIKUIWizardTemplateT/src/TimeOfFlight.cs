@@ -12,7 +12,16 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.TimeOfFlight
     public sealed class TimeOfFlight : TabbedPluginUIBase2, ISummaryViewEditHandler
     {
         private Dictionary<string, dynamic> _pluginDictionary = new Dictionary<string, dynamic>();
-        private readonly Dictionary<string, object> _pluginDefaultDictionaryData = new Dictionary<string, object>();
+        private readonly Dictionary<string, object> _pluginDefaultDictionaryData = new Dictionary<string, object>
+        {
+            { "EnablePresenceAware", "Off" },
+            { "Lock", "Off" },
+            { "EnableLockWithExternalMonitor", "Off" },
+            { "Wake", "Off" },
+            { "EnableWakeWithExternalMonitor", "Off" },
+            { "PreDimInterval", "5" },
+            { "LockAfterDimInterval", "5" }
+        };
         public TimeOfFlight()
         {
             navController = new NavigationController2();
