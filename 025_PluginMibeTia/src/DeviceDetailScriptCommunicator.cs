@@ -425,7 +425,7 @@ namespace Plugin.MibeTia
 
         private void SetOsArchitectureAndDescription(ref HPImageAssistantSummary device)
         {
-            device.OsDescription = device.BuildNumber + ", Version " + device.Caption;
+            device.OsDescription = device.Caption + ", Version " + device.BuildNumber;
             var systemType = device.SystemType;
             device.OsArchitecture = systemType != null && systemType.Length > 3 ? systemType.Substring(0, 3) : systemType;
         }

@@ -111,7 +111,7 @@ namespace IXVEVO.MibeTia.Tests
             var platform = detail["PlatformDetailObject"];
             Assert.Equal("PC-ALPHA", (string)platform["Name"]);
             Assert.Equal("8723", (string)platform["SystemId"]);
-            Assert.Equal("19045, Version Windows 10 Enterprise", (string)platform["OsDescription"]);
+            Assert.Equal("Windows 10 Enterprise, Version 19045", (string)platform["OsDescription"]);
             Assert.Equal("x64", (string)platform["OsArchitecture"]);
             Assert.Equal("Protected by BEAM", (string)platform["BiosSetupSecurity"]);
             Assert.Equal("Good", (string)platform["DeviceHealthLabel"]);
