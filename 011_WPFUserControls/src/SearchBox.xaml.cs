@@ -20,7 +20,7 @@ namespace WPFUserControls
 			this.InitializeComponent();
 
 			// set default to prompt text
-			PromptText = WPFUserControls.Properties.Resources.SearchBoxDefault;
+			SetCurrentValue(PromptTextProperty, WPFUserControls.Properties.Resources.SearchBoxDefault);
 
 			// sets default state of searchbutton to false
 			ShowSideButton = false;
