@@ -156,11 +156,16 @@ namespace IXVEVO.Server.MIK.SDKCore.Plugins
             {
                 return result;
             }
+            byte[] manifestDigest;
+            using (SHA256 sha256 = SHA256.Create())
+            {
+                manifestDigest = sha256.ComputeHash(manifestData);
+            }
             CommandType07h manifestHeader = new CommandType07h
             {
                 hepManifestCounter = counter,
                 hepTotalManifestSize = BitConverter.GetBytes((ushort)manifestData.Length),
-                hepSHA256ManifestDigest = SHA256.Create().ComputeHash(manifestData)
+                hepSHA256ManifestDigest = manifestDigest
             };
             result = AddSignedCommand(execXml, p21Utils, "set-hep-manifest-info", P21Data.StructureToByteArray(manifestHeader), password);
             if (result != MIKResult.SUCCESS)
