@@ -23,6 +23,7 @@ namespace IXVEVO.SCCM.SDK.TaskSequence.GeneralSteps
             catch (Exception e)
             {
                 Serilog.Log.Error(e.ToString());
+                throw;
             }
         }
 
