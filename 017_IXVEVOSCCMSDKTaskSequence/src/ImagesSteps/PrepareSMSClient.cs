@@ -18,6 +18,7 @@ namespace IXVEVO.SCCM.SDK.TaskSequence.ImagesSteps
             catch (System.Exception ex)
             {
                 Serilog.Log.Error(ex.ToString());
+                throw;
             }
         }
 
