@@ -39,6 +39,7 @@ namespace IXVEVO.SCCM.SDK.TaskSequence.ImagesSteps
             catch (Exception e)
             {
                 Serilog.Log.Error(e.ToString());
+                throw;
             }
         }
 
