@@ -75,6 +75,7 @@ namespace IXVEVO.SCCM.SDK.TaskSequence.ImagesSteps
             catch (Exception e)
             {
                 Serilog.Log.Error(e.ToString());
+                throw;
             }
         }
 
