@@ -36,6 +36,7 @@ namespace IXVEVO.SCCM.SDK.TaskSequence.SoftwareSteps
             catch (System.Exception ex)
             {
                 Serilog.Log.Error(ex.ToString());
+                throw;
             }
         }
 
