@@ -522,13 +522,15 @@ namespace IXVEVO.Server.MIK.Report
 
 				Directory.CreateDirectory(Path.GetDirectoryName(sFilePath));
 
-				Stream stream = new FileStream(
+				using (Stream stream = new FileStream(
 				 sFilePath,
 				 FileMode.Create,
-				 FileAccess.Write);
+				 FileAccess.Write))
+				{
 				BinaryFormatter formatter = new BinaryFormatter();
 				formatter.Serialize(stream, this);
 				stream.Dispose();
+				}
 				return true;
 			}
 			catch (Exception ex)
@@ -725,15 +727,17 @@ namespace IXVEVO.Server.MIK.Report
 			string sFilePath = Path.Combine(sPath, String.Format("{0}.{1}", sReportName, "hwreport"));
 			try
 			{
-				Stream stream = new FileStream(
+				HardwareInventoryReport tmpReport;
+				using (Stream stream = new FileStream(
 								 sFilePath,
 								 FileMode.Open,
-								 FileAccess.ReadWrite);
-
+								 FileAccess.Read))
+				{
 				BinaryFormatter formatter = new BinaryFormatter();
 				formatter.Binder = new ReportSerializationBinder();
-				HardwareInventoryReport tmpReport = (HardwareInventoryReport)formatter.Deserialize(stream);
+				tmpReport = (HardwareInventoryReport)formatter.Deserialize(stream);
 				stream.Dispose();
+				}
 
 				this.name = tmpReport.name;
 				this.collectionName = tmpReport.collectionName;
@@ -763,8 +767,8 @@ namespace IXVEVO.Server.MIK.Report
 				{
 					return false;
 				}
-				StreamWriter sw = new StreamWriter(sFilePath);
-
+				using (StreamWriter sw = new StreamWriter(sFilePath))
+				{
 				foreach (GridViewColumn column in this.columnsCacheDictionary.Keys)
 				{
 					if (column.Header.GetType() == typeof(String))
@@ -806,6 +810,7 @@ namespace IXVEVO.Server.MIK.Report
 
 				sw.Flush();
 				sw.Dispose();
+				}
 				return true;
 			}
 			catch (Exception ex)
