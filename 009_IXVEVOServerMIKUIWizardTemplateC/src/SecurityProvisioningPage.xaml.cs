@@ -80,6 +80,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                 catch
                 {
                     // certificate is still in process 
+                    isCertificateSubmitted = false;
                 }
 
                 if (optDeprov.IsChecked ?? true)
