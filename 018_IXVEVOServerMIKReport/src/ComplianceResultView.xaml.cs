@@ -135,6 +135,8 @@ namespace IXVEVO.Server.MIK.Report
             try
             {
                 string strDropped = (e.Data.GetData(typeof(String))) as String;
+                if (strDropped == null)
+                    return;
                 CollectionView cvGroup = (CollectionView)CollectionViewSource.GetDefaultView(lstReport.ItemsSource);
                 if (cvGroup == null)
                 {
