@@ -1,6 +1,0 @@
-namespace IXVEVO.Server.MIK.SDKCore
-{
-    public partial class MIKCore
-    {
-    }
-}
