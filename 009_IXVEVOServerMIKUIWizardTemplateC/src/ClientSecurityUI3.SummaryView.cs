@@ -94,10 +94,10 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
 
                 List<PluginSummaryData> summaryData = new List<PluginSummaryData>();
 
-                SetClientSecuritySummary(summaryData, (Dictionary<string, object>)(pluginInfoManager[FeatureType.CLIENTSEC]));
-                SetP21Summary(summaryData, (Dictionary<string, object>)(pluginInfoManager[FeatureType.HP_CS_P21]));
-                SetHepSummary(summaryData, (Dictionary<string, object>)(pluginInfoManager[FeatureType.HP_CS_HEP]));
-                SetPlatformRecoverySummary(summaryData, (Dictionary<string, object>)(pluginInfoManager[FeatureType.HP_CS_PR]));
+                SetClientSecuritySummary(summaryData, pluginInfoManager[FeatureType.CLIENTSEC]);
+                SetP21Summary(summaryData, pluginInfoManager[FeatureType.HP_CS_P21]);
+                SetHepSummary(summaryData, pluginInfoManager[FeatureType.HP_CS_HEP]);
+                SetPlatformRecoverySummary(summaryData, pluginInfoManager[FeatureType.HP_CS_PR]);
                 return summaryData;
             }
         }

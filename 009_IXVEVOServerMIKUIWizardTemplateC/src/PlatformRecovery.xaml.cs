@@ -1100,7 +1100,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
         {
             get
             {
-                return (int)this.SelectHPImage.SelectedIndex;
+                return this.SelectHPImage.SelectedIndex;
             }
             set
             {

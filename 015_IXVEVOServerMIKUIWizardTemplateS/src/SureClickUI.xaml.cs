@@ -91,7 +91,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.SureClick
         {
             get
             {
-                return (bool)chkActivation.IsEnabled;
+                return chkActivation.IsEnabled;
             }
             set
             {

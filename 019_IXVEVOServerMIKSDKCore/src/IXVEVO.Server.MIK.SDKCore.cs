@@ -27,7 +27,7 @@ namespace IXVEVO.Server.MIK.SDKCore {
 
         public MIKResult ModifyPolicy(FeatureType featureType, ConfigurationBaselineProperties configurationBaselineProperties, Dictionary<string, object> pluginPropertiesDictionary) {
             try {
-                return ModifyPolicyInternalCall(featureType, (object)configurationBaselineProperties, pluginPropertiesDictionary);
+                return ModifyPolicyInternalCall(featureType, configurationBaselineProperties, pluginPropertiesDictionary);
             } catch (Exception ex) {
                 log.Error("Exception occurred", ex);
                 return MIKResult.FAILED_TO_MODIFY_POLICY;

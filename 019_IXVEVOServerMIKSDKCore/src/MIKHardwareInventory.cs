@@ -205,7 +205,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             {
                 for (int i = (int)SccmFileType.UPGRADE; i <= (int)SccmFileType.DEFAULT_VALUE; i++)
                 {
-                    string sSccmClientCompItem = $"SMS_SCI_ClientComp.FileType={(int)i},ItemType='Client Component',SiteCode='{sSiteCode}',ItemName='Hardware Inventory Agent'";
+                    string sSccmClientCompItem = $"SMS_SCI_ClientComp.FileType={i},ItemType='Client Component',SiteCode='{sSiteCode}',ItemName='Hardware Inventory Agent'";
                     IResultObject sccmClientComp = connection.GetInstance(sSccmClientCompItem);
                     HardwareInventoryStatus hardwareInventoryAgentStatus = enableDisableFlag;
                     sccmClientComp["Flags"].StringValue = ((int)enableDisableFlag).ToString("D");

@@ -78,7 +78,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             else if (pluginOperation == PluginOperation.EDIT)
             {
                 //modify should follow after create
-                if ((bool)SureStartPolicyDictInput["LockBIOSVersion"].Equals("Enable"))
+                if (SureStartPolicyDictInput["LockBIOSVersion"].Equals("Enable"))
                 {
                     SureStartPolicyDictInput["LockBIOSVersion"] = "Disable";
                 }
@@ -140,7 +140,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             else if (pluginOperation == PluginOperation.EDIT)
             {
                 //modify should follow after create
-                if ((bool)DeviceGuardPolicyDictInput["ActivateDeviceGuard"].Equals("Enable"))
+                if (DeviceGuardPolicyDictInput["ActivateDeviceGuard"].Equals("Enable"))
                 {
                     DeviceGuardPolicyDictInput["ActivateDeviceGuard"] = "Disable";
                 }
@@ -202,7 +202,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             else if (pluginOperation == PluginOperation.EDIT)
             {
                 //modify should follow after create
-                if ((bool)TPMFirmwarePolicyDictInput["reboot"].Equals("false"))
+                if (TPMFirmwarePolicyDictInput["reboot"].Equals("false"))
                 {
                     TPMFirmwarePolicyDictInput["reboot"] = "true";
                 }
@@ -294,7 +294,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             else if (pluginOperation == PluginOperation.EDIT)
             {
                 //modify the SpareKeyOnWindowsLogonEnabled(Advanced Settings) as an example
-                if ((bool)policyInput["SpareKeyOnWindowsLogonEnabled"].Equals("True"))
+                if (policyInput["SpareKeyOnWindowsLogonEnabled"].Equals("True"))
                 {
                     policyInput["SpareKeyOnWindowsLogonEnabled"] = "False";
                 }
