@@ -1177,7 +1177,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
         private void SetMinutesList()
         {
             var minuteList = new List<string>();
-            for (int i = 0; i < 60; i = i + 5)
+            for (int i = 0; i < 60; i = i + DefaultScheduleMinuteIncrement)
             {
                 minuteList.Add(i.ToString(DefaultScheduleHourAndMinuteFormat));
             }

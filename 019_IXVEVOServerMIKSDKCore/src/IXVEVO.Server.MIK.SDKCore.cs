@@ -10,7 +10,7 @@ namespace IXVEVO.Server.MIK.SDKCore {
     public partial class MIKCore {
         public MIKResult RemoveConfigurationItem(BaselineConfigurationItem configurationBaseline, ConfigurationItemInfo configurationItem) {
             IDcmStoreConnection storeConnection = new ConsoleDcmConnection(mikSCCM.GetConnectionObject(), (IResultObject)null);
-            var item = new ConfigurationItemReference(configurationItem.configurationItem.AuthoringScopeId, configurationItem.configurationItem.LogicalName, 0, (ConfigurationItemType)5);
+            var item = new ConfigurationItemReference(configurationItem.configurationItem.AuthoringScopeId, configurationItem.configurationItem.LogicalName, 0, ConfigurationItemType.Application);
             configurationBaseline.RequiredItems.Remove(item);
             storeConnection.StoreNewItem(configurationBaseline);
             return MIKResult.SUCCESS;

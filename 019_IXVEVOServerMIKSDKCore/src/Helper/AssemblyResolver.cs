@@ -29,7 +29,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper
                 }
 
                 Log.Info("Resolving assembly conflict for " + args.Name);
-                if (args.Name.Contains(".resources"))
+                if (args.Name.Contains(ResourcesExtension))
                 {
                     Log.Info("Conflicting assembly is a resource file.");
                     return null;
@@ -42,7 +42,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper
                     return assembly;
                 }
 
-                string[] array = args.Name.Split(',');
+                string[] array = args.Name.Split(Separator);
                 if (array.Length == 0)
                 {
                     Log.Warn("Conflicting assembly name could not be retrieved.");

@@ -176,7 +176,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper
             byte[] array2 = GenerateIV();
             aesManaged.IV = array2;
             byte[] array3 = GenerateSalt();
-            aesManaged.Key = GetPbkdf2Bytes(passphraseAndMetdata, array3, 100000, 32);
+            aesManaged.Key = GetPbkdf2Bytes(passphraseAndMetdata, array3, Iterations, KeyBytes);
             byte[] array4 = pAndQ;
             using MemoryStream memoryStream = new MemoryStream();
             using (CryptoStream cryptoStream = new CryptoStream(memoryStream, aesManaged.CreateEncryptor(), CryptoStreamMode.Write))
