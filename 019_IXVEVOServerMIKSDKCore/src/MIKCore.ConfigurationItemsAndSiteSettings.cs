@@ -116,8 +116,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             string[] versionData = configurationBaselineProperties.UniqueID.Split('/');
             string authorScopeID = versionData[0];
             string logicalName = versionData[1];
-            BaselineConfigurationItem ftv = (Microsoft.ConfigurationManagement.DesiredConfigurationManagement.BaselineConfigurationItem)GetConfigurationItem(authorScopeID, logicalName, 0);
-            return (ftv);
+            return (Microsoft.ConfigurationManagement.DesiredConfigurationManagement.BaselineConfigurationItem)GetConfigurationItem(authorScopeID, logicalName, 0);
         }
 
         /// <summary>

@@ -59,7 +59,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper
         {
             if (COUNTER_STATE.MODIFIED == counterState)
             {
-                MIKResult mIKResult = m_MIKSCCM.StoreARCounter(sAntiReplayCounter, settingARCvalue.ToString(), actionARCvalue.ToString());
+                m_MIKSCCM.StoreARCounter(sAntiReplayCounter, settingARCvalue.ToString(), actionARCvalue.ToString());
                 counterState = COUNTER_STATE.SAVED;
                 log.Info($"Counter state is: {counterState} and loaded values settingARCvalue:{settingARCvalue}  actionARCvalue {actionARCvalue}");
             }

@@ -139,7 +139,6 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper
 
         public string GeneratePrivateKey(string keyEnrollmentData)
         {
-            string result;
             byte[] p = key.P;
             byte[] q = key.Q;
             byte[] array = new byte[p.Length + q.Length];
@@ -160,8 +159,7 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper
                 KeyEnrollmentData = keyEnrollmentData
             };
             byte[] bytes = ComputeEncryptedPnQ(_passphrase + JsonConvert.SerializeObject(obj), array);
-            result = Convert.ToBase64String(bytes);
-            return result;
+            return Convert.ToBase64String(bytes);
         }
 
         private byte[] ComputeEncryptedPnQ(string passphraseAndMetdata, byte[] pAndQ)
@@ -177,11 +175,10 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper
             aesManaged.IV = array2;
             byte[] array3 = GenerateSalt();
             aesManaged.Key = GetPbkdf2Bytes(passphraseAndMetdata, array3, Iterations, KeyBytes);
-            byte[] array4 = pAndQ;
             using MemoryStream memoryStream = new MemoryStream();
             using (CryptoStream cryptoStream = new CryptoStream(memoryStream, aesManaged.CreateEncryptor(), CryptoStreamMode.Write))
             {
-                cryptoStream.Write(array4, 0, array4.Length);
+                cryptoStream.Write(pAndQ, 0, pAndQ.Length);
                 cryptoStream.FlushFinalBlock();
                 cryptoStream.Close();
             }
