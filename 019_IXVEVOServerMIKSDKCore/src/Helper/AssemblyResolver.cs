@@ -42,18 +42,18 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper
                     return assembly;
                 }
 
-                string[] array = args.Name.Split(Separator);
-                if (array.Length == 0)
+                string[] nameParts = args.Name.Split(Separator);
+                if (nameParts.Length == 0)
                 {
                     Log.Warn("Conflicting assembly name could not be retrieved.");
                     return null;
                 }
 
-                string text = array[0] + ".dll";
+                string fileName = nameParts[0] + ".dll";
                 string directoryName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                string text2 = "file:///" + directoryName + "/IXVEVO/Assemblies/" + text;
-                Log.Info("Loading conflicting assembly: " + text);
-                return Assembly.LoadFrom(text2);
+                string assemblyUri = "file:///" + directoryName + "/IXVEVO/Assemblies/" + fileName;
+                Log.Info("Loading conflicting assembly: " + fileName);
+                return Assembly.LoadFrom(assemblyUri);
             }
             catch (Exception ex)
             {

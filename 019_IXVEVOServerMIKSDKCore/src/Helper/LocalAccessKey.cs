@@ -37,13 +37,13 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper
         {
             try
             {
-                LocalAccessKey obj = new LocalAccessKey
+                LocalAccessKey localAccessKey = new LocalAccessKey
                 {
                     _config = config,
                     _passphrase = passphrase
                 };
-                obj.key.GenerateKey();
-                return obj;
+                localAccessKey.key.GenerateKey();
+                return localAccessKey;
             }
             catch (Exception innerException)
             {
@@ -122,11 +122,11 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper
                 };
                 string data = JsonConvert.SerializeObject(deepLinkObject);
                 ZXingQR zXingQR = new ZXingQR(data);
-                string text = _config.KeyName + ".jpeg";
-                string text2 = Path.Combine(folderPath, text);
-                if (zXingQR.SaveAsJpeg(text2))
+                string fileName = _config.KeyName + ".jpeg";
+                string filePath = Path.Combine(folderPath, fileName);
+                if (zXingQR.SaveAsJpeg(filePath))
                 {
-                    return text2;
+                    return filePath;
                 }
             }
             catch (Exception innerException)
@@ -141,10 +141,10 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper
         {
             byte[] p = key.P;
             byte[] q = key.Q;
-            byte[] array = new byte[p.Length + q.Length];
-            Buffer.BlockCopy(p, 0, array, 0, p.Length);
-            Buffer.BlockCopy(q, 0, array, p.Length, q.Length);
-            DeepLinkObject obj = new DeepLinkObject
+            byte[] pAndQ = new byte[p.Length + q.Length];
+            Buffer.BlockCopy(p, 0, pAndQ, 0, p.Length);
+            Buffer.BlockCopy(q, 0, pAndQ, p.Length, q.Length);
+            DeepLinkObject deepLinkObject = new DeepLinkObject
             {
                 Ver = _config.Version,
                 Type = _config.Type,
@@ -158,23 +158,23 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper
                 KeyName = _config.KeyName,
                 KeyEnrollmentData = keyEnrollmentData
             };
-            byte[] bytes = ComputeEncryptedPnQ(_passphrase + JsonConvert.SerializeObject(obj), array);
+            byte[] bytes = ComputeEncryptedPnQ(_passphrase + JsonConvert.SerializeObject(deepLinkObject), pAndQ);
             return Convert.ToBase64String(bytes);
         }
 
         private byte[] ComputeEncryptedPnQ(string passphraseAndMetdata, byte[] pAndQ)
         {
-            byte[] array = null;
+            byte[] saltIvAndCipherText = null;
             AesManaged aesManaged = new AesManaged
             {
                 Padding = PaddingMode.PKCS7,
                 Mode = CipherMode.CBC,
                 KeySize = 256
             };
-            byte[] array2 = GenerateIV();
-            aesManaged.IV = array2;
-            byte[] array3 = GenerateSalt();
-            aesManaged.Key = GetPbkdf2Bytes(passphraseAndMetdata, array3, Iterations, KeyBytes);
+            byte[] iv = GenerateIV();
+            aesManaged.IV = iv;
+            byte[] salt = GenerateSalt();
+            aesManaged.Key = GetPbkdf2Bytes(passphraseAndMetdata, salt, Iterations, KeyBytes);
             using MemoryStream memoryStream = new MemoryStream();
             using (CryptoStream cryptoStream = new CryptoStream(memoryStream, aesManaged.CreateEncryptor(), CryptoStreamMode.Write))
             {
@@ -183,37 +183,37 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper
                 cryptoStream.Close();
             }
 
-            byte[] array5 = memoryStream.ToArray();
-            array = new byte[array3.Length + array2.Length + array5.Length];
-            Buffer.BlockCopy(array3, 0, array, 0, array3.Length);
-            Buffer.BlockCopy(array2, 0, array, array3.Length, array2.Length);
-            Buffer.BlockCopy(array5, 0, array, array3.Length + array2.Length, array5.Length);
-            return array;
+            byte[] cipherText = memoryStream.ToArray();
+            saltIvAndCipherText = new byte[salt.Length + iv.Length + cipherText.Length];
+            Buffer.BlockCopy(salt, 0, saltIvAndCipherText, 0, salt.Length);
+            Buffer.BlockCopy(iv, 0, saltIvAndCipherText, salt.Length, iv.Length);
+            Buffer.BlockCopy(cipherText, 0, saltIvAndCipherText, salt.Length + iv.Length, cipherText.Length);
+            return saltIvAndCipherText;
         }
 
         private byte[] GenerateSalt()
         {
-            byte[] array = new byte[8];
+            byte[] salt = new byte[8];
             using (RandomNumberGenerator random = RandomNumberGenerator.Create())
             {
-                random.GetBytes(array);
+                random.GetBytes(salt);
             }
-            return array;
+            return salt;
         }
 
         private byte[] GenerateIV()
         {
-            byte[] array = new byte[6];
+            byte[] randomBytes = new byte[6];
             using (RandomNumberGenerator random = RandomNumberGenerator.Create())
             {
-                random.GetBytes(array);
+                random.GetBytes(randomBytes);
             }
             int value = (int)(DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
-            byte[] array2 = BitConverter.GetBytes(value);
-            byte[] array3 = new byte[16];
-            Buffer.BlockCopy(array2, 0, array3, 6, 4);
-            Buffer.BlockCopy(array, 0, array3, 10, 6);
-            return array3;
+            byte[] timeBytes = BitConverter.GetBytes(value);
+            byte[] iv = new byte[16];
+            Buffer.BlockCopy(timeBytes, 0, iv, 6, 4);
+            Buffer.BlockCopy(randomBytes, 0, iv, 10, 6);
+            return iv;
         }
 
         private byte[] GetPbkdf2Bytes(string passphrase, byte[] salt, int iterations, int outputBytes)
@@ -229,24 +229,24 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper
         {
             try
             {
-                byte[] array = GetModulusByte();
+                byte[] modulus = GetModulusByte();
                 KeyEnrollmentData keyEnrollmentData = new KeyEnrollmentData
                 {
                     ADGroupName = aDGroupName,
                     KeyFileName = keyFileName
                 };
                 KeyEnrollmentDataJsonContract keyEnrollmentDataJsonContract = keyEnrollmentData.Adapt<KeyEnrollmentDataJsonContract>();
-                string text = keyEnrollmentDataJsonContract.ToJson();
-                byte[] bytes = System.Text.Encoding.Unicode.GetBytes(text);
+                string json = keyEnrollmentDataJsonContract.ToJson();
+                byte[] bytes = System.Text.Encoding.Unicode.GetBytes(json);
                 if (bytes.Length > 300)
                 {
                     throw new ArgumentException("String too long");
                 }
 
-                byte[] array2 = new byte[array.Length + bytes.Length];
-                Buffer.BlockCopy(array, 0, array2, 0, array.Length);
-                Buffer.BlockCopy(bytes, 0, array2, array.Length, bytes.Length);
-                return array2;
+                byte[] modulusAndData = new byte[modulus.Length + bytes.Length];
+                Buffer.BlockCopy(modulus, 0, modulusAndData, 0, modulus.Length);
+                Buffer.BlockCopy(bytes, 0, modulusAndData, modulus.Length, bytes.Length);
+                return modulusAndData;
             }
             catch (Exception innerException)
             {

@@ -61,9 +61,9 @@ namespace IXVEVO.Server.MIK.SDKCore.Helper.Crypto
         private byte[] ComputeIntegrityHash(byte[] data)
         {
             byte[] result = null;
-            using (SHA256 sHA = SHA256.Create())
+            using (SHA256 sha256 = SHA256.Create())
             {
-                result = sHA.ComputeHash(data);
+                result = sha256.ComputeHash(data);
             }
 
             return result;
