@@ -122,7 +122,7 @@ namespace WPFUserControls
         /// Set once the grouping has been attached to the default view, so later calls to
         /// ShowPluginSummary do not add it again.
         /// </summary>
-        private bool flag=false;
+        private bool isGroupingAdded=false;
         public bool ShowNavigationButtons
         {
             get
@@ -177,12 +177,12 @@ namespace WPFUserControls
             CollectionView view = (CollectionView)CollectionViewSource.GetDefaultView(summaryListView.ItemsSource);
             // Grouping is added only once, because a second PropertyGroupDescription on the same
             // view would add another grouping level.
-            if (flag == false)
+            if (isGroupingAdded == false)
             {
                 view = (CollectionView)CollectionViewSource.GetDefaultView(summaryListView.ItemsSource);
                 PropertyGroupDescription groupDescription = new PropertyGroupDescription("SettingGroupName");
                 view.GroupDescriptions.Add(groupDescription);
-                flag = true;
+                isGroupingAdded = true;
             }
             // List<T> raises no change notifications, so the view must be refreshed to show rows
             // that were cleared and re-added in place.
