@@ -82,6 +82,7 @@ namespace IXVEVO.Server.MIK.Report
                 using (Stream stream = new FileStream(saveTaskPath, FileMode.Open, FileAccess.Read))
                 {
                     BinaryFormatter formatter = new BinaryFormatter();
+                    formatter.Binder = new ReportSerializationBinder();
                     report = (ComplianceReport)formatter.Deserialize(stream);
                     stream.Dispose();
                 }

@@ -50,6 +50,7 @@ namespace IXVEVO.Server.MIK.Report
                 using (Stream openFileStream = File.Open(sFilePath, FileMode.Open, FileAccess.Read))
                 {
                     BinaryFormatter deserializer = new BinaryFormatter();
+                    deserializer.Binder = new ReportSerializationBinder();
                     IMIKReport report = (IMIKReport)deserializer.Deserialize(openFileStream);
                     return report;
                 }
