@@ -116,7 +116,7 @@ namespace IXVEVO.Server.MIK.SDKCore
         {
             if (obj != null && (obj.GetType().Name.ToLower().Equals("string")))
             {
-                obj = obj.Replace("`", "``").Replace("\"", "`\"");
+                obj = obj.Replace("`", "``").Replace("\"", "`\"").Replace("$", "`$");
             }
             return obj;
         }
@@ -760,7 +760,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             }
             else
             {
-                sLogFolder = m_sPluginLogFolder + "'\\" + sConfigurationItemName + "'";
+                sLogFolder = "'" + m_sPluginLogFolder + "\\" + sConfigurationItemName + "'";
             }
 
             return sLogFolder;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using IXVEVO.Server.MIK.SDKCore;
 using Microsoft.ConfigurationManagement.DesiredConfigurationManagement;
+using Microsoft.Win32;
 using Xunit;
 
 namespace IXVEVO.SDKCore.Tests
@@ -115,6 +116,32 @@ namespace IXVEVO.SDKCore.Tests
             ConfigurationItem item = site.Core.GetSpecificConfigurationItemFromBaseline(FeatureType.AUDIO_POLICY, baseline).configurationItem;
             var setting = item.Settings.ChildSimpleSettings.OfType<ScriptSetting>().Single(s => s.Name == "FeatureType");
             Assert.Equal("Write-Host \"Audio\"", setting.DiscoveryScript.Script);
+        }
+
+        [Fact]
+        public void BcuPolicyScripts_QuoteAPlainLogFolderAndKeepADollarSignLiteral()
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\IXVEVO\MIK\Paths"))
+            {
+                key.SetValue("ClientPluginLogPath", @"C:\MIKLogs");
+            }
+            try
+            {
+                BaselineConfigurationItem baseline = site.NewBaseline();
+                Assert.Equal(MIKResult.SUCCESS, site.Core.CreatePolicy(FeatureType.BCU_POLICY, baseline, new Dictionary<string, object> { { "_AssetTag", new BCUData(true, PropertyAccessMode.RD_WR, false, "PC$1") } }));
+
+                ConfigurationItem item = site.Core.GetSpecificConfigurationItemFromBaseline(FeatureType.BCU_POLICY, baseline).configurationItem;
+                string script = string.Join("\n", item.Settings.ChildSimpleSettings.OfType<ScriptSetting>().Select(s => s.DiscoveryScript.Script));
+                Assert.Contains("$logFolder = 'C:\\MIKLogs\\", script);
+                Assert.Contains("\"PC`$1\"", script);
+            }
+            finally
+            {
+                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\IXVEVO\MIK\Paths"))
+                {
+                    key.DeleteValue("ClientPluginLogPath");
+                }
+            }
         }
 
         [Fact]
