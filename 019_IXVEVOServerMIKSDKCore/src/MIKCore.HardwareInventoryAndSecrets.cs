@@ -535,16 +535,16 @@ namespace IXVEVO.Server.MIK.SDKCore
             }
         }
 
-        public MIKResult RetrieveIACertificate()
+        public MIKResult RetrieveIACertificate(out byte[] certificateBytes)
         {
             try
             {
                 MIKSiteControlFile mikSC = new MIKSiteControlFile(mikSCCM);
-                byte[] certificateBytes;
                 return mikSC.RetrievePfxCertificateFromSCCM("IACertificate", out certificateBytes);
             }
             catch (Exception e)
             {
+                certificateBytes = null;
                 log.Error("Exception occurred", e);
                 return MIKResult.FAILED_TO_RETRIEVE_CERTIFICATE;
             }

@@ -112,6 +112,15 @@ namespace IXVEVO.SDKCore.Tests
         }
 
         [Fact]
+        public void StoredIACertificate_IsRetrievedWithItsBytes()
+        {
+            Assert.Equal(MIKResult.SUCCESS, site.Core.StoreIACertificate(SiteFixture.DataFile("sign.pfx"), new System.Security.SecureString()));
+
+            Assert.Equal(MIKResult.SUCCESS, site.Core.RetrieveIACertificate(out byte[] certificateBytes));
+            Assert.Equal(new X509Certificate2(SiteFixture.DataFile("sign.pfx"), "").Thumbprint, new X509Certificate2(certificateBytes, "").Thumbprint);
+        }
+
+        [Fact]
         public void StoreP21Certificate_MissingFile_Fails()
         {
             Assert.Equal(MIKResult.FAILED_TO_STORE_CERTIFICATE, site.Core.StoreP21Certificate(P21Certificate.SIGN, SiteFixture.DataFile("missing.pfx"), new System.Security.SecureString()));
