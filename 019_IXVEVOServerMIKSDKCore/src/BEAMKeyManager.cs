@@ -49,7 +49,7 @@ namespace IXVEVO.Server.MIK.SDKCore
                     signatureGenerator = new BEAMSignatureGenerator(signConfign, certServiceProvider, replayCounterMgr);
                 }
 
-                isInit = true;
+                isInit = signatureGenerator != null;
                 log.Info("BEAMKeyManager Init() is called");
             }
         }
