@@ -76,7 +76,7 @@ namespace IXVEVO.Server.MIK.SDKCore
             ManagementObjectSearcher mosSearch = new ManagementObjectSearcher(msMgmtScope, oqQuery);
             foreach (ManagementObject moManagement in mosSearch.Get())
             {
-                this.m_BCUInstallLocation = moManagement["InstallLocation"].ToString();
+                this.m_BCUInstallLocation = Convert.ToString(moManagement["InstallLocation"]);
                 // The result of this query should return only 1 record in the collection, so exit the loop after the first
                 break;
             }
