@@ -101,7 +101,7 @@ namespace IXVEVO.Server.MIK.SDKCore
         }
 
         /// <summary>
-        /// Check for P21KEKKey
+        /// Check for P21 signing key
         /// </summary>
         /// <returns><MIKResult/></returns>
         public MIKResult CheckForP21SigningKey()
