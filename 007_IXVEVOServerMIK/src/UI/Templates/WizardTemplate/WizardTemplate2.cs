@@ -77,7 +77,7 @@ namespace IXVEVO.Server.MIK.UI.Templates.WizardTemplate
             };
             deployNode = new NavigationNode2 { Parent = null, Children = null, Title = "Deploy", Hide = true, PageControl = new WPFUserControls.PolicySaveCompletionWindow() };
 
-            this.launchedFromSCCM = true;
+            this.launchedFromSCCM = false;
             InitialiseTemplateForm();
             
             connectionManagerParam = null;
