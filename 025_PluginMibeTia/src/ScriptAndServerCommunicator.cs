@@ -847,7 +847,7 @@ namespace Plugin.MibeTia
                 case "Failure":
                     return Resources.Failure;
                 default:
-                    return Resources.notApplicable;
+                    return lastOperation == Resources.Success || lastOperation == Resources.Failure ? lastOperation : Resources.notApplicable;
             }
         }
 
