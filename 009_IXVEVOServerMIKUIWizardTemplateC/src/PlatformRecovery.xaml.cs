@@ -801,7 +801,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                         ImageDownloadMonDayVal = ENABLED;
                         numberOfSelectDays++;
                     }
-                    else if (numberOfSelectDays == 0)
+                    else if (Array.IndexOf(daylist, cbMon.Content) < 0)
                         ImageDownloadMonDayVal = DISABLED;
 
                     if (Equals(selectedDay, cbTue.Content))
@@ -809,7 +809,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                         ImageDownloadTueDayVal = ENABLED;
                         numberOfSelectDays++;
                     }
-                    else if (numberOfSelectDays == 0)
+                    else if (Array.IndexOf(daylist, cbTue.Content) < 0)
                         ImageDownloadTueDayVal = DISABLED;
 
                     if (Equals(selectedDay, cbWed.Content))
@@ -817,7 +817,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                         ImageDownloadWedDayVal = ENABLED;
                         numberOfSelectDays++;
                     }
-                    else if (numberOfSelectDays == 0)
+                    else if (Array.IndexOf(daylist, cbWed.Content) < 0)
                         ImageDownloadWedDayVal = DISABLED;
 
                     if (Equals(selectedDay, cbThu.Content))
@@ -825,7 +825,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                         ImageDownloadThuDayVal = ENABLED;
                         numberOfSelectDays++;
                     }
-                    else if (numberOfSelectDays == 0)
+                    else if (Array.IndexOf(daylist, cbThu.Content) < 0)
                         ImageDownloadThuDayVal = DISABLED;
 
                     if (Equals(selectedDay, cbFri.Content))
@@ -833,7 +833,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                         ImageDownloadFriDayVal = ENABLED;
                         numberOfSelectDays++;
                     }
-                    else if (numberOfSelectDays == 0)
+                    else if (Array.IndexOf(daylist, cbFri.Content) < 0)
                         ImageDownloadFriDayVal = DISABLED;
 
                     if (Equals(selectedDay, cbSat.Content))
@@ -841,7 +841,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                         ImageDownloadSatDayVal = ENABLED;
                         numberOfSelectDays++;
                     }
-                    else if (numberOfSelectDays == 0)
+                    else if (Array.IndexOf(daylist, cbSat.Content) < 0)
                         ImageDownloadSatDayVal = DISABLED;
 
                     if (Equals(selectedDay, cbSun.Content))
@@ -849,7 +849,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
                         ImageDownloadSunDayVal = ENABLED;
                         numberOfSelectDays++;
                     }
-                    else if (numberOfSelectDays == 0)
+                    else if (Array.IndexOf(daylist, cbSun.Content) < 0)
                         ImageDownloadSunDayVal = DISABLED;
 
                 }
