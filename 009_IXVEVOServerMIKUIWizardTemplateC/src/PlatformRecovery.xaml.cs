@@ -1456,7 +1456,7 @@ namespace IXVEVO.Server.MIK.UIWizardTemplate.ClientSecurity
             else
                 RecoveryImageURLOption = dictionary["RecoveryImageLocation"];
             CustomKey = dictionary.ContainsKey("CustomKeyForRecoveryPath") ? dictionary["CustomKeyForRecoveryPath"] : string.Empty;
-            if (!string.IsNullOrEmpty(CustomKey) && dictionary.ContainsKey("CustomRecoveryLocation"))
+            if (!string.IsNullOrEmpty(CustomKey) && dictionary.ContainsKey("CustomRecoveryLocation") && !dictionary.ContainsKey("CustomPlatformImageSourceList"))
             {
                 failOverCustomImages.Add(new CustomImage
                 {
